@@ -1,0 +1,32 @@
+using System.IO;
+using UnityEngine;
+
+public class Bank : Building
+{
+	public Bank()
+	{
+		this.KeyName = "Bank";
+	}
+
+	public Bank(BinaryReader reader)
+	{
+		this.KeyName = "Bank";
+		this.Deserialize(reader);
+	}
+
+	public override BuildingParam GetInfo(out int count, out string info)
+	{
+		count = (int)(5f * (float)base.Level);
+		info = string.Format("{0}% → {1}%", 5f * (float)base.Level, 5f * (float)(base.Level + 1));
+		return BuildingParam.Money;
+	}
+
+	public int Income(int value)
+	{
+		if (base.Level == 0)
+		{
+			return value;
+		}
+		return Mathf.RoundToInt((float)value * (1f + 0.05f * (float)base.Level));
+	}
+}

@@ -1,0 +1,5 @@
+public enum BlackMarketTab
+{
+    Tyrants,
+    Cards
+}

@@ -1,0 +1,37 @@
+using UnityEngine;
+
+namespace uxLib
+{
+    /// <summary>
+    /// Abstraction of uxLib networking module (iOS version).
+    /// </summary>
+    public class uxFoundation_iOS : uxFoundation
+    {
+        #region Post-instantiation
+
+        /// <summary>
+        /// Creates native transport.
+        /// </summary>
+        protected override void     CreateNativeInstance()
+        {
+        }
+
+        /// <summary>
+        /// Destroys native transport.
+        /// </summary>
+        protected override void     DestroyNativeInstance()
+        {
+            // Normally, it would be never called
+        }
+
+        #endregion
+
+        #region Services Implementation
+
+        protected override void     StartSdkImpl()
+        {
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class uxGooglePlayAssembly : uxAndroidAssembly
+{
+    [HideInInspector]
+    public string   AppPublicKey;
+}

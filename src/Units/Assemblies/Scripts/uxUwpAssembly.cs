@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class uxUwpAssembly : uxAssembly
+{
+    public string   PackageSID;
+}

@@ -1,0 +1,30 @@
+using UnityEngine;
+
+namespace uxLib.Ads
+{
+	public class uxVungle_NA : uxVungle
+	{
+		protected override void	OnCreateInstance()
+		{
+		}
+
+		protected override void	OnDestroyInstance()
+		{
+		}
+
+		public override void	StartSdk(string appId)
+		{
+			IsInited = true;
+		}
+
+		protected override void	LoadAdFromNetwork(AdTypes type)
+		{
+			SetLoadingResult(new AdEventArgs(type, AdResultCodes.NotImplemented));
+		}
+
+		protected override void ShowAdFromNetwork(AdTypes type)
+		{
+			SetShowingResult(new AdEventArgs(type, AdResultCodes.NotImplemented));
+		}
+	}
+}

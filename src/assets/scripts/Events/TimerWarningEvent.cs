@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TimerWarningEvent : GameEvent {
+	public int SecondsLeft;
+	
+	public TimerWarningEvent(int secondsLeft) {
+		SecondsLeft = secondsLeft;
+	}
+}

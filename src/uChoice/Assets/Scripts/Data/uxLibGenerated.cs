@@ -1,0 +1,2 @@
+//Marker
+internal class uxAssemblyMarker_0 { }

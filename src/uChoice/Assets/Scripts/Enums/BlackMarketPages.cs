@@ -1,0 +1,6 @@
+public enum BlackMarketPages
+{
+	Goods,
+	Waiting,
+	Alert
+}

@@ -1,0 +1,7 @@
+public enum BuildingParam
+{
+	Money,
+	Time,
+	Jail,
+	Reputation
+}

@@ -1,0 +1,5 @@
+public static class FactionStatus
+{
+	public const string Attempt = "AttemptIcon";
+	public const string War = "WarIcon";
+}

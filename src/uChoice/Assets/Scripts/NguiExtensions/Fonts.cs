@@ -1,0 +1,5 @@
+public static class Fonts
+{
+    public const string Rodchenko = "Fonts/Rodchenko";
+    public const string MyriadPro = "Fonts/MyriadPro";
+}
