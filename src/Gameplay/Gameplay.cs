@@ -1,5 +1,3 @@
-using UxTools.UnityExt;
-using UxTools.Serialization;
 
 public static class Achievements
 {

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using Alpha;
-using Alpha.Player;
+using static Alpha.Player;
 
 public class QuestionControl : KText, IGameState
 {
@@ -121,7 +121,7 @@ public class QuestionControl : KText, IGameState
 
 	private void LoadQuestion(int questionId = -1)
 	{
-		if (_faction.ActiveTrouble != null && _faction.ActiveTrouble.Type == Plot.Types.Local)
+		if (_faction.ActiveTrouble != null && _faction.ActiveTrouble.Type == FactionTrouble.Types.Plot)
 		{
 			_question = questionId < 0 ? QuestionsPool.PullNewQuestion(_faction.Id, Question.Types.Plot) : QuestionsPool.GetQuestionById(questionId);
 

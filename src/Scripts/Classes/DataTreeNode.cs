@@ -303,7 +303,7 @@ public class DataTreeNode
         return SetValueWithPath(key, value, DataTypes.Char, create);
     }
 
-    public int GetInt32(string key, int defaultValue)
+    public int GetInt32(string key, int defaultValue = 0)
     {
         return GetValueWithPath(key, DataTypes.Int32, defaultValue);
     }
@@ -321,7 +321,7 @@ public class DataTreeNode
         return SetValueWithPath(key, value, DataTypes.UInt32, create);
     }
 
-    public long GetInt64(string key, long defaultValue)
+    public long GetInt64(string key, long defaultValue = 0)
     {
         return GetValueWithPath(key, DataTypes.Int64, defaultValue);
     }

@@ -1,7 +1,6 @@
 using System;
 using uxLib.InAppPurchases;
 using UnityEngine;
-using TextLabel = Alpha.TextLabelEx;
 using uxLib.Games.Reactor.Core;
 
 public class UnlockSeveralCardsControl: DialogPage

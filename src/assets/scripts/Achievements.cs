@@ -15,7 +15,7 @@ public static class AchievementProgress
         Player.RealPlayer.Achievements.UpdateAchievement( achievement, 100.0f / achievement.Count * value );
     }
 
-    public static void IncreaseBy( Achievement achievement, int value = 1 )
+    public static void IncreaseBy( this Achievement achievement, int value = 1 )
     {
         if( uxAssembly.Instance.IsFree ) return;
 

@@ -1,7 +1,7 @@
 using System.IO;
 using System.Linq;
 
-using Alpha.Player;
+using static Alpha.Player;
 
 public class Faction : ISerializable
 {

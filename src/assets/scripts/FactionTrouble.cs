@@ -6,7 +6,8 @@ public class FactionTrouble : ISerializable
     {
         Plot,
         War,
-	    Attempt
+	    Attempt,
+        Rebellion = Plot
     }
 
     public int Id;

@@ -1,5 +1,3 @@
-using UxTools.UnityExt;
-using UxTools.Serialization;
 /// <summary>
 /// Structure contains data about answer to card event
 /// </summary>

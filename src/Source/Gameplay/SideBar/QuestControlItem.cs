@@ -273,5 +273,13 @@ public class QuestControlItem : KGUI {
         
       );
 	}
+  
+  public void HorizontalFlipIn(float delay = 0, Action callBack = null) {
+    Animations.HorizontalFlipIn(this, delay, callBack);
+  }
+  
+  public void HorizontalFlipOut(float delay = 0, Action callBack = null) {
+    Animations.HorizontalFlipOut(this, delay, callBack);
+  }
   #endregion
 }

@@ -1,6 +1,6 @@
 using System;
 using Alpha;
-using Alpha.Player;
+using static Alpha.Player;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

@@ -167,5 +167,9 @@ public class Dialog : KGUI, IBackCatcher {
         /// Убираются, при этом следующий диалоговое окно показывается без анимации
         /// </summary>
         JustShowNext = 2,
+        /// <summary>
+        /// То же, что Destroy (так его называют некоторые диалоги)
+        /// </summary>
+        DestroyOnClose = Destroy,
     }
 }

@@ -34,7 +34,7 @@ public class FriendControl : KSprite
             _icon = new GameObject("Avatar").AddComponent<SpriteRenderer>();
             _icon.transform.parent = transform;
             _icon.transform.localPosition = new Vector3(0f, 29f, 0.1f);
-            _icon.sprite = Sprite.Create(avatar, new Rect(0f, 0f, avatar.width, avatar.height), new Vector2(.5f, .5f));
+            _icon.sprite = UnityEngine.Sprite.Create(avatar, new Rect(0f, 0f, avatar.width, avatar.height), new Vector2(.5f, .5f));
         }
         else
         {

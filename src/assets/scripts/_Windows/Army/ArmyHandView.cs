@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 
 using Alpha;
-using Alpha.Player;
+using static Alpha.Player;
 using TouchScript.Gestures;
 using TouchScript.Gestures.Simple;
 

@@ -2,7 +2,7 @@ using UnityEngine;
 
 using System;
 
-using Alpha.Player;
+using static Alpha.Player;
 
 public class ArmyRest : KGUI {
 

@@ -1,12 +1,11 @@
 using System;
 using System.IO;
-using Hive;
 using UnityEngine;
 
 /// <summary>
 /// This class is created only for supporting old saves.
 /// </summary>
-public static class StorageOld
+public static class Storage
 {
   private enum Postfix
   {
@@ -115,7 +114,7 @@ public static class StorageOld
 
   private static string GetFileName( string name, Postfix postfix )
   {
-    return Path.Combine( HiveFoundation.Instance.InternalStoragePath, GetShortFileName( name, postfix ) );
+    return Path.Combine( Application.persistentDataPath, GetShortFileName( name, postfix ) );
   }
 
   private static string GetShortFileName( string name, Postfix postfix )
@@ -135,7 +134,7 @@ public static class StorageOld
   public static void FixLoadingIssues()
   {
     var oldPath = Application.persistentDataPath;
-    var newPath = HiveFoundation.Instance.InternalStoragePath;
+    var newPath = Application.persistentDataPath;
     if ( oldPath == newPath )
       return;
 

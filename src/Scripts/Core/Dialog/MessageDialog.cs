@@ -1,0 +1,148 @@
+using System;
+using System.Collections.Generic;
+using Alpha;
+using UnityEngine;
+
+/// <summary>
+/// Стандартное диалоговое окно: заголовок, иконка, текст и кнопки в ряд.
+/// Каждая кнопка закрывает окно со своим результатом. Из таких окон собраны Dialogs.
+/// </summary>
+public class MessageDialog : BaseAnimationDialog {
+    public static readonly Vector2 SIZE = new Vector2(640, 480);
+
+    private const float PADDING = 30f;
+
+    private KSlicedSprite _back;
+    private KSprite _icon;
+    private KText _caption;
+    private KText _text;
+    private readonly List<DialogButton> _buttons = new List<DialogButton>();
+    private readonly List<DialogResult> _results = new List<DialogResult>();
+
+    /// <summary>
+    /// Можно ли закрыть окно кнопкой "назад" (с результатом DefaultCloseAnswer)
+    /// </summary>
+    public bool Cancelable = true;
+
+    /// <summary>
+    /// Создает окно; handler получает результат при закрытии
+    /// </summary>
+    public static MessageDialog Create(string caption, string text, string icon = null, DialogHandler handler = null) {
+        MessageDialog dialog = new GameObject("MessageDialog").AddComponent<MessageDialog>();
+        dialog.Load(caption, text, icon, handler);
+        return dialog;
+    }
+
+    public string Caption {
+        get { return _caption.Text; }
+    }
+
+    public string Message {
+        get { return _text.Text; }
+    }
+
+    public IList<DialogButton> Buttons {
+        get { return _buttons; }
+    }
+
+    public void Load(string caption, string text, string icon, DialogHandler handler) {
+        base.Load();
+        Layer = LAYER;
+        _size = SIZE;
+
+        _back = new GameObject("Back").AddComponent<KSlicedSprite>();
+        _back.transform.parent = transform;
+        _back.gameObject.layer = LAYER;
+        _back.Load("Atlases/Dialogs/Dialogs", "RedBack");
+        _back.SetBorder(0.5f, 0.5f, 0.5f, 0.5f);
+        _back.Size = _size;
+
+        _caption = new GameObject("Caption").AddComponent<KText>();
+        _caption.transform.parent = transform;
+        _caption.gameObject.layer = LAYER;
+        _caption.FontPath = "Fonts/Rodchenko";
+        _caption.FontSize = 40;
+        _caption.Color = Color.white;
+        _caption.MaxWidth = _size.x - PADDING * 2;
+        _caption.Text = caption == null ? string.Empty : caption.ToUpper();
+        _caption.Load();
+        _caption.transform.localPosition = new Vector3(0, _size.y * 0.5f - PADDING - 25f, -4f);
+
+        if (!string.IsNullOrEmpty(icon)) {
+            _icon = new GameObject("Icon").AddComponent<KSprite>();
+            _icon.transform.parent = transform;
+            _icon.gameObject.layer = LAYER;
+            _icon.Load("Atlases/Dialogs/Dialogs", icon);
+            _icon.transform.localPosition = new Vector3(0, 60f, -0.2f);
+        }
+
+        _text = new GameObject("Text").AddComponent<KText>();
+        _text.transform.parent = transform;
+        _text.gameObject.layer = LAYER;
+        _text.FontPath = "Fonts/MyriadPro";
+        _text.FontSize = 26;
+        _text.Color = Color.white;
+        _text.MaxWidth = _size.x - PADDING * 2;
+        _text.Text = text ?? string.Empty;
+        _text.Load();
+        _text.transform.localPosition = new Vector3(0, _icon != null ? -40f : 20f, -2f);
+
+        if (handler != null) {
+            OnCloseHandler += handler;
+        }
+    }
+
+    /// <summary>
+    /// Добавляет кнопку; нажатие закрывает окно с результатом result.
+    /// Кнопка с ресурсом (деньги, звезды) сама проверяет и списывает стоимость.
+    /// </summary>
+    public DialogButton AddButton(string text, DialogResult result, DialogButton.Resource resource = DialogButton.Resource.None, int cost = -1, Color? color = null) {
+        DialogButton button = new GameObject("Button" + (_buttons.Count + 1)).AddComponent<DialogButton>();
+        button.transform.parent = transform;
+        button.gameObject.layer = LAYER;
+        button.Load(text, resource, cost, color);
+        button.OnPressed += (sender, e) => Press(result);
+
+        _buttons.Add(button);
+        _results.Add(result);
+        LayoutButtons();
+        return button;
+    }
+
+    /// <summary>
+    /// Закрывает окно с результатом, как нажатие кнопки
+    /// </summary>
+    public void Press(DialogResult result) {
+        if (isClosing) {
+            return;
+        }
+        InvokeClosing(result);
+    }
+
+    /// <summary>
+    /// Результат кнопки с номером index
+    /// </summary>
+    public DialogResult GetButtonResult(int index) {
+        return _results[index];
+    }
+
+    private void LayoutButtons() {
+        float width = 0;
+        for (int i = 0; i < _buttons.Count; i++) {
+            width += _buttons[i].Size.x;
+        }
+        width += PADDING * (_buttons.Count - 1);
+
+        float x = -width * 0.5f;
+        float y = -_size.y * 0.5f + DialogButton.SIZE.y * 0.5f + PADDING;
+        for (int i = 0; i < _buttons.Count; i++) {
+            float w = _buttons[i].Size.x;
+            _buttons[i].transform.localPosition = new Vector3(x + w * 0.5f, y, -0.2f);
+            x += w + PADDING;
+        }
+    }
+
+    public override Action OnBackButtonPressed {
+        get { return Cancelable ? base.OnBackButtonPressed : null; }
+    }
+}
