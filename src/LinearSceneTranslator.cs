@@ -1,5 +1,4 @@
 using UnityEngine;
-using uxLib.Views;
 
 /// <summary>
 /// Горизонтальные переходы со сниганием прежней сцены и появлением новой

@@ -132,7 +132,7 @@ public class QuestionControl : KText, IGameState
 					if (RealPlayer.FactionJailedTutorialEnabled)
 					{
 						RealPlayer.FactionJailedTutorialEnabled = false;
-						TutorialControl.Instance.AddStep(tutorialStep: 46);
+						TutorialControl.Instance.AddStep(46);
 					}
 
 					_region.LastAudienceFaction = -1;
@@ -143,7 +143,7 @@ public class QuestionControl : KText, IGameState
 				if (RealPlayer.NeedJailTutorialEnabled)
 				{
 					RealPlayer.NeedJailTutorialEnabled = false;
-					TutorialControl.Instance.AddStep(tutorialStep: 45, yesAction: () => _yesButton.InvokePress());
+					TutorialControl.Instance.AddStep(45, () => _yesButton.InvokePress());
 					return false;
 				}
 
@@ -248,7 +248,7 @@ public class QuestionControl : KText, IGameState
 			_yesButton.State = KButton.States.Normal;
 			_noButton.State = KButton.States.Normal;
 			TutorialHand.DestroyHand();
-			TutorialControl.Instance.AddStep(tutorialStep: 16);
+			TutorialControl.Instance.AddStep(16);
 		}
 	}
 
@@ -388,8 +388,8 @@ public class QuestionControl : KText, IGameState
 			_title.RunAction(new ActionColorTo(Palette.AlmostBlack, 0.5f));
 		}
 
-		Animations.HorizontalFlipIn(_yesButton, showSpeed: 1f);
-		Animations.HorizontalFlipIn(_noButton, showSpeed: 1f);
+		Animations.HorizontalFlipIn(_yesButton);
+		Animations.HorizontalFlipIn(_noButton);
 		RunAction(new ActionSequence(new ActionColorTo(new Color(Color.r, Color.g, Color.b, 1), 0.5f),
 			new ActionCallFunc(arg =>
 			{
@@ -406,14 +406,14 @@ public class QuestionControl : KText, IGameState
 
 		if (RealPlayer.HomeInvasionTutorialEnabled)
 		{
-			TutorialControl.Instance.AddStep(tutorialStep: 64);
+			TutorialControl.Instance.AddStep(64);
 		}
 		else if (RealPlayer.AudienceTutorialStep == 0)
 		{
 			Gameplay.Instance.Consul.State = KButton.States.Disabled;
 			Gameplay.Instance.OpenStoreGesture.enabled = false;
-			TutorialControl.Instance.AddStep(tutorialStep: 12);
-			TutorialControl.Instance.AddStep(tutorialStep: 20);
+			TutorialControl.Instance.AddStep(12);
+			TutorialControl.Instance.AddStep(20);
 		}
 		else if (RealPlayer.AudienceTutorialStep == 1)
 		{
@@ -422,12 +422,12 @@ public class QuestionControl : KText, IGameState
 			_yesButton.State = KButton.States.Disabled;
 			_noButton.State = KButton.States.Disabled;
 			Events.Instance.Raise(new ConsulChangedEvent(RealPlayer.Consul));
-			TutorialControl.Instance.AddStep(tutorialStep: 15,
-				isLockScreen: true,
-				arrowPosition: Help.Translate(Gameplay.Instance.Consul.transform.position, y: 50),
-				isArrowUp: true,
-				showCallback: null,
-				hideCallback: null);
+			TutorialControl.Instance.AddStep(15,
+				flipMan: false,
+				handTarget: Help.Translate(Gameplay.Instance.Consul.transform.position, y: 50),
+				flipHand: true,
+				prepare: null,
+				callback: null);
 		}
 	}
 
@@ -477,7 +477,7 @@ public class QuestionControl : KText, IGameState
 		}
 
 		Animations.HorizontalFlipOut(_yesButton);
-		Animations.HorizontalFlipOut(_noButton, callback: () =>
+		Animations.HorizontalFlipOut(_noButton, callBack: () =>
 		{
 			if (callBack != null)
 				callBack();

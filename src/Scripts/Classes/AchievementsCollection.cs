@@ -24,7 +24,7 @@ namespace Alpha
         
         protected internal AchievementsCollection()
         {
-            Alpha.Events.Instance.AddListener<Alpha.AnswerEvent>(OnAnswerEvent);
+            Events.Instance.AddListener<AnswerEvent>(OnAnswerEvent);
         }
 
         private void OnAnswerEvent(AnswerEvent e)

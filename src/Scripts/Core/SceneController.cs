@@ -27,6 +27,7 @@ namespace Alpha
 
 		private ActionManager _actionManager = new ActionManager();
 		private DialogsPool _dialogsPool;
+		private TouchScript.Layers.CameraLayer2D _cameraLayer;
 
 		public static SceneController Instance
 		{
@@ -76,8 +77,23 @@ namespace Alpha
 		/** While false, taps reach no gesture. */
 		public bool TouchEnabled
 		{
-			get { return TouchScript.TouchManager.Instance.enabled; }
-			set { TouchScript.TouchManager.Instance.enabled = value; }
+			get { return CameraLayer.enabled; }
+			set { CameraLayer.enabled = value; }
+		}
+
+		/** The touch layer of the scene's camera: the dialogs' modal camera has its own, in front of it. */
+		private TouchScript.Layers.CameraLayer2D CameraLayer
+		{
+			get
+			{
+				if (_cameraLayer == null)
+				{
+					_cameraLayer = Camera.main.GetComponent<TouchScript.Layers.CameraLayer2D>();
+					if (_cameraLayer == null)
+						_cameraLayer = Camera.main.gameObject.AddComponent<TouchScript.Layers.CameraLayer2D>();
+				}
+				return _cameraLayer;
+			}
 		}
 
 		public Camera camera

@@ -2,7 +2,6 @@ using System;
 using Alpha;
 using uxLib.InAppPurchases;
 using UnityEngine;
-using uxLib.Games.Reactor.Core;
 
 public class UnlockCardControl : DialogPage
 {

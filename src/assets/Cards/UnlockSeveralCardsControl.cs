@@ -1,7 +1,6 @@
 using System;
 using uxLib.InAppPurchases;
 using UnityEngine;
-using uxLib.Games.Reactor.Core;
 
 public class UnlockSeveralCardsControl: DialogPage
 {
@@ -45,7 +44,7 @@ public class UnlockSeveralCardsControl: DialogPage
         caption.Color = Color.yellow;
         caption.transform.localPosition = new Vector3(0f, 0f, -0.4f);        
 
-        TextLabel captionText = new GameObject("captionText").AddComponent<TextLabel>();
+        Alpha.TextLabelEx captionText = new GameObject("captionText").AddComponent<Alpha.TextLabelEx>();
         captionText.gameObject.layer = 8;
         captionText.transform.parent = caption.transform;
         captionText.transform.localPosition = new Vector3(0f, 6f, -4f);
@@ -73,7 +72,7 @@ public class UnlockSeveralCardsControl: DialogPage
         art.transform.parent = transform;
         art.transform.localPosition = new Vector3(0f, 160f, -0.6f);
 
-        TextLabel text = new GameObject("text").AddComponent<TextLabel>();
+        Alpha.TextLabelEx text = new GameObject("text").AddComponent<Alpha.TextLabelEx>();
         text.gameObject.layer = 8;
         text.transform.parent = transform;
         text.transform.localPosition = new Vector3(0, -100f, -4f);

@@ -2,7 +2,6 @@ using Alpha;
 using uxLib;
 using UnityEngine;
 using TextLabel = Alpha.TextLabelEx;
-using uxLib.Games.Reactor.Core;
 
 public class WaitingDialog : BaseAnimationDialog
 {

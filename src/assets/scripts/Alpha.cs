@@ -115,6 +115,21 @@ namespace Alpha {
 						}
 				}
 
+				/// <summary>
+				/// Packs of cards bought and not opened yet
+				/// </summary>
+				public int CardPacks {
+						get {
+								return DataRoot.GetInt32("Player.CardPacks", 0);
+						}
+						set {
+								dirty |= CardPacks != value;
+								if (dirty) {
+										DataRoot.SetInt32("Player.CardPacks", value);
+								}
+						}
+				}
+
 				public int Consul {
 						get {
 								if (_consul == -1) {
@@ -749,6 +764,21 @@ namespace Alpha {
 
 				public bool IsCardPlayed(CardData card) {
 						return DataRoot.GetBoolean(string.Format("Cards.{0}.Played", (int)card.Type), false);
+				}
+
+				/// <summary>
+				/// Unlocks the cards the player has got (on start or collected from packs) that are still locked
+				/// </summary>
+				public void CheckNewCards() {
+						foreach (CardData card in CardsLibrary.Cards) {
+								if (card.Locked && (card.AvailableOnStart || card.Collected > 0)) {
+										card.Unlock();
+								}
+						}
+				}
+
+				public bool IsScenarioCompleted(Scenario scenario) {
+						return DataRoot.GetBoolean(string.Format("Scenarios.{0}.Completed", scenario.Id), false);
 				}
 
 				public int AvatarTop {

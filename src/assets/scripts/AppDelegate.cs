@@ -83,6 +83,11 @@ public class AppDelegate : AppDelegateBase
         SoundManager sound = SoundManager.Instance;
         BackButtonHelper backButton = BackButtonHelper.Instance;
 
+        // uxLib: магазин, аналитика и рекламные сети (ответы приходят в следующих кадрах)
+        uxLib.InAppPurchases.uxIapManager.Instance.StartSdk();
+        uxLib.Analytics.uxGameAnalytics.Instance.StartSdk();
+        AdHelper.StartAdNetworks();
+
         LoadSession();
         _sessionTicks = DateTime.UtcNow.Ticks;
     }

@@ -9,13 +9,13 @@ public static class CardsLibrary
         new CardData {Type=Card.Type.Ferrari, ATK = new int[]{4, 4, 5, 5, 6}, HP = new int[]{3, 4, 4, 5, 5}, Cost = 5, Abilities = new Ability[]{Ability.Haste}, AvailableOnStart = true, Faction = 3},
 
         new CardData {Type=Card.Type.Banker, ATK = new int[]{2, 2, 3, 4, 5}, HP = new int[]{3, 4, 4, 5, 5}, Cost = 7, Abilities = new Ability[]{Ability.ControlPP1}, Faction = 3}, 
-        new CardData {Type=Card.Type.Bodybuilder, ATK = new int[]{6, 7, 8, 9, 10}, HP = new int[]{5, 5, 5, 5, 5}, Cost = 8, Abilities = new Ability[]{Ability.Deshielding}, AvailableOnStart = uxLib.Assemblies.uxAssembly.Instance.IsFree ? false : true, Faction = 3},
+        new CardData {Type=Card.Type.Bodybuilder, ATK = new int[]{6, 7, 8, 9, 10}, HP = new int[]{5, 5, 5, 5, 5}, Cost = 8, Abilities = new Ability[]{Ability.Deshielding}, AvailableOnStart = uxAssembly.Instance.IsFree ? false : true, Faction = 3},
         new CardData {Type=Card.Type.Sommelier, ATK = new int[]{1, 1, 2, 2, 3}, HP = new int[]{3, 4, 4, 5, 5}, Cost = 3, Abilities = new Ability[]{Ability.Destealthing}, Faction = 3},
         new CardData {Type=Card.Type.Hitman, ATK = new int[]{4, 5, 5, 6, 6}, HP = new int[]{4, 4, 5, 5, 6}, Cost = 7, Abilities = new Ability[]{Ability.DestroyAll}, Faction = 3},
 
         new CardData {Type=Card.Type.Farmer, ATK = new int[]{1, 1, 1, 2, 2}, HP = new int[]{5, 6, 7, 7, 8}, Cost = 3, Abilities = new Ability[]{Ability.None}, AvailableOnStart = true, Faction = 2}, 
         new CardData {Type=Card.Type.Timberman, ATK = new int[]{5, 6, 6, 7, 7}, HP = new int[]{3, 3, 4, 4, 5}, Cost = 4, Abilities = new Ability[]{Ability.HealthUp1}, AvailableOnStart = true, Faction = 2},
-        new CardData {Type=Card.Type.Harvester, ATK = new int[]{6, 7, 8, 9, 10}, HP = new int[]{6, 6, 7, 8, 9}, Cost = 8, AvailableOnStart = uxLib.Assemblies.uxAssembly.Instance.IsFree ? false : true, Faction = 2},
+        new CardData {Type=Card.Type.Harvester, ATK = new int[]{6, 7, 8, 9, 10}, HP = new int[]{6, 6, 7, 8, 9}, Cost = 8, AvailableOnStart = uxAssembly.Instance.IsFree ? false : true, Faction = 2},
         new CardData {Type=Card.Type.Nurse, ATK = new int[]{1, 1, 1, 2, 2}, HP = new int[]{3, 4, 5, 5, 6}, Cost = 2, Abilities = new Ability[]{Ability.Heal}, AvailableOnStart = true, Faction = 2},
 
         new CardData {Type=Card.Type.SportFan, ATK = new int[]{2, 3, 3, 4, 4}, HP = new int[]{5, 5, 6, 6, 7}, Cost = 6, Abilities = new Ability[]{Ability.DoubleTurn, Ability.Haste}, AvailableOnStart = true, Faction = 2},
@@ -43,7 +43,7 @@ public static class CardsLibrary
         new CardData {Type=Card.Type.Patrol, ATK = new int[]{3, 4, 5, 5, 6}, HP = new int[]{1, 1, 1, 2, 2}, Cost = 3, Abilities = new Ability[]{Ability.Shield, Ability.Haste}, AvailableOnStart = true, Faction = 0},
         new CardData {Type=Card.Type.Judge, ATK = new int[]{1, 1, 1, 2, 3}, HP = new int[]{3, 4, 5, 5, 5}, Cost = 6, Abilities = new Ability[]{Ability.AttackUpAuraN2}, Faction = 0},
         new CardData {Type=Card.Type.Antiterror, ATK = new int[]{5, 6, 6, 7, 8}, HP = new int[]{4, 4, 5, 6, 6}, Cost = 8, Abilities = new Ability[]{Ability.WildWind}, AvailableOnStart = true, Faction = 0},
-        new CardData {Type=Card.Type.Themis, ATK = new int[]{2, 3, 4, 5, 6}, HP = new int[]{1, 1, 1, 1, 1}, Cost = 6, Abilities = new Ability[]{Ability.AllEqualHealth1}, AvailableOnStart = uxLib.Assemblies.uxAssembly.Instance.IsFree ? false : true, Faction = 0},
+        new CardData {Type=Card.Type.Themis, ATK = new int[]{2, 3, 4, 5, 6}, HP = new int[]{1, 1, 1, 1, 1}, Cost = 6, Abilities = new Ability[]{Ability.AllEqualHealth1}, AvailableOnStart = uxAssembly.Instance.IsFree ? false : true, Faction = 0},
         new CardData {Type=Card.Type.DieHard, ATK = new int[]{3, 4, 5, 6, 7}, HP = new int[]{5, 5, 5, 5, 5}, Cost = 7, Abilities = new Ability[]{Ability.HitHero5}, Faction = 0},
 
         new CardData {Type=Card.Type.Like, ATK = new int[]{1, 2, 2, 3, 3}, HP = new int[]{1, 1, 2, 2, 3}, Cost = 7, Abilities = new Ability[]{Ability.Haste, Ability.ReleaseLikes}, IsPromo=true, Faction = 0}, 
@@ -54,14 +54,14 @@ public static class CardsLibrary
         new CardData {Type=Card.Type.Earthmover, ATK = new int[]{5, 5, 5, 5, 6}, HP = new int[]{8, 9, 10, 11, 11}, Cost = 7, Abilities = new Ability[]{Ability.None}, Faction = 4},
         new CardData {Type=Card.Type.BinWagon, ATK = new int[]{2, 2, 2, 3, 3}, HP = new int[]{6, 7, 8, 8, 9}, Cost = 5, Abilities = new Ability[]{Ability.Freeze}, AvailableOnStart = true, Faction = 4},
         new CardData {Type=Card.Type.Propagandist, ATK = new int[]{2, 3, 4, 5, 6}, HP = new int[]{8, 8, 8, 8, 8}, Cost = 4, Abilities = new Ability[]{Ability.AttackDebuffAura1}, Faction = 4},
-        new CardData {Type=Card.Type.Lawyer, ATK = new int[]{3, 3, 4, 4, 5}, HP = new int[]{1, 2, 2, 3, 3}, Cost = 5, Abilities = new Ability[]{Ability.GiveTauntR}, AvailableOnStart = uxLib.Assemblies.uxAssembly.Instance.IsFree ? false : true, Faction = 4},
+        new CardData {Type=Card.Type.Lawyer, ATK = new int[]{3, 3, 4, 4, 5}, HP = new int[]{1, 2, 2, 3, 3}, Cost = 5, Abilities = new Ability[]{Ability.GiveTauntR}, AvailableOnStart = uxAssembly.Instance.IsFree ? false : true, Faction = 4},
         new CardData {Type=Card.Type.Dissident, ATK = new int[]{3, 3, 3, 4, 4}, HP = new int[]{1, 2, 2, 3, 3}, Cost = 5, Abilities = new Ability[]{Ability.SwapParameters}, AvailableOnStart = true, Faction = 4},
         new CardData {Type=Card.Type.Hippie, ATK = new int[]{1, 1, 1, 1, 1}, HP = new int[]{2, 3, 4, 5, 6}, Cost = 6, Abilities = new Ability[]{Ability.AllEqualAttack1}, Faction = 4},
         new CardData {Type=Card.Type.Sensei, ATK = new int[]{2, 3, 4, 5, 5}, HP = new int[]{6, 6, 6, 6, 7}, Cost = 7, Abilities = new Ability[]{Ability.DoubleTurnAura}, Faction = 4},
         
         new CardData {Type=Card.Type.Amie, ATK = new int[]{1, 1, 1, 2, 2}, HP = new int[]{1, 2, 3, 3, 4}, Cost = 3, Abilities = new Ability[]{Ability.ShieldsUpAura}, AvailableOnStart = true, Faction = 5}, 
         new CardData {Type=Card.Type.Machinegunman, ATK = new int[]{2, 3, 4, 5, 6}, HP = new int[]{6, 6, 6, 6, 6}, Cost = 4, Abilities = new Ability[]{Ability.HitAll1}, AvailableOnStart = true, Faction = 5},
-        new CardData {Type=Card.Type.Bikers, ATK = new int[]{7, 8, 8, 9, 9}, HP = new int[]{5, 5, 6, 6, 7}, Cost = 5, Abilities = new Ability[]{Ability.Uncontrollable}, AvailableOnStart = uxLib.Assemblies.uxAssembly.Instance.IsFree ? false : true, Faction = 5},
+        new CardData {Type=Card.Type.Bikers, ATK = new int[]{7, 8, 8, 9, 9}, HP = new int[]{5, 5, 6, 6, 7}, Cost = 5, Abilities = new Ability[]{Ability.Uncontrollable}, AvailableOnStart = uxAssembly.Instance.IsFree ? false : true, Faction = 5},
         new CardData {Type=Card.Type.Gang, ATK = new int[]{5, 6, 7, 7, 8}, HP = new int[]{10, 10, 10, 11, 11}, Cost = 8, Abilities = new Ability[]{Ability.DoubleTurn, Ability.Shield}, AvailableOnStart = true, Faction = 5},
         new CardData {Type=Card.Type.Racers, ATK = new int[]{3, 3, 4, 4, 4}, HP = new int[]{9, 10, 10, 11, 11}, Cost = 7, Abilities = new Ability[]{Ability.Haste, Ability.ReleaseBikers}, Faction = 5}, 
         new CardData {Type=Card.Type.Thief, ATK = new int[]{3, 4, 5, 6, 7}, HP = new int[]{9, 9, 9, 9, 9}, Cost = 6, Abilities = new Ability[]{Ability.ControlPH1}, Faction = 5}, 

@@ -129,5 +129,24 @@ public static class GameConst
     public const int IAP_TIER5_BONUS = 3000;
     public const int IAP_REMOVE_ADS_BONUS = 500000;
 	public const int IAP_UNLOCK_CARD_COUNT = 5;
-	
+
+    private static readonly int[] CARDS_PACKS_IN_BUNDLE = {1, 3, 5};
+    private static readonly float[] CARDS_BUNDLE_PRICE_FACTOR = {0.5f, 0.45f, 0.4f};
+
+    /// <summary>
+    /// Packs of CARDS_BUNDLE_SIZE cards in the bundle with the number given (1 and up)
+    /// </summary>
+    public static int GetCardsPacksInBundle(int number)
+    {
+        return CARDS_PACKS_IN_BUNDLE[Mathf.Clamp(number - 1, 0, CARDS_PACKS_IN_BUNDLE.Length - 1)];
+    }
+
+    /// <summary>
+    /// Price in stars of the bundle with the number given: its cards at the unlock price, with the bundle's discount
+    /// </summary>
+    public static int GetCardsBundleCost(int number)
+    {
+        int idx = Mathf.Clamp(number - 1, 0, CARDS_BUNDLE_PRICE_FACTOR.Length - 1);
+        return Mathf.RoundToInt(GetCardsPacksInBundle(number) * CARDS_BUNDLE_SIZE * STARS_FOR_CARD_UNLOCK * CARDS_BUNDLE_PRICE_FACTOR[idx]);
+    }
 }

@@ -185,7 +185,7 @@ public class Gameplay : UnityObject, IBackCatcher {
 		CentralButton = new GameObject("CentralButton").AddComponent<CentralButton>();
 		CentralButton.transform.parent = transform;
 		CentralButton.transform.position = new Vector3(Help.ScreenCenter.x, 130, -10f);
-		CentralButton.Load();
+		CentralButton.Load(global::CentralButton.Types.Map);
 		CentralButton.transform.localScale = new Vector3(0f, 1f, 1f);
 		CentralButton.Show();
 		QuestManager.Instance.RefreshQuests();

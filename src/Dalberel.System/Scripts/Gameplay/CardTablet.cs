@@ -18,7 +18,7 @@ public class CardZoneChangedEvent : GameEvent
         Party
     }
 
-    public CardZoneChangedEvent(Card card, Zone zone, bool isPlayer, bool playTrigger)
+    public CardZoneChangedEvent(Card card, Zone zone, bool isPlayer, bool playTrigger = false)
     {
         Card = card;
         TargetZone = zone;

@@ -116,8 +116,11 @@ public class ExitBattleControl : KGUI
             new ActionCallFunc(argh => _openButton.State = KButton.States.Normal)));
     }
 
-    public void AnimateOut(float delay = 0)
+    public float AnimateOut(float delay = 0)
     {
-        _back.RunAction(new ActionEaseExponentialOut(new ActionPositionTo(new Vector3(0, -235, 0), 0.5f)));
+        _back.RunAction(new ActionSequence(
+            new ActionDelay(delay),
+            new ActionEaseExponentialOut(new ActionPositionTo(new Vector3(0, -235, 0), 0.5f))));
+        return delay + 0.5f;
     }
 }

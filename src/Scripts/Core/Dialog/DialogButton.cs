@@ -41,6 +41,11 @@ public class DialogButton : KSlicedButton {
         }
     }
 
+    /// <summary>
+    /// Run instead of opening the black market when the player has too few stars (set inside the black market).
+    /// </summary>
+    public Action NotEnoughStartsAction;
+
     private Resource _currentResource;
     private KSprite _icon;
     private KText _count;
@@ -143,7 +148,11 @@ public class DialogButton : KSlicedButton {
             case Resource.Stars:
                 var result = Player.RealPlayer.StarCoins >= _cost;
                 if(!result) {
-                    SceneController.Instance.DialogsPool.ShowDialogImmediate(BlackMarketDialog.Create());
+                    if(NotEnoughStartsAction != null) {
+                        NotEnoughStartsAction();
+                    } else {
+                        SceneController.Instance.DialogsPool.ShowDialogImmediate(BlackMarketDialog.Create());
+                    }
                 } else {
                     Player.RealPlayer.StarCoins -= _cost;
                     GameSession.Current.CoinsSpend += _cost;

@@ -616,7 +616,7 @@ public class ArmyHall : KGUI, IBackCatcher, IGameState
 			{
 		        Loose();
 			}
-			_exitControl.Close();
+			_exitControl.Close(null);
 		};
 		_exitControl.AutobattleButton.OnPressed += (sender, e) =>
 		{
@@ -747,12 +747,12 @@ public class ArmyHall : KGUI, IBackCatcher, IGameState
 		    }
 		    
             ExecuteDelegate eD = Simulation.Execute;
-            var iAsyncResult = eD.BeginInvoke(enemy, activePlayer, null, null);
+            var iAsyncResult = System.Threading.Tasks.Task.Run(() => eD(enemy, activePlayer)); // delegates' BeginInvoke is Mono-only
             while (!iAsyncResult.IsCompleted)
             {
                 yield return null;
             }
-		    var selectedAction = eD.EndInvoke(iAsyncResult);
+		    var selectedAction = iAsyncResult.Result;
 		    if (selectedAction.Move != Node.Action.Type.EndTurn)
 		    {
 		        _busy = true;
@@ -811,7 +811,7 @@ public class ArmyHall : KGUI, IBackCatcher, IGameState
 		if (slot < 0)
 		{
 			Debug.LogWarning("AI trying to playing card to the wrong slot!");
-			toPlay.Destroy();
+			toPlay.Destroy(null);
 			_busy = false;
 			return;
 		}
@@ -990,7 +990,7 @@ public class ArmyHall : KGUI, IBackCatcher, IGameState
 	    IsIdle = true;
 		if (_activeCard != null)
 		{
-			_activeCard.Destroy();
+			_activeCard.Destroy(null);
 		}
 		_activeCard = null;
 	}
@@ -1048,7 +1048,7 @@ public class ArmyHall : KGUI, IBackCatcher, IGameState
 			_cards.RecalculateCardsAvailability(_activeCard.Card.Data.Faction);
 			_cards.UpdateReputation(_cards.Factions.SelectedId);
 			_player.Hand.Remove(_activeCard.Card);
-			_activeCard.Destroy();
+			_activeCard.Destroy(null);
 		}
 		else
 		{

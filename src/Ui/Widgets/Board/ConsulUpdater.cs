@@ -60,7 +60,7 @@ public class ConsulUpdater : MonoBehaviour
 					_counter.gameObject.SetActive(false);
 					_button.State = e.State;
 				};
-				Animations.VerticalFlip(_button, delay: 0f, middleCallback: action);
+				Animations.VerticalFlip(_button, delay: 0f, action: action);
 			}
 			else
 			{
@@ -70,7 +70,7 @@ public class ConsulUpdater : MonoBehaviour
 					_counter.gameObject.SetActive(true);
 					_button.State = e.State;
 				};
-				Animations.VerticalFlip(_button, delay: 0f, middleCallback: action);
+				Animations.VerticalFlip(_button, delay: 0f, action: action);
 			}
 		}
 	}

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System;
 using Alpha;
-using LocRes;
-using Products;
 
 public static class Abilities
 {

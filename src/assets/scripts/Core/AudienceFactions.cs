@@ -157,7 +157,7 @@ public class AudienceFactions : KGUI, IBackCatcher, IGameState
 				callBack: delegate {
 					SoundManager.Instance.PlaySfx ("Audio/SFX/window_open", restart: false);
 					_manageButton.ToLabel(
-						callBack: delegate {
+						callback: delegate {
 							SceneController.Instance.TouchEnabled = true;
 
 							_manageControl = new GameObject("ManageRegion").AddComponent<ManageRegion>();
@@ -253,35 +253,35 @@ public class AudienceFactions : KGUI, IBackCatcher, IGameState
 			_manageButton.State = KButton.States.Disabled;
 
 			TutorialControl.Instance.AddStep(
-				step: 7, 
-				pos: Help.Translate(Gameplay.Instance.MoneyPositon, 100f, -20f), 
-				callBack: delegate {
+				num: 7, 
+				handTarget: Help.Translate(Gameplay.Instance.MoneyPositon, 100f, -20f), 
+				callback: delegate {
 					Gameplay.Instance.CentralButton.State = KButton.States.Disabled;
 				}
 			);
 
 			TutorialControl.Instance.AddStep(
-				step: 8, 
-				pos: Help.Translate(Gameplay.Instance.CoinsPosition, 0f, -20f), 
-				callBack: null
+				num: 8, 
+				handTarget: Help.Translate(Gameplay.Instance.CoinsPosition, 0f, -20f), 
+				callback: null
 			);
 
 			TutorialControl.Instance.AddStep(
-				step: 9, 
-				pos: Help.Translate(Gameplay.Instance.TurnsPositon, 
+				num: 9, 
+				handTarget: Help.Translate(Gameplay.Instance.TurnsPositon, 
 					-10f, 
 					-20f), 
-				callBack: null
+				callback: null
 			);
 		
 			TutorialControl.Instance.AddStep(
-				step: 10, 
-				callBack: TutorialHand.DestroyHand
+				num: 10, 
+				callback: TutorialHand.DestroyHand
 			);
 
 			TutorialControl.Instance.AddStep(
-				step: 11, 
-				callBack: null
+				num: 11, 
+				callback: null
 			);
 		}
 		else if(Player.RealPlayer.AudienceTutorialStep == 1) 
@@ -291,8 +291,8 @@ public class AudienceFactions : KGUI, IBackCatcher, IGameState
 			_manageButton.State = KButton.States.Disabled;
 
 			TutorialControl.Instance.AddStep(
-				step: 14,
-				callBack: delegate {
+				num: 14,
+				callback: delegate {
 					Gameplay.Instance.CentralButton.State = KButton.States.Disabled;
 				}
 			);
@@ -300,10 +300,10 @@ public class AudienceFactions : KGUI, IBackCatcher, IGameState
 		else if (Player.RealPlayer.ConstructionTutorialEnabled)
 		{
 			TutorialControl.Instance.AddStep(
-				step: 38, 
-				pos: Help.Translate(_manageButton.transform.position, 0f, 30f), 
-				hand: true, 
-				callBack: delegate {
+				num: 38, 
+				handTarget: Help.Translate(_manageButton.transform.position, 0f, 30f), 
+				flipHand: true, 
+				callback: delegate {
 					QuestControl.Instance.HideButton(true);
 					Gameplay.Instance.CentralButton.State = KButton.States.Disabled;
 
@@ -501,8 +501,7 @@ public class AudienceFactions : KGUI, IBackCatcher, IGameState
 
 		Animations.VerticalFlipOut(
 			target: target,
-			duration: 0.5f,
-			flipSfx: Audio.FlipSfx,
+			sound: Audio.FlipSfx,
 			callBack: delegate {
 				_header.gameObject.SetActive(false);
 
@@ -558,7 +557,7 @@ public class AudienceFactions : KGUI, IBackCatcher, IGameState
 
 				SceneController.Instance.TouchEnabled = false;
 				_manageButton.ToButton(
-					callBack: delegate {
+					callback: delegate {
 						SceneController.Instance.TouchEnabled = true;
 
 						AnimateIn(firstShow: false);

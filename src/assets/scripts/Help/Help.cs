@@ -266,6 +266,8 @@ public static class Help
             new Achievement("Untouchable", 5, false),
             new Achievement("Risk", 10, false),
             new Achievement("Punisher", 10, false),
+            new Achievement("Mediator", 50, false),
+            new Achievement("Tyrant", 10, false),
             new Achievement("Adored", 1, true),
             new Achievement("Favorite", 1, true),
             new Achievement("Leader", 1, true),

@@ -216,7 +216,7 @@ public class FactionButton : KIconButton
 		Animations.VerticalFlip(
 			target: this,
 			delay: UnityEngine.Random.Range(0f, 0.3f),
-			callBack: delegate {
+			action: delegate {
 				Icon.gameObject.SetActive(false);
 				Label.gameObject.SetActive(false);
 				State = KButton.States.Disabled;
@@ -314,7 +314,7 @@ public class FactionButton : KIconButton
 		Animations.VerticalFlip(
 			target: this,
 			delay: UnityEngine.Random.Range(0f, 0.3f),
-			callBack: delegate {
+			action: delegate {
 				Icon.gameObject.SetActive(true);
 				Label.gameObject.SetActive(true);
 				State = KButton.States.Normal;

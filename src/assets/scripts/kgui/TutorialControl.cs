@@ -183,7 +183,7 @@ public class TutorialControl : KGUI, IBackCatcher
         AddStep(num, false, handTarget, false, prepare, callback);
     }
 
-    public void AddStep(int num, bool flipMan, Vector3? handTarget, bool flipHand, System.Action prepare, System.Action callback)
+    public void AddStep(int num, bool flipMan, Vector3? handTarget = null, bool flipHand = false, System.Action prepare = null, System.Action callback = null)
     {
         Data data = new Data()
         {

@@ -33,7 +33,7 @@ public class MapAsBackground : KGUI
 
         foreach (var region in Map.Regions)
         {
-            Map.SetRegionColor(region, Region.States.Unavailable);
+            Map.SetRegionColor(region, Region.States.Unavailable, null);
         }
 
         _mapZeroPosition = Help.TargetScreenSize / 2;

@@ -1,7 +1,6 @@
 using System;
 using Alpha;
 using UnityEngine;
-using uxLib.Games.Reactor.Core;
 
 public class UnlockCardDialog : CardFlippableDialog
 {

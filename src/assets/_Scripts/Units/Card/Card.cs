@@ -11,7 +11,9 @@ public class Card : IUnit, ISerializable
         AllAlive = 0, //all units are still alive
         EnemyDead = 1 << 0, //unit survives, but his hostile card dies
         UnitDead = 1 << 1, //card dies, but enemy unit remains unharmed
-        BothDead = EnemyDead | UnitDead //card and enemy
+        BothDead = EnemyDead | UnitDead, //card and enemy
+        ChangeArg = EnemyDead, //the view's names: the target is gone
+        ChangeSource = UnitDead //the view's names: the hitting card is gone
 
     }
 

@@ -3,7 +3,6 @@ using Alpha;
 using uxLib;
 using uxLib.Ads;
 using uxLib.Social;
-using Alpha.SceneTranslators;
 using IFacebook;
 
 public class ResultControl : KGUI, IBackCatcher

@@ -1,7 +1,6 @@
 using System;
 using Alpha;
 using UnityEngine;
-using uxLib.UIControls;
 using uxLib.InAppPurchases;
 
 public class NoAdsOffer : InAppOffer

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Alpha;
-using uxLib.UIControls;
 
 public class RewardedVideoOffer : GameOffer
 {

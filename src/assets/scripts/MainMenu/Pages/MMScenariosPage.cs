@@ -7,6 +7,8 @@ public class MMScenariosPage : MMPage
     private Scenario _scenario;
     private KSpriteButton _rArrow;
     private KSpriteButton _lArrow;
+    private KText Header;
+    private ContextButton BackButton;
 
     private enum Animation
     {
@@ -33,8 +35,8 @@ public class MMScenariosPage : MMPage
         }
 
         // Header
-        var header = CreateHeader(LangLibrary.GetText("MainMenu.Scenarios"));
-        header.transform.Translate(0, 100, 0);
+        Header = CreateHeader(LangLibrary.GetText("MainMenu.Scenarios"));
+        Header.transform.Translate(0, 100, 0);
 
         // RArrow
         _rArrow = new GameObject("RightArrow").AddComponent<KSpriteButton>();
@@ -73,8 +75,8 @@ public class MMScenariosPage : MMPage
         });
 
         // BackButton
-        var backButton = CreateBackButton();
-        backButton.OnPressed += ((sender, e) =>
+        BackButton = CreateBackButton();
+        BackButton.OnPressed += ((sender, e) =>
         {
             _mm.SwithToPage(MainMenuPages.General);
         });

@@ -44,4 +44,6 @@ public enum Ability
     HitR8,
     HitHero5,
     ReleaseLikes,
+    None,
+    General,
 }

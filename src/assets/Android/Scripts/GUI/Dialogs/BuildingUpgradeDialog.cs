@@ -53,7 +53,7 @@ public class BuildingUpgradeDialog : BaseAnimationDialog
     {
         _building = building;
 
-        gameObject.layer = (int)Layer.GUI;
+        gameObject.layer = Dialog.LAYER;
 
         #region Dialog elements
 
@@ -64,7 +64,7 @@ public class BuildingUpgradeDialog : BaseAnimationDialog
 
         _back = new GameObject("Back").AddComponent<KSlicedSprite>();
         _back.transform.parent = this.transform;
-        _back.gameObject.layer = (int)Layer.GUI;
+        _back.gameObject.layer = Dialog.LAYER;
         _back.SortingOrder = 1;
         _back.Load("Atlases/Gameplay/Gameplay", "DialogBack");
         _back.SetBorder(0.5f, 0.5f, 0.5f, 0.5f);
@@ -78,7 +78,7 @@ public class BuildingUpgradeDialog : BaseAnimationDialog
         _panel.transform.parent = _back.transform;
         _panel.transform.localPosition = new Vector3(0f, -10f, -0.1f);
 
-        _panel.Layer = (int)Layer.GUI;
+        _panel.Layer = Dialog.LAYER;
         _panel.SortingOrder = 1;
 
         _panel.Margin = 30;
@@ -119,7 +119,7 @@ public class BuildingUpgradeDialog : BaseAnimationDialog
         _levelBack = new GameObject("LevelBack").AddComponent<KSlicedSprite>();
         _levelBack.transform.parent = _back.transform;
 
-        _levelBack.Layer = (int)Layer.GUI;
+        _levelBack.Layer = Dialog.LAYER;
         _levelBack.SortingOrder = 1;
 
         _levelBack.Load("Atlases/Gameplay/Gameplay", "DialogHint");
@@ -129,7 +129,7 @@ public class BuildingUpgradeDialog : BaseAnimationDialog
         _level = new GameObject("Level").AddComponent<SimpleCounter>();
         _level.transform.parent = _levelBack.transform;
 
-        _level.Layer = (int)Layer.GUI;
+        _level.Layer = Dialog.LAYER;
         _level.SortingOrder = 1;
 
         _level.transform.localPosition = new Vector3(15 - _levelBack.Size.x / 2, 0f, -0.1f);
@@ -142,7 +142,7 @@ public class BuildingUpgradeDialog : BaseAnimationDialog
         _infoBack = new GameObject("InfoBack").AddComponent<KSlicedSprite>();
         _infoBack.transform.parent = _back.transform;
 
-        _infoBack.Layer = (int)Layer.GUI;
+        _infoBack.Layer = Dialog.LAYER;
         _infoBack.SortingOrder = 1;
 
         _infoBack.Load("Atlases/Gameplay/Gameplay", "DialogHint");
@@ -153,7 +153,7 @@ public class BuildingUpgradeDialog : BaseAnimationDialog
         _info = new GameObject("Info").AddComponent<BuildingInfo>();
         _info.transform.parent = _infoBack.transform;
 
-        _info.Layer = (int)Layer.GUI;
+        _info.Layer = Dialog.LAYER;
         _info.SortingOrder = 1;
 
         _info.transform.localPosition = new Vector3(15 - _infoBack.Size.x / 2, 0f, -0.1f);
@@ -250,7 +250,7 @@ public class BuildingUpgradeDialog : BaseAnimationDialog
         _closeButton = new GameObject("CloseButton").AddComponent<KSpriteButton>();
 
         _closeButton.transform.parent = _back.transform;
-        _closeButton.gameObject.layer = (int)Layer.GUI;
+        _closeButton.gameObject.layer = Dialog.LAYER;
         _closeButton.SortingOrder = 1;
 
         _closeButton.CollectionPath = "Atlases/Gameplay/Gameplay";

@@ -13,6 +13,8 @@ public abstract class CardFlippableDialog : Dialog
 	private Vector3 _cachedPosition;
 	private Vector3 _cardScale;
 	private Vector3 _cardRotation;
+
+	protected const float OpenTime = 0.5f;
 	
 	// =============================================
 	// Protected fields

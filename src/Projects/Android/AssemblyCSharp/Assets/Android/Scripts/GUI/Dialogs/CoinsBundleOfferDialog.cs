@@ -35,12 +35,12 @@ public class CoinsBundleOfferDialog : BaseAnimationDialog
     public override void Load()
     {
         this._size = new Vector2(Help.ScreenSize.x * 0.9f, 450);
-        this.gameObject.layer = (int)Layer.GUI;
+        this.gameObject.layer = Dialog.LAYER;
 
         #region Back
         this._back = new GameObject("Back").AddComponent<KSlicedSprite>();
         this._back.transform.parent = this.transform;
-        this._back.gameObject.layer = (int)Layer.GUI;
+        this._back.gameObject.layer = Dialog.LAYER;
         this._back.Load("Atlases/Dialogs/Dialogs", "BlueBack");
         this._back.SetBorder(0.5f, 0.5f, 0.5f, 0.5f);
         this._back.Size = this._size;
@@ -50,7 +50,7 @@ public class CoinsBundleOfferDialog : BaseAnimationDialog
         this._close = new GameObject("CloseButton").AddComponent<KSpriteButton>();
 
         this._close.transform.parent = this.transform;
-        this._close.Layer = (int)Layer.GUI;
+        this._close.Layer = Dialog.LAYER;
 
         this._close.NormalColor = Color.black;
         this._close.PressedColor = Color.white;
@@ -68,7 +68,7 @@ public class CoinsBundleOfferDialog : BaseAnimationDialog
 
         #region Back Marker
         RectMesh rm = new GameObject("rect").AddComponent<RectMesh>();
-        rm.gameObject.layer = (int)Layer.GUI;
+        rm.gameObject.layer = Dialog.LAYER;
 
         rm.Build(new Vector2(this._size.x, 100), new Color32(28, 108, 176, 255));
 
@@ -78,7 +78,7 @@ public class CoinsBundleOfferDialog : BaseAnimationDialog
 
         #region Icon
         var icon = new GameObject("icon").AddComponent<KSprite>();
-        icon.gameObject.layer = (int)Layer.GUI;
+        icon.gameObject.layer = Dialog.LAYER;
         icon.Load("Atlases/Dialogs/Dialogs", "CoinsBigIcon");
         icon.transform.parent = this.transform;
         icon.transform.localPosition = new Vector3(70, this._size.y * 0.5f - 110, -0.2f);
@@ -86,7 +86,7 @@ public class CoinsBundleOfferDialog : BaseAnimationDialog
 
         #region Txt1
         var txt = new GameObject("txt1").AddComponent<KText>();
-        txt.gameObject.layer = (int)Layer.GUI;
+        txt.gameObject.layer = Dialog.LAYER;
 
         txt.FontPath = "Fonts/Rodchenko";
         txt.FontSize = 60;
@@ -101,7 +101,7 @@ public class CoinsBundleOfferDialog : BaseAnimationDialog
 
         #region Txt2
         txt = new GameObject("txt2").AddComponent<KText>();
-        txt.gameObject.layer = (int)Layer.GUI;
+        txt.gameObject.layer = Dialog.LAYER;
 
         txt.FontPath = "Fonts/Rodchenko";
         txt.FontSize = 26;
@@ -116,7 +116,7 @@ public class CoinsBundleOfferDialog : BaseAnimationDialog
 
         #region Timer
         this._timerText = new GameObject("timer").AddComponent<KText>();
-        this._timerText.gameObject.layer = (int)Layer.GUI;
+        this._timerText.gameObject.layer = Dialog.LAYER;
 
         this._timerText.FontPath = "Fonts/Rodchenko";
         this._timerText.FontSize = 22;
@@ -140,12 +140,12 @@ public class CoinsBundleOfferDialog : BaseAnimationDialog
             #region Very first and very special marker
 
             icon = new GameObject("mark").AddComponent<KSprite>();
-            icon.gameObject.layer = (int)Layer.GUI;
+            icon.gameObject.layer = Dialog.LAYER;
             icon.Load("Atlases/Dialogs/Dialogs", "offerRightMarkRed");
             icon.transform.parent = this.transform;
 
             txt = new GameObject("markText").AddComponent<KText>();
-            txt.gameObject.layer = (int)Layer.GUI;
+            txt.gameObject.layer = Dialog.LAYER;
 
             txt.FontPath = "Fonts/Rodchenko";
             txt.FontSize = 26;
@@ -170,7 +170,7 @@ public class CoinsBundleOfferDialog : BaseAnimationDialog
             this._iap = InAppOfferButton.Create(uxAssembly.Instance.IAP_StarCoins3, uxIapProductType.Consumable, null, new Vector2(this._size.x * 0.5f, 80), InAppOfferFlags.Autoload);
         }
 
-        this._iap.Layer = (int)Layer.GUI;
+        this._iap.Layer = Dialog.LAYER;
         this._iap.transform.parent = this.transform;
 
         this._iap.transform.localPosition = new Vector3(0, -this._size.y * 0.5f + 135, -0.1f);

@@ -1,0 +1,8 @@
+/// <summary>
+/// Whom a region's hire button hires
+/// </summary>
+public enum HireTarget
+{
+    Mayor,
+    Security
+}
