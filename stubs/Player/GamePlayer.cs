@@ -223,21 +223,28 @@ namespace CaptainRevolution.Player
 			}
 		}
 
-		// What a person reads on the object: the text of its label, text mesh or GUI text.
+		// What a person reads on the object: the text of its label (TextLabel, TextLabelEx), text mesh or GUI text.
 		private static string TextOf(GameObject go)
 		{
 			foreach (var c in go.GetComponents<Component>())
 			{
 				if (c == null)
 					continue;
-				var name = c.GetType().Name;
-				if (name != "TextLabelEx" && name != "tk2dTextMesh" && name != "GUIText")
+				if (!IsText(c.GetType()))
 					continue;
 				var property = c.GetType().GetProperty("Text") ?? c.GetType().GetProperty("text");
 				if (property != null && property.PropertyType == typeof(string))
 					return (string)property.GetValue(c);
 			}
 			return null;
+		}
+
+		private static bool IsText(Type type)
+		{
+			for (; type != null; type = type.BaseType)
+				if (type.Name == "TextLabel" || type.Name == "tk2dTextMesh" || type.Name == "GUIText")
+					return true;
+			return false;
 		}
 
 		#endregion

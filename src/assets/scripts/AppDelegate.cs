@@ -134,11 +134,12 @@ public class AppDelegate : AppDelegateBase
         if (!Storage.FileExists(SESSION_FILE))
             return;
 
-        GameSession session = new GameSession();
+        // The session's parts read GameSession.Current while it loads (e.g. Faction reads its Version)
+        GameSession session = GameSession.Current = new GameSession();
         if (!Storage.Load(session, SESSION_FILE, false))
         {
             Debug.LogWarning("Session save file is corrupted! Trying to load from backup...");
-            session = new GameSession();
+            session = GameSession.Current = new GameSession();
             if (!Storage.Load(session, SESSION_FILE, true))
             {
                 Help.ResetGame(false);
