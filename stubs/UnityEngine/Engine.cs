@@ -474,7 +474,8 @@ namespace UnityEngine
         public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = Screen.height / 2f;
         public Color backgroundColor { get; set; } = Color.black;
-        public int cullingMask { get; set; } = -1;
+        [SerializeField] private int _cullingMask = -1;
+        public int cullingMask { get { return _cullingMask; } set { _cullingMask = value; } }
         public float depth { get; set; }
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.SolidColor;
         public float nearClipPlane { get; set; } = 0.3f;

@@ -5,6 +5,7 @@ using UnityEngine;
 /// <summary>
 /// A popup over the screen: a coloured back, a caption, an icon, a text, the yes button and, on demand, the close cross.
 /// The yes button closes it with Positive, the cross and the back key with Cancel.
+/// Show leaves the yes button for the caller to load (YesButton.Load(text, ...)), then Sort lays the popup out.
 /// </summary>
 public class PopupDialog : BaseAnimationDialog
 {
@@ -86,7 +87,7 @@ public class PopupDialog : BaseAnimationDialog
         _yesButton = new GameObject("YesButton").AddComponent<DialogButton>();
         _yesButton.transform.parent = _back.transform;
         _yesButton.gameObject.layer = LAYER;
-        _yesButton.Load(LangLibrary.GetText("Dialogs.Ok"));
+        // The caller loads the yes button with its text and colour (YesButton.Load); a press closes with Positive
         _yesButton.OnPressed += (sender, e) => Press(DialogResult.Positive);
 
         if (callback != null)

@@ -12,7 +12,7 @@ public class ActionObject : MonoBehaviour, IActionTarget {
     [SerializeField]
     protected Vector2 _size = Vector2.zero;
 
-    private bool _actionsLocalMode = true;
+    private bool _actionsLocalMode = false;
 
     protected virtual void Awake() {
     }

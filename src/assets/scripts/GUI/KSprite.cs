@@ -3,6 +3,7 @@ using UnityEngine;
 [AddComponentMenu("K HUD/KSprite")]
 public class KSprite : KGUI {
     public string CollectionPath = string.Empty;
+    [SerializeField]
     private string _spriteName = string.Empty;
     private tk2dSpriteCollectionData _data;
     private tk2dBaseSprite _sprite;

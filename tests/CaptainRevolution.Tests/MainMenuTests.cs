@@ -1,0 +1,196 @@
+using System;
+using System.IO;
+using System.Linq;
+using CaptainRevolution.Player;
+using SmartLocalization;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace CaptainRevolution.Tests
+{
+    // The main menu (issue 6), driven through the player as a person would: typed commands, then what the screen shows.
+    [Collection("Engine")]
+    public class MainMenuTests : IDisposable
+    {
+        private readonly string _dataPath;
+        private readonly string _oldDataPath;
+        private readonly TextWriter _oldOut;
+        private readonly StringWriter _console = new StringWriter();
+        private GamePlayer _player;
+
+        public MainMenuTests()
+        {
+            _oldDataPath = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
+            _dataPath = Path.Combine(Path.GetTempPath(), "cr-menu-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(_dataPath);
+            Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", _dataPath);
+
+            // The game's log, to see that nothing went wrong
+            _oldOut = Console.Out;
+            Console.SetOut(_console);
+            Engine.LogToConsole = true;
+        }
+
+        public void Dispose()
+        {
+            _player?.End();
+            Engine.LogToConsole = false;
+            Console.SetOut(_oldOut);
+            Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", _oldDataPath);
+            try { Directory.Delete(_dataPath, true); } catch (IOException) { }
+        }
+
+        // A new run of the game on the same data folder; a fresh process would have none of the last run's statics.
+        private void Run()
+        {
+            _player?.End();
+            Alpha.Player.RealPlayer = null;
+            GameSession.Current = null;
+            _player = new GamePlayer();
+            Assert.Null(_player.Start());
+        }
+
+        // Carries out the commands; returns what the last one printed.
+        private string Do(params string[] commands)
+        {
+            string shown = null;
+            foreach (string command in commands)
+                shown = _player.Execute(command);
+            return shown;
+        }
+
+        private string Errors()
+        {
+            return string.Join("\n", _console.ToString().Split('\n').Where(l => l.StartsWith("[Error]")));
+        }
+
+        [Fact]
+        public void StartShowsVersionLogoAndEnglishButtonsOverTheMap()
+        {
+            Run();
+            string screen = GamePlayer.Screen("SceneRoot");
+
+            Assert.Contains("SceneRoot (0, 0, 0) [MainMenuController]", screen);
+            Assert.Contains("version", screen);
+            Assert.Contains("\"v1.2\"", screen);
+            Assert.Contains("MainMenuLogo", screen);
+            Assert.Contains("AchievementsButton", screen);
+            Assert.Contains("StatisticButton", screen);
+            Assert.Contains("OptionsButton", screen);
+            Assert.Contains("\"Campaign\"", GamePlayer.Screen("Campaign"));
+            Assert.Contains("\"Scenarios\"", GamePlayer.Screen("Scenarios"));
+            Assert.Contains("[MapController", GamePlayer.Screen("SceneRoot/Map"));
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+            Assert.Equal("", Errors());
+        }
+
+        [Theory]
+        [InlineData("AchievementsButton", "MMAchievementsPage", "Achievements")]
+        [InlineData("StatisticButton", "MMStatisticPage", "Statistics")]
+        [InlineData("OptionsButton", "MMOptionsPage", "Settings")]
+        public void EachGeneralButtonOpensItsPageAndBackReturns(string button, string page, string title)
+        {
+            Run();
+
+            Do("tap " + button, "wait 1");
+            Assert.StartsWith("MenuPage (0, 0, 0) [" + page + "]", GamePlayer.Screen("SceneRoot/MenuPage"));
+            Assert.Contains("\"" + title + "\"", GamePlayer.Screen("Header"));
+
+            Do("tap BackButton", "wait 1");
+            Assert.StartsWith("MenuPage (0, 0, -5) [MMGeneralPage]", GamePlayer.Screen("SceneRoot/MenuPage"));
+
+            Do("tap " + button, "wait 1", "back", "wait 1");
+            Assert.StartsWith("MenuPage (0, 0, -5) [MMGeneralPage]", GamePlayer.Screen("SceneRoot/MenuPage"));
+            Assert.False(_player.Quit);
+        }
+
+        [Fact]
+        public void CampaignWithoutSavedGameStartsANewOne()
+        {
+            Run();
+            Assert.Null(GameSession.Current);
+
+            Do("tap Campaign", "wait 2");
+
+            Assert.Equal("Gameplay", SceneManager.GetActiveScene().name);
+            Assert.Contains("[Gameplay]", GamePlayer.Screen("SceneRoot").Split('\n')[0]);
+            Assert.NotNull(GameSession.Current);
+            Assert.Equal("", Errors());
+        }
+
+        [Fact]
+        public void CampaignWithSavedGameAsksFirstThenContinues()
+        {
+            Run();
+            Do("tap Campaign", "wait 2");
+            Run();
+            Assert.NotNull(GameSession.Current);
+
+            Do("tap Campaign", "wait 1");
+            string dialog = GamePlayer.Screen("StartGameDialog");
+            Assert.Contains("\"You have a game in progress.\"", dialog);
+            Assert.Contains("\"Continue\"", dialog);
+            Assert.Contains("\"New game\"", dialog);
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+
+            Do("tap StartGameDialog/Button1", "wait 2");
+            Assert.Equal("Gameplay", SceneManager.GetActiveScene().name);
+            Assert.Equal("", Errors());
+        }
+
+        [Fact]
+        public void SoundAndMusicSwitchesMuteAndStayAfterARestart()
+        {
+            Run();
+            Assert.False(SoundManager.Instance.MuteSfx);
+            Assert.False(SoundManager.Instance.MuteMusic);
+
+            Do("tap OptionsButton", "wait 1", "tap SFX", "tap Music");
+            Assert.True(SoundManager.Instance.MuteSfx);
+            Assert.True(SoundManager.Instance.MuteMusic);
+
+            Run();
+            Assert.True(SoundManager.Instance.MuteSfx);
+            Assert.True(SoundManager.Instance.MuteMusic);
+
+            Do("tap OptionsButton", "wait 1", "tap Music");
+            Assert.True(SoundManager.Instance.MuteSfx);
+            Assert.False(SoundManager.Instance.MuteMusic);
+        }
+
+        [Fact]
+        public void LanguageChoiceReachesTheLanguageManager()
+        {
+            Run();
+            Do("tap OptionsButton", "wait 1");
+
+            // Only English strings ship: the manager is asked for German, refuses it and keeps English.
+            Do("tap de", "wait 1");
+            Assert.Equal("de", Alpha.Player.RealPlayer.Language);
+            Assert.Contains("LanguageManager: language 'de' is not supported", _console.ToString());
+            Assert.Equal("en", LanguageManager.Instance.CurrentlyLoadedCulture.languageCode);
+            Assert.StartsWith("CurrentLocale (540, 400", GamePlayer.Screen("CurrentLocale"));
+            Assert.Contains("\"Settings\"", GamePlayer.Screen("Header"));
+
+            Do("tap en", "wait 1");
+            Assert.Equal("en", Alpha.Player.RealPlayer.Language);
+            Assert.StartsWith("CurrentLocale (640, 400", GamePlayer.Screen("CurrentLocale"));
+        }
+
+        [Fact]
+        public void FacebookButtonTriesToLogInAndStaysSignedOut()
+        {
+            Run();
+            Do("tap OptionsButton", "wait 1");
+            int attempts = IFacebook.FB.LoginAttempts;
+
+            Do("tap FbButton", "wait 1");
+
+            Assert.Equal(attempts + 1, IFacebook.FB.LoginAttempts);
+            Assert.False(UnityFacebook.Instance.IsLoggedIn);
+            Assert.Contains("Facebook login failed: signed out", _console.ToString());
+            Assert.Contains("\"Log in\"", GamePlayer.Screen("FbButton"));
+        }
+    }
+}
