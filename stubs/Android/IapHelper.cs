@@ -1,8 +1,8 @@
 // Stand-in for the Java class com.uxlib.iap.googleplay.IapHelper (uxLib's Google Play billing helper).
 // Billing is available, every product has a price, and nothing is paid: a purchase answers "user cancelled"
-// (IAP_USER_CANCELED), unless a test set PaidPurchasesToAnswer, then it answers IAP_OK and a non-consumable is owned
-// from then on. Each request returns its id and answers on the next frame through UnitySendMessage with a JSON message
-// {"requestId", "resultCode", "resultMessage", "data"} as uxIapManager_GP parses it.
+// (IAP_USER_CANCELED, or the UnpaidResultCode a test set), unless a test set PaidPurchasesToAnswer, then it answers
+// IAP_OK and a non-consumable is owned from then on. Each request returns its id and answers on the next frame through
+// UnitySendMessage with a JSON message {"requestId", "resultCode", "resultMessage", "data"} as uxIapManager_GP parses it.
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
 
@@ -20,6 +20,9 @@ namespace AndroidJava
         /// <summary>Tests only: how many of the next purchases answer paid.</summary>
         internal static int PaidPurchasesToAnswer;
 
+        /// <summary>Tests only: the native result code of a purchase that is not paid.</summary>
+        internal static int UnpaidResultCode = IAP_USER_CANCELED;
+
         /// <summary>Tests only: store prices by product id (others cost DefaultPrice).</summary>
         internal static readonly Dictionary<string, string> Prices = new Dictionary<string, string>();
 
@@ -32,6 +35,7 @@ namespace AndroidJava
         internal static void Reset()
         {
             PaidPurchasesToAnswer = 0;
+            UnpaidResultCode = IAP_USER_CANCELED;
             Prices.Clear();
             if (_instance != null)
                 _instance._owned.Clear();
@@ -98,7 +102,7 @@ namespace AndroidJava
             }
             else
             {
-                Answer("OnPurchasingResponse", id, IAP_USER_CANCELED, "User canceled", null);
+                Answer("OnPurchasingResponse", id, UnpaidResultCode, UnpaidResultCode == IAP_USER_CANCELED ? "User canceled" : "Error", null);
             }
             return id;
         }
