@@ -38,6 +38,8 @@ namespace TouchScript
             for (int i = 1; i <= DragSteps; i++)
             {
                 float k = (float)i / DragSteps;
+                // a finger moves over several frames, not all at once
+                Engine.Step();
                 touch.MoveTo(new Vector2(start.x + delta.x * k, start.y + delta.y * k));
                 Move(gestures, touch);
             }

@@ -226,7 +226,7 @@ public static class Help
     }
 
     /// <summary>
-    /// Объявляет достижения игры
+    /// Объявляет достижения и таблицу рекордов игры
     /// </summary>
     public static void LoadAchievements()
     {
@@ -236,6 +236,11 @@ public static class Help
             if (achievements.FindAchievement(achievement.Id) == null)
                 achievements.DeclareAchievement(achievement);
         }
+
+        // и таблица рекордов (ходов за игру), куда ResultControl пишет результат
+        LeaderboardsCollection leaderboards = Alpha.Player.RealPlayer.Leaderboards;
+        if (leaderboards.FindLeaderboard(uxAssembly.Instance.LeaderboardID_Turns) == null)
+            leaderboards.DeclareLeaderboard(new Leaderboard(uxAssembly.Instance.LeaderboardID_Turns));
     }
 
     private static Achievement[] CreateAchievements()
@@ -289,20 +294,20 @@ public static class Help
     }
 
     /// <summary>
-    /// Применяет изменения репутации (по порядку фракций на экране) к фракциям региона.
+    /// Применяет изменения репутации (по номерам фракций, как в Answer.Reputation) к фракциям региона.
     /// Консул защищает от потерь; посаженные фракции не меняются.
     /// </summary>
     public static void ApplyReputationPattern(Region region, int[] pattern, bool isActiveConsul = false)
     {
         if (region == null || pattern == null)
             return;
-        int count = Mathf.Min(pattern.Length, GameConst.FACTIONS_ORDER.Length);
+        int count = Mathf.Min(pattern.Length, region.Factions.Length);
         for (int i = 0; i < count; i++)
         {
             int change = pattern[i];
             if (change == 0 || (isActiveConsul && change < 0))
                 continue;
-            Faction faction = region.Factions[GameConst.FACTIONS_ORDER[i]];
+            Faction faction = region.Factions[i];
             if (faction.Jailed > 0)
                 continue;
             faction.Reputation += change;
