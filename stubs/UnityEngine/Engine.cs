@@ -464,7 +464,7 @@ namespace UnityEngine
                 {
                     var go = new GameObject("Main Camera") { tag = "MainCamera" };
                     go._dontDestroyOnLoad = true;
-                    go.transform.localPosition = new Vector3(0f, 0f, -10f);
+                    go.transform.localPosition = new Vector3(Screen.width / 2f, Screen.height / 2f, -10f); // the scene's camera looks at the screen's middle, as the modal camera does
                     _main = go.AddComponent<Camera>();
                 }
                 return _main;

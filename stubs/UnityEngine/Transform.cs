@@ -26,8 +26,19 @@ namespace UnityEngine
         public Vector3 position
         {
             get => _parent == null ? _localPosition : _parent.localToWorldMatrix.MultiplyPoint3x4(_localPosition);
-            set => _localPosition = _parent == null ? value : _parent.worldToLocalMatrix.MultiplyPoint3x4(value);
+            set => _localPosition = _parent == null ? value : _parent.ToLocalPoint(value);
         }
+
+        // A world point in this transform's space as Unity's transforms invert it: ancestor by ancestor, an axis scaled
+        // to zero giving 0 there (a parent flattened by a flip keeps its children's other coordinates).
+        private Vector3 ToLocalPoint(Vector3 world)
+        {
+            Vector3 p = _parent == null ? world : _parent.ToLocalPoint(world);
+            p = Quaternion.Inverse(_localRotation) * (p - _localPosition);
+            return new Vector3(InverseScale(p.x, _localScale.x), InverseScale(p.y, _localScale.y), InverseScale(p.z, _localScale.z));
+        }
+
+        private static float InverseScale(float a, float scale) => scale == 0f ? 0f : a / scale;
 
         public Quaternion rotation
         {
