@@ -16,6 +16,7 @@ public class QuestManager
     public static readonly TimeSpan NEW_SET_DELAY = TimeSpan.FromHours(8);
 
     private const string NODE = "Quests";
+    private const string NOTIFICATION_ID = "Quests";
 
     private static QuestManager _instance;
 
@@ -101,7 +102,10 @@ public class QuestManager
         }
 
         if (changed)
+        {
             SaveProgress();
+            ScheduleNotification();
+        }
     }
 
     /// <summary>
@@ -139,7 +143,10 @@ public class QuestManager
             }
 
             if (changed)
+            {
                 SaveProgress();
+                ScheduleNotification();
+            }
         }
         finally
         {
@@ -262,6 +269,18 @@ public class QuestManager
     public string OverallTimeLeftString()
     {
         return FormatTime(OverallTimeLeft());
+    }
+
+    /// <summary>
+    /// Напоминание игроку, когда выйдет время заданий (придут новые задания)
+    /// </summary>
+    private void ScheduleNotification()
+    {
+        uxLib.LocalNotifications notifications = uxLib.LocalNotifications.Instance;
+        notifications.UnscheduleNotification(NOTIFICATION_ID);
+        TimeSpan left = OverallTimeLeft();
+        if (left > TimeSpan.Zero)
+            notifications.ScheduleNotification(new uxLib.LocalNotification(NOTIFICATION_ID, LangLibrary.GetText("QuestControl.Notification")), DateTime.UtcNow + left);
     }
 
     /// <summary>

@@ -50,8 +50,7 @@ namespace CaptainRevolution.Tests
         private void Run()
         {
             _player?.End();
-            Alpha.Player.RealPlayer = null;
-            GameSession.Current = null;
+            FreshProcess.Clear();
             _player = new GamePlayer();
             Assert.Null(_player.Start());
         }

@@ -43,8 +43,7 @@ namespace CaptainRevolution.Tests
         // A new game on the world map, with the tutorials done.
         private void StartGame()
         {
-            Alpha.Player.RealPlayer = null;
-            GameSession.Current = null;
+            FreshProcess.Clear();
             _player = new GamePlayer();
             Assert.Null(_player.Start());
             Alpha.Player.RealPlayer.SkipTutorial();

@@ -76,8 +76,13 @@ public class AppDelegate : AppDelegateBase
         // Достижения объявляются до загрузки игрока: их прогресс читается в объявленные
         Help.LoadAchievements();
         Player.RealPlayer.LoadFromFile();
+        Player.RealPlayer.AchievementComplete += OnAchievementComplete;
         QuestManager.Instance.LoadProgress();
         LangLibrary.LoadPlayerLanguage();
+
+        // Уведомления о заданиях: игрок согласился на них в обучении заданиям (QuestControl)
+        if (!Player.RealPlayer.QuestsTutorialEnabled)
+            uxLib.LocalNotifications.Instance.Init();
 
         // Служебные объекты, живущие все время: звук (с настройками игрока) и кнопка "назад"
         SoundManager sound = SoundManager.Instance;
@@ -110,6 +115,14 @@ public class AppDelegate : AppDelegateBase
     }
 
     #endregion
+
+    /// <summary>
+    /// Полученное достижение показывается диалогом (из него им можно поделиться)
+    /// </summary>
+    private static void OnAchievementComplete(Achievement achievement)
+    {
+        SceneController.Instance.DialogsPool.ShowDialog(AchievementDialog.Show(achievement));
+    }
 
     /// <summary>
     /// Сохраняет игрока и текущую игру; добавляет прошедшее время к времени в игре
