@@ -13,47 +13,20 @@ namespace CaptainRevolution.Tests
     // The army hall, cards and card battles (issue 9): each job driven through the player as a person would, then the
     // rules the battles rest on (damage, shields, healing, abilities, the AI's choice and the end of a battle).
     [Collection("Engine")]
-    public class ArmyTests : IDisposable
+    public class ArmyTests : PlayerTests
     {
-        private readonly string _dataPath;
-        private readonly string _oldDataPath;
-        private readonly TextWriter _oldOut;
-        private readonly StringWriter _console = new StringWriter();
-        private GamePlayer _player;
-
-        public ArmyTests()
+        public ArmyTests() : base("army")
         {
-            _oldDataPath = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
-            _dataPath = Path.Combine(Path.GetTempPath(), "cr-army-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(_dataPath);
-            Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", _dataPath);
             IapHelper.Reset();
-
-            _oldOut = Console.Out;
-            Console.SetOut(_console);
-            Engine.LogToConsole = true;
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            _player?.End();
+            base.Dispose();
             IapHelper.Reset();
-            Engine.LogToConsole = false;
-            Console.SetOut(_oldOut);
-            Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", _oldDataPath);
-            try { Directory.Delete(_dataPath, true); } catch (IOException) { }
         }
 
         #region Driving the player
-
-        // A new run of the game on the same data folder; a fresh process would have none of the last run's statics.
-        private void Run()
-        {
-            _player?.End();
-            FreshProcess.Clear();
-            _player = new GamePlayer();
-            Assert.Null(_player.Start());
-        }
 
         // A returning player (the tutorials done) starts a campaign: the world map of a new game.
         private void NewGameOnTheMap()
@@ -75,14 +48,6 @@ namespace CaptainRevolution.Tests
         {
             NewGameOnTheMap();
             Do("tap Region01", "wait 2", "tap YesButton", "wait 4");
-        }
-
-        private string Do(params string[] commands)
-        {
-            string shown = null;
-            foreach (string command in commands)
-                shown = _player.Execute(command);
-            return shown;
         }
 
         private static GameObject Find(string path)
@@ -133,11 +98,6 @@ namespace CaptainRevolution.Tests
         private static CardData Data(Card.Type type)
         {
             return CardsLibrary.Cards[(int)type];
-        }
-
-        private string Errors()
-        {
-            return string.Join("\n", _console.ToString().Split('\n').Where(l => l.StartsWith("[Error]")));
         }
 
         #endregion

@@ -12,48 +12,16 @@ namespace CaptainRevolution.Tests
     // Issue 11: quests, achievements and leaderboards, tutorials, the avatar, sharing, notifications and statistics,
     // driven through the player as a person would; then the quest and achievement rules through the game's classes.
     [Collection("Engine")]
-    public class ExtrasTests : IDisposable
+    public class ExtrasTests : PlayerTests
     {
         private const string HomeRegion = "TheMap/Map/MapContent/Regions/Region00";
 
-        private readonly string _dataPath;
-        private readonly string _oldDataPath;
-        private readonly TextWriter _oldOut;
-        private readonly StringWriter _console = new StringWriter();
-        private GamePlayer _player;
-
-        public ExtrasTests()
+        public ExtrasTests() : base("extras")
         {
-            _oldDataPath = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
-            _dataPath = Path.Combine(Path.GetTempPath(), "cr-extras-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(_dataPath);
-            Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", _dataPath);
-            _oldOut = Console.Out;
-            Console.SetOut(_console);
-            Engine.LogToConsole = true;
             AndroidJava.LocalNotifications.unscheduleAll();
             AndroidJava.LocalNotifications.History.Clear();
             AndroidJava.ShareUtil.Shared.Clear();
         }
-
-        public void Dispose()
-        {
-            _player?.End();
-            Engine.LogToConsole = false;
-            Console.SetOut(_oldOut);
-            Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", _oldDataPath);
-            try { Directory.Delete(_dataPath, true); } catch (IOException) { }
-        }
-
-        // A new run of the game on the same data folder; a fresh process would have none of the last run's statics.
-        private void Run()
-        {
-            _player?.End();
-            FreshProcess.Clear();
-            _player = new GamePlayer();
-            Assert.Null(_player.Start());
-        }
-
 
         // A returning player who has done the tutorials; `setUp` changes the saved player before the restart.
         private void RunReturningPlayer(System.Action<Alpha.Player> setUp = null)
@@ -63,14 +31,6 @@ namespace CaptainRevolution.Tests
             if (setUp != null)
                 setUp(Alpha.Player.RealPlayer);
             Run();
-        }
-
-        private string Do(params string[] commands)
-        {
-            string shown = null;
-            foreach (string command in commands)
-                shown = _player.Execute(command);
-            return shown;
         }
 
         // One turn from the map: an audience with the police of the capital, "yes", then (after `beforeEnd`) the end of the turn.
@@ -87,11 +47,6 @@ namespace CaptainRevolution.Tests
             GameObject go = GamePlayer.Resolve(path, out string error);
             Assert.True(go != null, error);
             return go.GetComponent<T>();
-        }
-
-        private string Errors()
-        {
-            return string.Join("\n", _console.ToString().Split('\n').Where(l => l.StartsWith("[Error]")));
         }
 
         // The quests a returning player saved: ids in the three slots, each with the time it has left.

@@ -11,41 +11,16 @@ namespace CaptainRevolution.Tests
     // The game itself (issue 7): the map, turns, questions, audience, reports, save and continue, the end. Driven through
     // the player as a person would; the rules under them through the game's own classes. A returning player: tutorials done.
     [Collection("Engine")]
-    public class GameplayTests : IDisposable
+    public class GameplayTests : PlayerTests
     {
-        private readonly string _dataPath;
-        private readonly string _oldDataPath;
-        private readonly TextWriter _oldOut;
-        private readonly StringWriter _console = new StringWriter();
-        private GamePlayer _player;
-
-        public GameplayTests()
+        public GameplayTests() : base("game")
         {
-            _oldDataPath = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
-            _dataPath = Path.Combine(Path.GetTempPath(), "cr-game-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(_dataPath);
-            Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", _dataPath);
-            _oldOut = Console.Out;
-            Console.SetOut(_console);
-            Engine.LogToConsole = true;
         }
 
-        public void Dispose()
+        // A new run of the game on the same data folder, without the last run's statics; the tutorials done.
+        protected override void Run()
         {
-            _player?.End();
-            Engine.LogToConsole = false;
-            Console.SetOut(_oldOut);
-            Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", _oldDataPath);
-            try { Directory.Delete(_dataPath, true); } catch (IOException) { }
-        }
-
-        // A new run of the game on the same data folder, without the last run's statics.
-        private void Run()
-        {
-            _player?.End();
-            FreshProcess.Clear();
-            _player = new GamePlayer();
-            Assert.Null(_player.Start());
+            base.Run();
             Alpha.Player.RealPlayer.SkipTutorial();
         }
 
@@ -54,19 +29,6 @@ namespace CaptainRevolution.Tests
             Run();
             Do("tap Campaign", "wait 3");
             Assert.Equal(GameSession.States.Map, GameSession.Current.State);
-        }
-
-        private string Do(params string[] commands)
-        {
-            string shown = null;
-            foreach (string command in commands)
-                shown = _player.Execute(command);
-            return shown;
-        }
-
-        private string Errors()
-        {
-            return string.Join("\n", _console.ToString().Split('\n').Where(l => l.StartsWith("[Error]")));
         }
 
         private static Region Home { get { return Regions.Instance.Home; } }

@@ -11,57 +11,10 @@ namespace CaptainRevolution.Tests
 {
     // The main menu (issue 6), driven through the player as a person would: typed commands, then what the screen shows.
     [Collection("Engine")]
-    public class MainMenuTests : IDisposable
+    public class MainMenuTests : PlayerTests
     {
-        private readonly string _dataPath;
-        private readonly string _oldDataPath;
-        private readonly TextWriter _oldOut;
-        private readonly StringWriter _console = new StringWriter();
-        private GamePlayer _player;
-
-        public MainMenuTests()
+        public MainMenuTests() : base("menu")
         {
-            _oldDataPath = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
-            _dataPath = Path.Combine(Path.GetTempPath(), "cr-menu-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(_dataPath);
-            Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", _dataPath);
-
-            // The game's log, to see that nothing went wrong
-            _oldOut = Console.Out;
-            Console.SetOut(_console);
-            Engine.LogToConsole = true;
-        }
-
-        public void Dispose()
-        {
-            _player?.End();
-            Engine.LogToConsole = false;
-            Console.SetOut(_oldOut);
-            Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", _oldDataPath);
-            try { Directory.Delete(_dataPath, true); } catch (IOException) { }
-        }
-
-        // A new run of the game on the same data folder; a fresh process would have none of the last run's statics.
-        private void Run()
-        {
-            _player?.End();
-            FreshProcess.Clear();
-            _player = new GamePlayer();
-            Assert.Null(_player.Start());
-        }
-
-        // Carries out the commands; returns what the last one printed.
-        private string Do(params string[] commands)
-        {
-            string shown = null;
-            foreach (string command in commands)
-                shown = _player.Execute(command);
-            return shown;
-        }
-
-        private string Errors()
-        {
-            return string.Join("\n", _console.ToString().Split('\n').Where(l => l.StartsWith("[Error]")));
         }
 
         [Fact]

@@ -11,61 +11,23 @@ namespace CaptainRevolution.Tests
     // Regions, buildings, war and the brokers' board (issue 8), driven through the player as a person would:
     // typed commands, then what the screen shows. The player is a returning one: the tutorials are done.
     [Collection("Engine")]
-    public class RegionsTests : IDisposable
+    public class RegionsTests : PlayerTests
     {
-        private readonly string _dataPath;
-        private readonly string _oldDataPath;
-        private readonly TextWriter _oldOut;
-        private readonly StringWriter _console = new StringWriter();
-        private GamePlayer _player;
-
-        public RegionsTests()
+        public RegionsTests() : base("regions")
         {
-            _oldDataPath = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
-            _dataPath = Path.Combine(Path.GetTempPath(), "cr-regions-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(_dataPath);
-            Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", _dataPath);
-
-            _oldOut = Console.Out;
-            Console.SetOut(_console);
-            Engine.LogToConsole = true;
-        }
-
-        public void Dispose()
-        {
-            _player?.End();
-            Engine.LogToConsole = false;
-            Console.SetOut(_oldOut);
-            Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", _oldDataPath);
-            try { Directory.Delete(_dataPath, true); } catch (IOException) { }
         }
 
         // A new game on the world map, with the tutorials done.
         private void StartGame()
         {
-            FreshProcess.Clear();
-            _player = new GamePlayer();
-            Assert.Null(_player.Start());
+            Run();
             Alpha.Player.RealPlayer.SkipTutorial();
             Do("tap Campaign", "wait 4");
-        }
-
-        private string Do(params string[] commands)
-        {
-            string shown = null;
-            foreach (string command in commands)
-                shown = _player.Execute(command);
-            return shown;
         }
 
         private static string Screen(string path)
         {
             return GamePlayer.Screen(path);
-        }
-
-        private string Errors()
-        {
-            return string.Join("\n", _console.ToString().Split('\n').Where(l => l.StartsWith("[Error]")));
         }
 
         private static GameSession Session { get { return GameSession.Current; } }

@@ -14,37 +14,19 @@ namespace CaptainRevolution.Tests
     // The black market, purchases, restoring them, rewarded videos and analytics (issue 10), driven through the player;
     // then the rules they rest on: the store's result codes and the offers' flags.
     [Collection("Engine")]
-    public class StoreTests : IDisposable
+    public class StoreTests : PlayerTests
     {
         private const string Canceled = "The purchase was canceled.";
 
-        private readonly string _dataPath;
-        private readonly string _oldDataPath;
-        private readonly TextWriter _oldOut;
-        private readonly StringWriter _console = new StringWriter();
-        private GamePlayer _player;
-
-        public StoreTests()
+        public StoreTests() : base("store")
         {
-            _oldDataPath = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
-            _dataPath = Path.Combine(Path.GetTempPath(), "cr-store-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(_dataPath);
-            Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", _dataPath);
             IapHelper.Reset();
-
-            _oldOut = Console.Out;
-            Console.SetOut(_console);
-            Engine.LogToConsole = true;
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            _player?.End();
+            base.Dispose();
             IapHelper.Reset();
-            Engine.LogToConsole = false;
-            Console.SetOut(_oldOut);
-            Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", _oldDataPath);
-            try { Directory.Delete(_dataPath, true); } catch (IOException) { }
         }
 
         #region Helpers
@@ -55,12 +37,9 @@ namespace CaptainRevolution.Tests
         }
 
         // A returning player (tutorials done) at the main menu.
-        private void Run()
+        protected override void Run()
         {
-            _player?.End();
-            FreshProcess.Clear();
-            _player = new GamePlayer();
-            Assert.Null(_player.Start());
+            base.Run();
             Alpha.Player.RealPlayer.SkipTutorial();
             Do("wait 0.1");
         }
@@ -73,25 +52,12 @@ namespace CaptainRevolution.Tests
             Assert.NotNull(GameSession.Current);
         }
 
-        private string Do(params string[] commands)
-        {
-            string shown = null;
-            foreach (string command in commands)
-                shown = _player.Execute(command);
-            return shown;
-        }
-
         // Taps the buy button of the black market's offer at the index (several offers have a "TokensOffer/Buy").
         private void BuyOffer(int index)
         {
             var offer = GamePlayer.Resolve("BlackMarketDialog/Goods", out _).transform.GetChild(index);
             Assert.True(TouchScript.TouchSimulator.Tap(offer.Find("Buy").gameObject));
             Do("wait 2");
-        }
-
-        private string Errors()
-        {
-            return string.Join("\n", _console.ToString().Split('\n').Where(l => l.StartsWith("[Error]")));
         }
 
         // Steps the engine until the condition holds (at most the seconds given).
