@@ -56,15 +56,7 @@ public class PopupDialog : BaseAnimationDialog
         _back.Size = _size;
         _back.Color = background;
 
-        _caption = new GameObject("Caption").AddComponent<KText>();
-        _caption.transform.parent = _back.transform;
-        _caption.gameObject.layer = LAYER;
-        _caption.FontPath = "Fonts/Rodchenko";
-        _caption.FontSize = 40;
-        _caption.Color = Color.white;
-        _caption.MaxWidth = _size.x - PADDING * 2;
-        _caption.Text = caption == null ? string.Empty : caption.ToUpper();
-        _caption.Load();
+        _caption = MessageDialog.CreateText(_back.transform, "Caption", "Fonts/Rodchenko", 40, _size.x - PADDING * 2, caption == null ? string.Empty : caption.ToUpper());
 
         if (!string.IsNullOrEmpty(icon))
         {
@@ -74,15 +66,7 @@ public class PopupDialog : BaseAnimationDialog
             _icon.Load("Atlases/Dialogs/Dialogs", icon);
         }
 
-        _text = new GameObject("Text").AddComponent<KText>();
-        _text.transform.parent = _back.transform;
-        _text.gameObject.layer = LAYER;
-        _text.FontPath = "Fonts/MyriadPro";
-        _text.FontSize = 26;
-        _text.Color = Color.white;
-        _text.MaxWidth = _size.x - PADDING * 2;
-        _text.Text = text ?? string.Empty;
-        _text.Load();
+        _text = MessageDialog.CreateText(_back.transform, "Text", "Fonts/MyriadPro", 26, _size.x - PADDING * 2, text ?? string.Empty);
 
         _yesButton = new GameObject("YesButton").AddComponent<DialogButton>();
         _yesButton.transform.parent = _back.transform;

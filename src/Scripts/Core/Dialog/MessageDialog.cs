@@ -45,6 +45,22 @@ public class MessageDialog : BaseAnimationDialog {
         get { return _buttons; }
     }
 
+    /// <summary>
+    /// Белая надпись окна на слое диалогов, уже загруженная
+    /// </summary>
+    internal static KText CreateText(Transform parent, string name, string fontPath, int fontSize, float maxWidth, string text) {
+        KText label = new GameObject(name).AddComponent<KText>();
+        label.transform.parent = parent;
+        label.gameObject.layer = LAYER;
+        label.FontPath = fontPath;
+        label.FontSize = fontSize;
+        label.Color = Color.white;
+        label.MaxWidth = maxWidth;
+        label.Text = text;
+        label.Load();
+        return label;
+    }
+
     public void Load(string caption, string text, string icon, DialogHandler handler) {
         base.Load();
         Layer = LAYER;
@@ -57,15 +73,7 @@ public class MessageDialog : BaseAnimationDialog {
         _back.SetBorder(0.5f, 0.5f, 0.5f, 0.5f);
         _back.Size = _size;
 
-        _caption = new GameObject("Caption").AddComponent<KText>();
-        _caption.transform.parent = transform;
-        _caption.gameObject.layer = LAYER;
-        _caption.FontPath = "Fonts/Rodchenko";
-        _caption.FontSize = 40;
-        _caption.Color = Color.white;
-        _caption.MaxWidth = _size.x - PADDING * 2;
-        _caption.Text = caption == null ? string.Empty : caption.ToUpper();
-        _caption.Load();
+        _caption = CreateText(transform, "Caption", "Fonts/Rodchenko", 40, _size.x - PADDING * 2, caption == null ? string.Empty : caption.ToUpper());
         _caption.transform.localPosition = new Vector3(0, _size.y * 0.5f - PADDING - 25f, -4f);
 
         if (!string.IsNullOrEmpty(icon)) {
@@ -76,15 +84,7 @@ public class MessageDialog : BaseAnimationDialog {
             _icon.transform.localPosition = new Vector3(0, 60f, -0.2f);
         }
 
-        _text = new GameObject("Text").AddComponent<KText>();
-        _text.transform.parent = transform;
-        _text.gameObject.layer = LAYER;
-        _text.FontPath = "Fonts/MyriadPro";
-        _text.FontSize = 26;
-        _text.Color = Color.white;
-        _text.MaxWidth = _size.x - PADDING * 2;
-        _text.Text = text ?? string.Empty;
-        _text.Load();
+        _text = CreateText(transform, "Text", "Fonts/MyriadPro", 26, _size.x - PADDING * 2, text ?? string.Empty);
         _text.transform.localPosition = new Vector3(0, _icon != null ? -40f : 20f, -2f);
 
         if (handler != null) {
