@@ -153,15 +153,46 @@ namespace CaptainRevolution.Player
 			}
 		}
 
+		// The object's path of names from the root; a name that active siblings share gets its number among them: Name[2].
 		public static string PathOf(GameObject go)
 		{
 			var names = new List<string>();
 			for (var t = go.transform; t != null; t = t.parent)
-				names.Insert(0, t.name);
+				names.Insert(0, Same(t).Count > 1 ? t.name + "[" + (Same(t).IndexOf(t) + 1) + "]" : t.name);
 			return string.Join("/", names);
 		}
 
-		// An object's name, or its path of names from the root joined by '/'.
+		// The active objects beside t (t's parent's children, or the roots) that have its name, t among them.
+		private static List<Transform> Same(Transform t)
+		{
+			var siblings = t.parent != null
+				? Enumerable.Range(0, t.parent.childCount).Select(t.parent.GetChild)
+				: Engine.RootObjects.Where(o => o != null).Select(o => o.transform);
+			return siblings.Where(s => s == t || (s.gameObject.activeSelf && s.name == t.name)).ToList();
+		}
+
+		// Whether the path's names are those of t and its parents (up to the root if fromRoot); a name may end in [N],
+		// the Nth of the active siblings of that name.
+		private static bool Fits(Transform t, string[] names, bool fromRoot)
+		{
+			for (var i = names.Length - 1; i >= 0; i--, t = t.parent)
+			{
+				if (t == null)
+					return false;
+				var name = names[i];
+				var open = name.LastIndexOf('[');
+				if (name.EndsWith("]") && open > 0 && int.TryParse(name.Substring(open + 1, name.Length - open - 2), out var n))
+				{
+					if (t.name != name.Substring(0, open) || Same(t).IndexOf(t) + 1 != n)
+						return false;
+				}
+				else if (t.name != name)
+					return false;
+			}
+			return !fromRoot || t == null;
+		}
+
+		// An object's name, or its path of names from the root joined by '/'; Name[N] picks the Nth of same-named siblings.
 		public static GameObject Resolve(string path, out string error)
 		{
 			error = null;
@@ -171,9 +202,10 @@ namespace CaptainRevolution.Player
 				return null;
 			}
 			var all = Active().ToList();
-			var found = all.Where(o => PathOf(o) == path).ToList();
+			var names = path.Split('/');
+			var found = all.Where(o => Fits(o.transform, names, true)).ToList();
 			if (found.Count == 0)
-				found = all.Where(o => path.Contains("/") ? PathOf(o).EndsWith("/" + path, StringComparison.Ordinal) : o.name == path).ToList();
+				found = all.Where(o => Fits(o.transform, names, false)).ToList();
 			if (found.Count == 1)
 				return found[0];
 			error = found.Count == 0

@@ -90,6 +90,8 @@ namespace UnityEngine
                 if (type == typeof(GameObject)) return null;
             }
             if (type.IsAbstract || !typeof(Object).IsAssignableFrom(type)) return null;
+            // No sound ships with the game: a clip is not there, and Unity answers null for an asset that is not there.
+            if (type == typeof(AudioClip)) return null;
 
             // Blank placeholder assets (art, sound, fonts, sprite collections): a component of an outside library
             // gets a dormant object of its own; the game's own components need their prefab.

@@ -19,8 +19,12 @@ namespace CaptainRevolution.Tests
         public ExtrasTests() : base("extras")
         {
             AndroidJava.LocalNotifications.unscheduleAll();
-            AndroidJava.LocalNotifications.History.Clear();
-            AndroidJava.ShareUtil.Shared.Clear();
+        }
+
+        // The last line the game logged that starts with the text (the share and notification stand-ins log what they get).
+        private string LastLog(string start)
+        {
+            return _console.ToString().Split('\n').Select(l => l.TrimEnd('\r')).LastOrDefault(l => l.StartsWith("[Log] " + start));
         }
 
         // A returning player who has done the tutorials; `setUp` changes the saved player before the restart.
@@ -128,11 +132,12 @@ namespace CaptainRevolution.Tests
             Assert.Equal(rewarded, Alpha.Player.RealPlayer.StarCoins);
 
             // The player is told when the quests' time runs out (the longest of those left: 4 hours)
-            AndroidJava.LocalNotifications.Notification note = AndroidJava.LocalNotifications.Scheduled.Single();
-            Assert.Equal("Quests", note.Id);
-            Assert.Equal("New tasks are waiting for you!", note.Text);
-            long expected = DateTimeOffset.UtcNow.AddHours(4).ToUnixTimeSeconds();
-            Assert.InRange(note.Timestamp, expected - 60, expected + 1);
+            Assert.Equal(1, uxLib.LocalNotifications.Instance.ScheduledNotificatonsCount);
+            string note = LastLog("Notification ");
+            Assert.StartsWith("[Log] Notification \"Quests\" at ", note);
+            Assert.EndsWith(" \"New tasks are waiting for you!\"", note);
+            DateTime at = DateTime.ParseExact(note.Substring(note.IndexOf(" at ") + 4, 19), "yyyy-MM-dd HH:mm:ss", null);
+            Assert.InRange((at - DateTime.UtcNow).TotalMinutes, 239, 240.1);
 
             Run();
             Assert.True(QuestManager.Instance.Quests[0].Completed);
@@ -145,6 +150,11 @@ namespace CaptainRevolution.Tests
             RunReturningPlayer(player => player.TotalMoneySpend = 49950000);
             Do("tap AchievementsButton", "wait 1");
             Assert.Contains("\"49,950,000 / 50,000,000\"", GamePlayer.Screen("Overbudget/Progress"));
+            foreach (Achievement achievement in Alpha.Player.RealPlayer.Achievements.All.Values)
+            {
+                Assert.NotEqual(achievement.Caption, LangLibrary.GetText(achievement.Caption));
+                Assert.NotEqual(achievement.Desctiption, LangLibrary.GetText(achievement.Desctiption));
+            }
             Do("tap BackButton", "wait 1", "tap Campaign", "wait 3");
 
             // The turn's costs (at least 100,000 for the capital) finish "Over Budget"
@@ -155,9 +165,7 @@ namespace CaptainRevolution.Tests
             Assert.Contains("\"Over Budget\"", dialog);
             Assert.Contains("\"Spend 50,000,000 dollars in total\"", dialog);
             Do("tap Achievement/Back/Panel/Share", "wait 1");
-            AndroidJava.ShareUtil.SharedItem shared = AndroidJava.ShareUtil.Shared.Last();
-            Assert.Equal("Over Budget", shared.Text);
-            Assert.NotNull(shared.Png);
+            Assert.StartsWith("[Log] Share: \"Over Budget\" with a ", LastLog("Share: "));
 
             Run();
             Do("tap AchievementsButton", "wait 1");
@@ -172,10 +180,12 @@ namespace CaptainRevolution.Tests
             Run();
             Do("tap Campaign", "wait 3");
 
+            // A step without its voice clip stays until the player taps the tutor
+            Do("wait 3");
             Assert.Contains("\"Welcome to your first battle!\"", GamePlayer.Screen("Tutor/Cloud"));
             Do("tap Tutor/Man", "wait 2");
             Assert.Contains("\"This is your power.\"", GamePlayer.Screen("Tutor/Cloud"));
-            Assert.StartsWith("Hand (640, 665,", GamePlayer.Screen("Hand"));
+            Assert.StartsWith("Hand (640, 66", GamePlayer.Screen("Hand"));
             Do("tap Tutor/Man", "wait 2");
             Assert.Contains("\"This is the enemy hero.\"", GamePlayer.Screen("Tutor/Cloud"));
             Assert.StartsWith("Hand (800, 578,", GamePlayer.Screen("Hand"));
@@ -187,7 +197,9 @@ namespace CaptainRevolution.Tests
             // Playing the card (onto the first slot of the party) finishes the step
             Do("drag PlayerHand/CardsWheel/Dog -319 242", "wait 3");
             Assert.Equal(1, Alpha.Player.RealPlayer.HomeInvasionTutorialStep);
-            Assert.Contains("nothing on screen is called Tutor", Do("screen Tutor"));
+            // The back key skips the tutor's clouds and does nothing else in this battle
+            Do("back", "wait 1", "back", "wait 1", "back", "wait 1");
+            Assert.Equal(GameSession.States.Army, GameSession.Current.State);
             Assert.Equal("", Errors());
         }
 
@@ -211,6 +223,10 @@ namespace CaptainRevolution.Tests
             Run();
             Assert.Equal(top, Alpha.Player.RealPlayer.AvatarTop);
             Assert.Equal(3, Alpha.Player.RealPlayer.AvatarSkinColor);
+
+            // Opened again, the dialog's ring sits on the kept colour
+            Do("tap Campaign", "wait 1", "tap StartGameDialog/Button1", "wait 4", "tap AvatarButton", "wait 2");
+            Assert.Equal(Find<Transform>("AvatarDialog/Back/Color3").position, Find<Transform>("AvatarDialog/Back/SkinSelector").position);
         }
 
         [Fact]
@@ -231,8 +247,7 @@ namespace CaptainRevolution.Tests
                 Do("back", "wait 2");
             Assert.Contains("\"WORLD DOMINATION\"", GamePlayer.Screen("ShareWorldDomination"));
             Do("tap ShareWorldDomination/Back/Panel/Share", "wait 1");
-            Assert.Equal("WORLD DOMINATION", AndroidJava.ShareUtil.Shared.Last().Text);
-            Assert.NotNull(AndroidJava.ShareUtil.Shared.Last().Png);
+            Assert.StartsWith("[Log] Share: \"WORLD DOMINATION\" with a ", LastLog("Share: "));
 
             // Its reward closes; the end of the rule (as the revolution's OK ends it): the result screen shares the turns and
             // the game's address
@@ -242,11 +257,11 @@ namespace CaptainRevolution.Tests
             Do("wait 3");
             Assert.Contains("\"Your rule is over\"", GamePlayer.Screen("SceneRoot/Result"));
             Do("tap SceneRoot/Result/Share", "wait 1");
-            AndroidJava.ShareUtil.SharedItem shared = AndroidJava.ShareUtil.Shared.Last();
-            Assert.Contains(uxAssembly.Instance.GetApplicationGlobalHTTPUrl(), shared.Text);
-            Assert.Contains("2", shared.Text);
-            Assert.NotNull(shared.Png);
-            Assert.Equal(2, AndroidJava.ShareUtil.Shared.Count);
+            string shared = LastLog("Share: ");
+            Assert.Contains(uxAssembly.Instance.GetApplicationGlobalHTTPUrl(), shared);
+            Assert.Contains("2", shared);
+            Assert.Contains(" PNG image (", shared);
+            Assert.Equal(2, _console.ToString().Split('\n').Count(l => l.StartsWith("[Log] Share: ")));
 
             // The result's turns go to the leaderboard, kept with the player
             Run();

@@ -15,6 +15,7 @@ namespace CaptainRevolution.Tests
             ClearStatic(typeof(Events), "_instanceInternal");
             ClearStatic(typeof(QuestManager), "_instance");
             ClearStatic(typeof(uxLib.LocalNotifications), "_instance");
+            ClearStatic(typeof(SmartLocalization.LanguageManager), "_instance");
         }
 
         private static void ClearStatic(Type type, string field)

@@ -249,13 +249,15 @@ namespace CaptainRevolution.Tests
         #region Rules
 
         // An answer's cost comes off at the end of the turn with the region's upkeep; its reputation changes apply at
-        // once, by faction number; with the consul's advice only the gains apply.
+        // once, by faction number; with the consul's advice only the gains apply, and an answer that then changes nothing
+        // still lets the turn end.
         [Theory]
         [InlineData(4, true, false, "Give him one\\nCost: 50,000")]
         [InlineData(3, true, false, "Cut it\\nProfit: 150,000")]
         [InlineData(522, false, false, "Arrest them\\nCost: 100,000")]
         [InlineData(1, false, false, "No money for that")]
         [InlineData(1, true, true, "Buy them\\nCost: 200,000")]
+        [InlineData(524, false, true, "Vodka stays dear\\nProfit: 100,000")]
         public void AnAnswerCostsItsMoneyAndChangesReputation(int questionId, bool yes, bool consul, string label)
         {
             NewGame();
@@ -286,6 +288,7 @@ namespace CaptainRevolution.Tests
             int[] changes = answer.Reputation.Select(c => consul && c < 0 ? 0 : c).ToArray();
             Assert.Equal(Plus(before, changes), Reputations());
             Assert.Equal(2000000 - answer.Cost - 100000, GameSession.Current.Money);
+            Assert.Equal(2, GameSession.Current.Turns);
             Assert.Equal(consul ? GameConst.STARTING_CONSUL - 1 : GameConst.STARTING_CONSUL, Alpha.Player.RealPlayer.Consul);
         }
 

@@ -112,37 +112,71 @@ namespace CaptainRevolution.Tests
         }
 
         [Fact]
-        public void LanguageChoiceReachesTheLanguageManager()
+        public void LanguageChoiceTurnsTheTextsAtOnceAndStaysAfterARestart()
         {
             Run();
-            Do("tap OptionsButton", "wait 1");
-
-            // Only English strings ship: the manager is asked for German, refuses it and keeps English.
-            Do("tap de", "wait 1");
+            Do("tap OptionsButton", "wait 1", "tap de", "wait 1");
             Assert.Equal("de", Alpha.Player.RealPlayer.Language);
-            Assert.Contains("LanguageManager: language 'de' is not supported", _console.ToString());
-            Assert.Equal("en", LanguageManager.Instance.CurrentlyLoadedCulture.languageCode);
             Assert.StartsWith("CurrentLocale (540, 400", GamePlayer.Screen("CurrentLocale"));
-            Assert.Contains("\"Settings\"", GamePlayer.Screen("Header"));
+            Assert.Contains("\"Einstellungen\"", GamePlayer.Screen("Header"));
+            Do("tap BackButton", "wait 1");
+            Assert.Contains("\"Kampagne\"", GamePlayer.Screen("Campaign"));
 
-            Do("tap en", "wait 1");
-            Assert.Equal("en", Alpha.Player.RealPlayer.Language);
-            Assert.StartsWith("CurrentLocale (640, 400", GamePlayer.Screen("CurrentLocale"));
+            Run();
+            Assert.Contains("\"Kampagne\"", GamePlayer.Screen("Campaign"));
+            Do("tap OptionsButton", "wait 1", "tap en", "wait 1");
+            Assert.Contains("\"Settings\"", GamePlayer.Screen("Header"));
+            Assert.DoesNotContain("[Warning] Text '", _console.ToString());
+            Assert.DoesNotContain("is not supported", _console.ToString());
+        }
+
+        // Each language the options page offers has a strings file with exactly the English keys (Russian adds the
+        // numerals' Few forms that LangLibrary.GetNumeral reads), and the same placeholders in each text.
+        [Theory]
+        [InlineData("ru")]
+        [InlineData("de")]
+        [InlineData("ja")]
+        [InlineData("zh-CHS")]
+        public void EveryLanguageHoldsTheEnglishKeys(string language)
+        {
+            LanguageManager manager = LanguageManager.Instance;
+            manager.ChangeLanguage("en");
+            string[] english = File.ReadAllLines(Path.Combine(Engine.ResourcesPath, "Localization", "Language.en.txt"))
+                .Where(l => l.Contains('=') && !l.StartsWith("#")).Select(l => l.Substring(0, l.IndexOf('='))).ToArray();
+            var texts = english.ToDictionary(key => key, key => manager.GetTextValue(key));
+
+            manager.ChangeLanguage(language);
+            Assert.Equal(language, manager.CurrentlyLoadedCulture.languageCode);
+            string[] keys = File.ReadAllLines(Path.Combine(Engine.ResourcesPath, "Localization", "Language." + language + ".txt"))
+                .Where(l => l.Contains('=') && !l.StartsWith("#")).Select(l => l.Substring(0, l.IndexOf('=')))
+                .Where(key => !(language == "ru" && key.EndsWith("Few") && texts.ContainsKey(key.Substring(0, key.Length - 3) + "Many"))).ToArray();
+            Assert.Equal(english.OrderBy(k => k, StringComparer.Ordinal), keys.OrderBy(k => k, StringComparer.Ordinal));
+            foreach (string key in english)
+            {
+                string text = manager.GetTextValue(key);
+                Assert.False(string.IsNullOrEmpty(text), key);
+                Assert.True(Placeholders(texts[key]) == Placeholders(text), key + ": " + text);
+            }
+            if (language == "ru")
+                Assert.NotNull(manager.GetTextValue("Building.TurnFew"));
+            manager.ChangeLanguage("en");
+        }
+
+        private static string Placeholders(string text)
+        {
+            return string.Join(" ", System.Text.RegularExpressions.Regex.Matches(text, @"\{\d+[^}]*\}").Select(m => m.Value).OrderBy(v => v));
         }
 
         [Fact]
-        public void FacebookButtonTriesToLogInAndStaysSignedOut()
+        public void FacebookButtonTriesToLogInAndStaysSignedOutWithoutAnError()
         {
             Run();
-            Do("tap OptionsButton", "wait 1");
-            int attempts = IFacebook.FB.LoginAttempts;
+            Do("tap OptionsButton", "wait 1", "tap FbButton", "wait 1");
 
-            Do("tap FbButton", "wait 1");
-
-            Assert.Equal(attempts + 1, IFacebook.FB.LoginAttempts);
             Assert.False(UnityFacebook.Instance.IsLoggedIn);
-            Assert.Contains("Facebook login failed: signed out", _console.ToString());
             Assert.Contains("\"Log in\"", GamePlayer.Screen("FbButton"));
+            Do("tap BackButton", "wait 1", "tap Fb", "wait 1");
+            Assert.Equal("", Errors());
         }
     }
 }

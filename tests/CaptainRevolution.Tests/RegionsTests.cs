@@ -334,6 +334,29 @@ namespace CaptainRevolution.Tests
         #endregion
         #region Rules the jobs rest on
 
+        // A player who never used the board starts its clock now, in local time: whatever the time zone, there is next
+        // to nothing to collect yet.
+        [Fact]
+        public void BrokersBoardNeverUsedHasNothingToCollectOutsideUtc()
+        {
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "America/New_York");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                StartGame();
+                Do("tap ConsulButton", "wait 3");
+                string label = Screen("BrokersBoard/CollectButton/Label");
+                int collect = int.Parse(label.Substring(label.IndexOf('"') + 1).TrimEnd('"'), System.Globalization.NumberStyles.AllowThousands | System.Globalization.NumberStyles.AllowLeadingSign, System.Globalization.CultureInfo.InvariantCulture);
+                Assert.InRange(collect, 0, 10000);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
+        }
+
         // Upgrades cost 500,000 (50 stars) at level 1 and double each level; what a level gives, by kind.
         [Theory]
         [InlineData("Bank", 1, 500000, 50, BuildingParam.Money, 5, "5% → 10%")]

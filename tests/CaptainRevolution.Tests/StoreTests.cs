@@ -52,11 +52,10 @@ namespace CaptainRevolution.Tests
             Assert.NotNull(GameSession.Current);
         }
 
-        // Taps the buy button of the black market's offer at the index (several offers have a "TokensOffer/Buy").
-        private void BuyOffer(int index)
+        // Taps the buy button of the black market's Nth coins offer (from 1), as the player picks one of same-named siblings.
+        private void BuyOffer(int number)
         {
-            var offer = GamePlayer.Resolve("BlackMarketDialog/Goods", out _).transform.GetChild(index);
-            Assert.True(TouchScript.TouchSimulator.Tap(offer.Find("Buy").gameObject));
+            Assert.StartsWith("tapped", Do("tap TokensOffer[" + number + "]/Buy"));
             Do("wait 2");
         }
 
@@ -106,7 +105,7 @@ namespace CaptainRevolution.Tests
             Do("tap TopPanel/Coins", "wait 2");
             Assert.Equal(100, Alpha.Player.RealPlayer.StarCoins);
 
-            BuyOffer(1);
+            BuyOffer(2);
             Assert.Equal(100, Alpha.Player.RealPlayer.StarCoins);
             Assert.Contains("\"" + Canceled + "\"", GamePlayer.Screen("BlackMarketAlertPage"));
             Assert.Contains("\"100\"", GamePlayer.Screen("TopPanel/Coins"));
@@ -115,7 +114,7 @@ namespace CaptainRevolution.Tests
             Assert.Equal("nothing on screen is called BlackMarketAlertPage", GamePlayer.Screen("BlackMarketAlertPage"));
 
             IapHelper.PaidPurchasesToAnswer = 1;
-            BuyOffer(1);
+            BuyOffer(2);
             Do("wait 2");
             Assert.Equal(0, IapHelper.PaidPurchasesToAnswer);
             Assert.Equal(350, Alpha.Player.RealPlayer.StarCoins);
@@ -205,7 +204,7 @@ namespace CaptainRevolution.Tests
             Do("tap TopPanel/Coins", "wait 2", "tap BlackMarketDialog/CloseButton", "wait 2");
             IapHelper.PaidPurchasesToAnswer = 1;
             Do("tap TopPanel/Coins", "wait 2");
-            BuyOffer(0);
+            BuyOffer(1);
 
             // Each event carries the count of store visits in this game
             Assert.True(analytics.IsStarted);

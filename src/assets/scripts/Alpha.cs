@@ -522,7 +522,7 @@ namespace Alpha {
 						get {
 								long value = DataRoot.GetInt64("Broker.LastUse", -1);
 								if (value == -1) {
-										value = DateTime.UtcNow.Ticks;
+										value = DateTime.Now.Ticks;
 										return BrokerLastUse = new DateTime(value);
 								}
 								return new DateTime(value);

@@ -125,7 +125,7 @@ public class SoundManager : MonoBehaviour
             return null;
 
         AudioClip clip;
-        if (!_clips.TryGetValue(path, out clip) || clip == null)
+        if (!_clips.TryGetValue(path, out clip))
         {
             clip = Resources.Load<AudioClip>(path);
             if (clip == null)

@@ -1898,6 +1898,10 @@ public class ArmyHall : KGUI, IBackCatcher, IGameState
             {
                 return null;
             }
+            if (_isBattle && _exitControl == null)
+            {
+                return null;
+            }
             if (_isBattle)
             {
                 return () =>

@@ -130,7 +130,10 @@ public class ReportTable : UnityObject
 			}
 		}
 		else
+		{
 			--ActiveUpdates;
+			Alpha.SceneController.Instance.TouchEnabled = true;
+		}
 
 		Help.ApplyReputationPattern(_region, a.Reputation, isActiveConsul);
 	}

@@ -350,6 +350,7 @@ public class AvatarDialog : BaseAnimationDialog
         else
         {
             _skinSelector.Color = Palette.SkinColors[index];
+            _skinSelector.transform.localPosition = _skinColorButtons[index].transform.localPosition;
             _face.Color = Palette.SkinColors[index];
         }
     }
