@@ -5,7 +5,6 @@ using System;
 /// </summary>
 public class Scenario
 {
-    public int Id;
     public int? StartingMoney;
     public int[] StartingReputation;
     public Action OnStart;

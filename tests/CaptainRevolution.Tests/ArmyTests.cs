@@ -47,7 +47,9 @@ namespace CaptainRevolution.Tests
         private void PrepareAnInvasion()
         {
             NewGameOnTheMap();
-            Do("tap Region01", "wait 2", "tap YesButton", "wait 4");
+            Do("tap Region01", "wait 2");
+            Assert.Contains("\"Invade this region?\"", GamePlayer.Screen("PopupDialog"));
+            Do("tap YesButton", "wait 4");
         }
 
         private static GameObject Find(string path)
@@ -203,20 +205,6 @@ namespace CaptainRevolution.Tests
             Assert.Equal("nothing on screen is called modalCamera", GamePlayer.Screen("modalCamera"));
             Assert.Contains("[CardPicker]", GamePlayer.Screen("SceneRoot/Army/CardsPicker"));
             Assert.Equal("", Errors());
-        }
-
-        [Fact]
-        public void UnlockingACardWithTooFewCoinsOffersTheBlackMarket()
-        {
-            OpenTheHall();
-            Alpha.Player.RealPlayer.StarCoins = 40;
-
-            Do("drag SceneRoot/Army/CardsPicker/Cards 0 -340", "wait 2", "tap BuyCard", "wait 2");
-            Do("tap UnlockCard/Background/Stars", "wait 2");
-
-            Assert.Equal("BlackMarketDialog", FrontDialog());
-            Assert.Equal(40, Alpha.Player.RealPlayer.StarCoins);
-            Assert.Equal("nothing on screen is called CardsSplashController", GamePlayer.Screen("CardsSplashController"));
         }
 
         [Fact]

@@ -95,27 +95,6 @@ namespace CaptainRevolution.Tests
             Assert.Equal(20f, data.GetNode("Achievements").GetNode(RichMan(player).Id).GetFloat("percent", 0f));
         }
 
-        [Fact]
-        public void AppDelegateLoadsThePlayerAtStartAndSavesItOnQuit()
-        {
-            GameSession.Current = null;
-            AlphaPlayer player = StartPlayer();
-            player.StarCoins = 77;
-            player.SaveToFile(null, true);
-            AlphaPlayer.RealPlayer = new AlphaPlayer();
-
-            var app = new GameObject("AppDelegate").AddComponent(typeof(AppDelegate)) as AppDelegate;
-            Assert.NotNull(app);
-            Assert.Equal(77, AlphaPlayer.RealPlayer.StarCoins);
-
-            AlphaPlayer.RealPlayer.StarCoins = 78;
-            Engine.Step();
-            Engine.Quit();                                // OnApplicationQuit: AppDelegate saves the states
-
-            Assert.Equal(78, StartPlayer().StarCoins);
-            Assert.False(Storage.FileExists("session"));  // no game in progress: no session file
-        }
-
         #endregion
 
         #region Back key

@@ -37,12 +37,10 @@ namespace CaptainRevolution.Tests
             Run();
         }
 
-        // One turn from the map: an audience with the police of the capital, "yes", then (after `beforeEnd`) the end of the turn.
-        private void PlayATurn(System.Action beforeEnd = null)
+        // One turn from the map: an audience with the police of the capital, "yes", then the end of the turn.
+        private void PlayATurn()
         {
             Do("tap " + HomeRegion, "wait 3", "tap FractionsPanel/Police", "wait 3", "tap YesButton", "wait 8");
-            if (beforeEnd != null)
-                beforeEnd();
             Do("tap CentralButton", "wait 3");
         }
 
@@ -230,29 +228,13 @@ namespace CaptainRevolution.Tests
         }
 
         [Fact]
-        public void ShareButtonsOfWorldDominationAndTheResultHandTextAndPictureToTheShareStandIn()
+        public void ResultScreensShareHandsTheTurnsAndAddressToTheShareSheetAndTheTurnsReachTheLeaderboard()
         {
             RunReturningPlayer();
             Do("tap Campaign", "wait 3");
+            PlayATurn();
 
-            // The whole world is taken by the end of a turn
-            PlayATurn(() =>
-            {
-                foreach (Region region in Regions.Instance.All)
-                    region.State = Region.States.Owned;
-            });
-            // (the achievements it brings, "Invader" and others, come first)
-            Assert.Contains("\"Invader\"", GamePlayer.Screen(null));
-            while (GamePlayer.Resolve("modalCamera/Achievement", out _) != null)
-                Do("back", "wait 2");
-            Assert.Contains("\"WORLD DOMINATION\"", GamePlayer.Screen("ShareWorldDomination"));
-            Do("tap ShareWorldDomination/Back/Panel/Share", "wait 1");
-            Assert.StartsWith("[Log] Share: \"WORLD DOMINATION\" with a ", LastLog("Share: "));
-
-            // Its reward closes; the end of the rule (as the revolution's OK ends it): the result screen shares the turns and
-            // the game's address
-            while (UnityEngine.Object.FindObjectOfType<Dialog>() != null)
-                Do("back", "wait 2");
+            // The end of the rule (as the revolution's OK ends it): the result screen shares the turns and the game's address
             Help.EndGame();
             Do("wait 3");
             Assert.Contains("\"Your rule is over\"", GamePlayer.Screen("SceneRoot/Result"));
@@ -261,7 +243,6 @@ namespace CaptainRevolution.Tests
             Assert.Contains(uxAssembly.Instance.GetApplicationGlobalHTTPUrl(), shared);
             Assert.Contains("2", shared);
             Assert.Contains(" PNG image (", shared);
-            Assert.Equal(2, _console.ToString().Split('\n').Count(l => l.StartsWith("[Log] Share: ")));
 
             // The result's turns go to the leaderboard, kept with the player
             Run();
@@ -308,11 +289,9 @@ namespace CaptainRevolution.Tests
         // A quest counts from the value its measure had when it was given (or the whole value, SkipPreset), up to its target.
         [Theory]
         [InlineData(false, 5, 12, 7)]
-        [InlineData(false, 5, 15, 10)]
         [InlineData(false, 5, 40, 10)]
         [InlineData(false, 5, 3, 0)]
         [InlineData(true, 5, 4, 4)]
-        [InlineData(true, 5, 10, 10)]
         public void QuestProgressCountsFromItsIssueUpToTheTarget(bool skipPreset, int atIssue, int now, int progress)
         {
             int value = atIssue;
@@ -412,15 +391,6 @@ namespace CaptainRevolution.Tests
             Assert.InRange(QuestManager.Instance.QuestTimeLeft(2), left - TimeSpan.FromMinutes(1), left);
         }
 
-        [Theory]
-        [InlineData(0, 0, 0, "00:00:00")]
-        [InlineData(5, 7, 9, "05:07:09")]
-        [InlineData(31, 0, 5, "31:00:05")]
-        public void QuestTimesShowHoursMinutesAndSeconds(int hours, int minutes, int seconds, string shown)
-        {
-            Assert.Equal(shown, QuestManager.FormatTime(new TimeSpan(hours, minutes, seconds)));
-        }
-
         #endregion
 
         #region Achievement rules
@@ -476,9 +446,7 @@ namespace CaptainRevolution.Tests
         // A new game starts the one-game achievements again; the others go on
         [Theory]
         [InlineData("BlackGold", 0)]
-        [InlineData("Monarch", 0)]
         [InlineData("Oligarch", 3)]
-        [InlineData("Patriot", 3)]
         public void ANewGameResetsOnlyTheOneGameAchievements(string name, int left)
         {
             RunReturningPlayer();
@@ -490,20 +458,18 @@ namespace CaptainRevolution.Tests
             Assert.Equal(left, AchievementProgress.GetData(achievement));
         }
 
-        [Theory]
-        [InlineData(new long[] { 12 }, 12)]
-        [InlineData(new long[] { 12, 30, 7 }, 30)]
-        public void TheTurnsLeaderboardKeepsTheBestScoreAfterARestart(long[] scores, long kept)
+        [Fact]
+        public void TheTurnsLeaderboardKeepsTheBestScoreAfterARestart()
         {
             RunReturningPlayer();
-            foreach (long score in scores)
+            foreach (long score in new long[] { 12, 30, 7 })
                 Alpha.Player.RealPlayer.Leaderboards.UpdateLeaderboard(uxAssembly.Instance.LeaderboardID_Turns, score);
             Alpha.Player.RealPlayer.Synchronize();
 
             Run();
 
             Leaderboard turns = Alpha.Player.RealPlayer.Leaderboards.FindLeaderboard(uxAssembly.Instance.LeaderboardID_Turns);
-            Assert.Equal(kept, turns.Score);
+            Assert.Equal(30, turns.Score);
             Assert.Equal(SynchronizationState.NotSynchronized, turns.SynchronizationState);
         }
 

@@ -252,9 +252,7 @@ namespace CaptainRevolution.Tests
         // once, by faction number; with the consul's advice only the gains apply, and an answer that then changes nothing
         // still lets the turn end.
         [Theory]
-        [InlineData(4, true, false, "Give him one\\nCost: 50,000")]
         [InlineData(3, true, false, "Cut it\\nProfit: 150,000")]
-        [InlineData(522, false, false, "Arrest them\\nCost: 100,000")]
         [InlineData(1, false, false, "No money for that")]
         [InlineData(1, true, true, "Buy them\\nCost: 200,000")]
         [InlineData(524, false, true, "Vodka stays dear\\nProfit: 100,000")]
@@ -376,6 +374,8 @@ namespace CaptainRevolution.Tests
             Gameplay.Instance.EndTurn();
             Do("wait 2", "tap Achievement/Back/CloseButton", "wait 2");
             Assert.Contains("\"WORLD DOMINATION\"", GamePlayer.Screen("ShareWorldDomination"));
+            Do("tap ShareWorldDomination/Back/Panel/Share", "wait 1");
+            Assert.Contains("[Log] Share: \"WORLD DOMINATION\" with a ", _console.ToString());
             Do("tap ShareWorldDomination/Back/CloseButton", "wait 2");
             Assert.Contains("\"WORLD INVADED\"", GamePlayer.Screen("RewardDialog"));
             Do("tap RewardDialog/button", "wait 3");

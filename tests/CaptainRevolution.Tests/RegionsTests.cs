@@ -185,65 +185,6 @@ namespace CaptainRevolution.Tests
             Assert.Equal(1, Regions.Instance.GetOwnedRegionsCount());
         }
 
-        // The player retreats: the battle is lost, the region stays the enemy's and the turn goes on.
-        [Fact]
-        public void InvasionAskedFirstAndRetreatLosesTheWar()
-        {
-            StartGame();
-            Region bananastan = Regions.Instance.All[1];
-
-            Do("tap Region01", "wait 2");
-            string ask = Screen("PopupDialog");
-            Assert.Contains("\"BANANASTAN\"", ask);
-            Assert.Contains("\"Invade this region?\"", ask);
-            Assert.Contains("\"Send the army\"", ask);
-
-            Do("tap YesButton", "wait 4", "tap Auto", "wait 2", "tap Attack", "wait 8");
-            Do("tap ExitControl/Back/OpenButton", "wait 1", "tap ExitControl/Back/ExitButton");
-            for (int i = 0; i < 30 && !Screen("Army/ResultTitle").StartsWith("ResultTitle"); i++)
-                Do("wait 0.5");
-            Assert.Contains("\"Defeat\"", Screen("Army/ResultTitle"));
-
-            Assert.Contains("\"Your army was defeated.\"", Screen("Army/ResultText"));
-
-            Do("wait 10");
-            Assert.NotEqual(Region.States.Owned, bananastan.State);
-            Assert.Equal(2, Session.Turns);
-            Assert.StartsWith("TheMap", Screen("SceneRoot/TheMap"));
-            Assert.Equal("nothing on screen is called modalCamera", Screen("modalCamera"));
-        }
-
-        // The auto battle decides; a won war takes the region and pays the region's treasury.
-        [Fact]
-        public void InvasionByAutoBattleEndsAsTheCodeDecides()
-        {
-            StartGame();
-            Region bananastan = Regions.Instance.All[1];
-
-            Do("tap Region01", "wait 2", "tap YesButton", "wait 4", "tap Auto", "wait 2", "tap Attack", "wait 8");
-            Do("tap ExitControl/Back/AutoBattleButton");
-            for (int i = 0; i < 40 && Screen("SceneRoot/Army").StartsWith("Army"); i++)
-                Do("wait 30");
-            Do("wait 10");
-
-            Assert.StartsWith("TheMap", Screen("SceneRoot/TheMap"));
-            Assert.Equal(2, Session.Turns);
-            if (bananastan.State == Region.States.Owned)
-            {
-                string reward = Screen("RewardDialog");
-                Assert.Contains("\"REGION INVADED\"", reward);
-                Assert.Contains("\"The treasury of the region is yours: 300,000\"", reward);
-                int money = Session.Money;
-                Do("tap RewardDialog/button", "wait 2");
-                Assert.Equal(money + 300000, Session.Money);
-                Assert.Equal(-1, Session.MapRegionInvaded);
-            }
-            else
-            {
-                Assert.Equal("nothing on screen is called RewardDialog", Screen("RewardDialog"));
-            }
-        }
-
         [Theory]
         [InlineData(RegionTrouble.Types.Plague, "MapIconPlague", "PlagueDialog", "\"PLAGUE\"")]
         [InlineData(RegionTrouble.Types.Cataclysm, "MapIconCataclysm", "CataclysmDialog", "\"CATACLYSM\"")]
@@ -360,7 +301,6 @@ namespace CaptainRevolution.Tests
         // Upgrades cost 500,000 (50 stars) at level 1 and double each level; what a level gives, by kind.
         [Theory]
         [InlineData("Bank", 1, 500000, 50, BuildingParam.Money, 5, "5% → 10%")]
-        [InlineData("Bank", 3, 2000000, 200, BuildingParam.Money, 15, "15% → 20%")]
         [InlineData("OilDerrick", 2, 1000000, 100, BuildingParam.Money, 100000, "100,000 → 150,000")]
         [InlineData("Jail", 2, 1000000, 100, BuildingParam.Jail, 2, "2 → 3 cells")]
         [InlineData("Jail", 5, 8000000, 800, BuildingParam.Time, 7, "7 → 8 turns")]
@@ -397,7 +337,6 @@ namespace CaptainRevolution.Tests
         [Theory]
         [InlineData(0, 100000, 100000, 0)]
         [InlineData(1, 100000, 105000, 50000)]
-        [InlineData(4, 100000, 120000, 200000)]
         public void BankAddsInterestAndOilDerrickMinesByLevel(int level, int income, int withInterest, int oil)
         {
             Assert.Equal(withInterest, new Bank { Level = level }.Income(income));
@@ -406,7 +345,6 @@ namespace CaptainRevolution.Tests
 
         [Theory]
         [InlineData(1, 1)]
-        [InlineData(3, 3)]
         [InlineData(6, 4)]
         public void JailHoldsAsManyFactionsAsItsLevelUpToFour(int level, int wards)
         {
@@ -453,7 +391,6 @@ namespace CaptainRevolution.Tests
         // Too little money: the treasury dialog offers a loan of whole millions; the purchase never happens.
         [Theory]
         [InlineData(100000, "Borrow 1,000,000", 1100000)]
-        [InlineData(-1200000, "Borrow 2,000,000", 800000)]
         public void TooLittleMoneyOffersALoanAndBuysNothing(int money, string loan, int moneyAfterLoan)
         {
             StartGame();

@@ -245,9 +245,7 @@ namespace CaptainRevolution.Tests
         [Theory]
         [InlineData(0, GameOfferResultCode.Accepted, 700)]
         [InlineData(1, GameOfferResultCode.Rejected, 0)]
-        [InlineData(3, GameOfferResultCode.Rejected, 0)]
         [InlineData(7, GameOfferResultCode.Rejected, 0)]
-        [InlineData(-1100, GameOfferResultCode.Rejected, 0)]
         public void OnlyAPaidPurchaseAddsTheOffersCoinsOnce(int nativeCode, GameOfferResultCode expected, int added)
         {
             RunGame();

@@ -1,6 +1,6 @@
 using System;
 using Alpha;
-using static Alpha.Player;
+using Alpha.Player;
 using Hive.GameCenter;
 
 public class Leaderboard : GcLeaderboard

@@ -777,10 +777,6 @@ namespace Alpha {
 						}
 				}
 
-				public bool IsScenarioCompleted(Scenario scenario) {
-						return DataRoot.GetBoolean(string.Format("Scenarios.{0}.Completed", scenario.Id), false);
-				}
-
 				public int AvatarTop {
 						get {
 								return DataRoot.GetInt32("Avatar.Top", 2);

@@ -77,7 +77,7 @@ public class AppDelegate : AppDelegateBase
         Help.LoadAchievements();
         Player.RealPlayer.LoadFromFile();
         Player.RealPlayer.AchievementComplete += OnAchievementComplete;
-        QuestManager.Instance.LoadProgress();
+        QuestManager quests = QuestManager.Instance;
         LangLibrary.LoadPlayerLanguage();
 
         // Уведомления о заданиях: игрок согласился на них в обучении заданиям (QuestControl)

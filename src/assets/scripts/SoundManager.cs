@@ -93,11 +93,6 @@ public class SoundManager : MonoBehaviour
         ApplySettings();
     }
 
-    public bool IsLowpass
-    {
-        get { return _lowpass; }
-    }
-
     private void ApplySettings()
     {
         bool muteSfx = MuteSfx;
@@ -207,14 +202,6 @@ public class SoundManager : MonoBehaviour
     #endregion
 
     #region Music
-
-    /// <summary>
-    /// Путь текущей музыки, или null
-    /// </summary>
-    public string MusicPath
-    {
-        get { return _musicPath; }
-    }
 
     /// <summary>
     /// Играет музыку по кругу; та же музыка не начинается заново

@@ -17,7 +17,6 @@ public class MessageDialog : BaseAnimationDialog {
     private KText _caption;
     private KText _text;
     private readonly List<DialogButton> _buttons = new List<DialogButton>();
-    private readonly List<DialogResult> _results = new List<DialogResult>();
 
     /// <summary>
     /// Можно ли закрыть окно кнопкой "назад" (с результатом DefaultCloseAnswer)
@@ -104,7 +103,6 @@ public class MessageDialog : BaseAnimationDialog {
         button.OnPressed += (sender, e) => Press(result);
 
         _buttons.Add(button);
-        _results.Add(result);
         LayoutButtons();
         return button;
     }
@@ -117,13 +115,6 @@ public class MessageDialog : BaseAnimationDialog {
             return;
         }
         InvokeClosing(result);
-    }
-
-    /// <summary>
-    /// Результат кнопки с номером index
-    /// </summary>
-    public DialogResult GetButtonResult(int index) {
-        return _results[index];
     }
 
     private void LayoutButtons() {

@@ -7,8 +7,6 @@ public class MMScenariosPage : MMPage
     private Scenario _scenario;
     private KSpriteButton _rArrow;
     private KSpriteButton _lArrow;
-    private KText Header;
-    private ContextButton BackButton;
 
     private enum Animation
     {
@@ -35,8 +33,8 @@ public class MMScenariosPage : MMPage
         }
 
         // Header
-        Header = CreateHeader(LangLibrary.GetText("MainMenu.Scenarios"));
-        Header.transform.Translate(0, 100, 0);
+        var header = CreateHeader(LangLibrary.GetText("MainMenu.Scenarios"));
+        header.transform.Translate(0, 100, 0);
 
         // RArrow
         _rArrow = new GameObject("RightArrow").AddComponent<KSpriteButton>();
@@ -75,8 +73,8 @@ public class MMScenariosPage : MMPage
         });
 
         // BackButton
-        BackButton = CreateBackButton();
-        BackButton.OnPressed += ((sender, e) =>
+        var backButton = CreateBackButton();
+        backButton.OnPressed += ((sender, e) =>
         {
             _mm.SwithToPage(MainMenuPages.General);
         });
