@@ -54,20 +54,9 @@ namespace UnityEngine
             return JavaClasses.Result<T>(JavaClasses.Invoke(_class, null, methodName, args));
         }
 
-        public T Get<T>(string fieldName)
-        {
-            return JavaClasses.Result<T>(JavaClasses.GetField(_class, Instance(fieldName), fieldName));
-        }
-
         public void Set<T>(string fieldName, T val)
         {
             JavaClasses.SetField(_class, Instance(fieldName), fieldName, val);
-        }
-
-        public T GetStatic<T>(string fieldName)
-        {
-            Alive();
-            return JavaClasses.Result<T>(JavaClasses.GetField(_class, null, fieldName));
         }
 
         public void Dispose()

@@ -81,11 +81,6 @@ internal static class JavaClasses
         throw new MissingMethodException("java.lang.NoSuchMethodError: " + (target == null ? "static " : "") + NameOf(type) + "." + methodName + Signature(args));
     }
 
-    public static object GetField(Type type, object target, string fieldName)
-    {
-        return Field(type, target, fieldName).GetValue(target);
-    }
-
     public static void SetField(Type type, object target, string fieldName, object value)
     {
         FieldInfo field = Field(type, target, fieldName);

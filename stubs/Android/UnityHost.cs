@@ -1,13 +1,10 @@
-// Stand-in for the Java class com.uxlib.base.UnityHost (uxLib's Android host): a singleton keeping the app's public key.
+// Stand-in for the Java class com.uxlib.base.UnityHost (uxLib's Android host): a singleton that is handed the app's public key.
 namespace AndroidJava
 {
     [JavaClass("com.uxlib.base.UnityHost")]
     public class UnityHost : JavaUnityBridgeObject
     {
         private static UnityHost _instance;
-
-        /// <summary>The key the game gave with setApplicationPublicKeyData.</summary>
-        public string ApplicationPublicKey { get; private set; }
 
         public static UnityHost getInstance()
         {
@@ -18,7 +15,6 @@ namespace AndroidJava
 
         public void setApplicationPublicKeyData(string key)
         {
-            ApplicationPublicKey = key;
         }
     }
 }

@@ -19,18 +19,13 @@ namespace IFacebook
 
     public static class FB
     {
-        internal static string AppId { get; private set; }
         internal static bool IsInitialized { get; private set; }
 
         /// <summary>Nobody is signed in.</summary>
         public static bool IsLoggedIn { get { return false; } }
 
-        /// <summary>How many logins were asked for (none of them succeeds).</summary>
-        internal static int LoginAttempts { get; private set; }
-
         public static void Init(string appId, Action onInitComplete)
         {
-            AppId = appId;
             IsInitialized = true;
             if (onInitComplete != null) onInitComplete();
         }
@@ -39,7 +34,6 @@ namespace IFacebook
         public static void Login(string permissions, Action<FBResult> callback)
         {
             if (!IsInitialized) throw new InvalidOperationException("FB.Login before FB.Init");
-            LoginAttempts++;
             if (callback != null) callback(new FBResult("signed out", null));
         }
 

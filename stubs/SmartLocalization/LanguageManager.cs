@@ -6,7 +6,6 @@
 // SmartLocalization's GetTextValue does.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Text;
 using UnityEngine;
@@ -15,29 +14,12 @@ namespace SmartLocalization
 {
     public class SmartCultureInfo
     {
-        public SmartCultureInfo(string languageCode, string englishName, string nativeName)
+        public SmartCultureInfo(string languageCode)
         {
             this.languageCode = languageCode;
-            this.englishName = englishName;
-            this.nativeName = nativeName;
         }
 
         public string languageCode;
-        public string englishName;
-        public string nativeName;
-
-        internal static SmartCultureInfo For(string code)
-        {
-            try
-            {
-                CultureInfo culture = CultureInfo.GetCultureInfo(code);
-                return new SmartCultureInfo(code, culture.EnglishName, culture.NativeName);
-            }
-            catch (CultureNotFoundException)
-            {
-                return new SmartCultureInfo(code, code, code);
-            }
-        }
     }
 
     public class LanguageManager
@@ -81,11 +63,6 @@ namespace SmartLocalization
             return null;
         }
 
-        public bool HasKey(string key)
-        {
-            return key != null && _strings.ContainsKey(key);
-        }
-
         /// <summary>Loads the language's strings; an unsupported language is refused with a warning and the current one stays.</summary>
         public void ChangeLanguage(string languageCode)
         {
@@ -96,7 +73,7 @@ namespace SmartLocalization
                 return;
             }
             _strings = Parse(asset.text);
-            _culture = SmartCultureInfo.For(languageCode);
+            _culture = new SmartCultureInfo(languageCode);
         }
 
         public bool IsLanguageSupported(string languageCode)
@@ -127,7 +104,7 @@ namespace SmartLocalization
                     codes.Add(code);
             }
             foreach (string code in codes)
-                result.Add(SmartCultureInfo.For(code));
+                result.Add(new SmartCultureInfo(code));
             return result;
         }
 

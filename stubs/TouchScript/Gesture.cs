@@ -7,14 +7,12 @@ namespace TouchScript.Gestures
 {
     public class GestureStateChangeEventArgs : EventArgs
     {
-        public GestureStateChangeEventArgs(Gesture.GestureState state, Gesture.GestureState previousState)
+        public GestureStateChangeEventArgs(Gesture.GestureState state)
         {
             State = state;
-            PreviousState = previousState;
         }
 
         public Gesture.GestureState State { get; private set; }
-        public Gesture.GestureState PreviousState { get; private set; }
     }
 
     public abstract class Gesture : MonoBehaviour
@@ -32,7 +30,6 @@ namespace TouchScript.Gestures
         }
 
         private GestureState _state = GestureState.Possible;
-        private GestureState _previousState = GestureState.Possible;
         private Vector2 _cachedScreenPosition = TouchManager.INVALID_POSITION;
         private Vector2 _cachedPreviousScreenPosition = TouchManager.INVALID_POSITION;
 
@@ -61,10 +58,9 @@ namespace TouchScript.Gestures
         {
             if (value == _state && value != GestureState.Changed)
                 return false;
-            _previousState = _state;
             _state = value;
             if (StateChanged != null)
-                StateChanged(this, new GestureStateChangeEventArgs(_state, _previousState));
+                StateChanged(this, new GestureStateChangeEventArgs(_state));
             return true;
         }
 

@@ -5,11 +5,6 @@ namespace TouchScript
 {
     public interface ITouch
     {
-        int Id { get; }
-
-        /// <summary>The object the touch went down on.</summary>
-        Transform Target { get; }
-
         /// <summary>Current position in screen coordinates (here equal to world coordinates).</summary>
         Vector2 Position { get; }
 
@@ -20,18 +15,12 @@ namespace TouchScript
     /// <summary>The touch the TouchSimulator moves.</summary>
     internal sealed class SimulatedTouch : ITouch
     {
-        private static int _nextId;
-
-        public SimulatedTouch(Transform target, Vector2 position)
+        public SimulatedTouch(Vector2 position)
         {
-            Id = ++_nextId;
-            Target = target;
             Position = position;
             PreviousPosition = position;
         }
 
-        public int Id { get; private set; }
-        public Transform Target { get; private set; }
         public Vector2 Position { get; private set; }
         public Vector2 PreviousPosition { get; private set; }
 

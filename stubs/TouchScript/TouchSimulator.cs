@@ -19,7 +19,7 @@ namespace TouchScript
             if (gestures == null)
                 return false;
 
-            var touch = new SimulatedTouch(target.transform, StartPosition(target));
+            var touch = new SimulatedTouch(StartPosition(target));
             Begin(gestures, touch);
             End(gestures, touch);
             return true;
@@ -33,7 +33,7 @@ namespace TouchScript
                 return false;
 
             Vector2 start = StartPosition(target);
-            var touch = new SimulatedTouch(target.transform, start);
+            var touch = new SimulatedTouch(start);
             Begin(gestures, touch);
             for (int i = 1; i <= DragSteps; i++)
             {

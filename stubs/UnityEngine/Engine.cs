@@ -419,13 +419,8 @@ namespace UnityEngine
 
         public static float timeScale { get; set; } = 1f;
         public static float deltaTime => Engine.FrameTime * timeScale;
-        public static float smoothDeltaTime => deltaTime;
-        public static float unscaledDeltaTime => Engine.FrameTime;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float time => (float)_time;
-        public static float unscaledTime => (float)_unscaledTime;
         public static float realtimeSinceStartup => (float)_unscaledTime;
-        public static float timeSinceLevelLoad => (float)_time;
         public static int frameCount => _frameCount;
 
         internal static void Reset() { _time = _unscaledTime = 0; _frameCount = 0; timeScale = 1f; }
@@ -442,14 +437,7 @@ namespace UnityEngine
     {
         public static int width => 1280;
         public static int height => 720;
-        public static float dpi => 160f;
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-        public static int sleepTimeout { get; set; } = -2;
     }
-
-    public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
-
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     // An orthographic camera where one world unit is one screen pixel.
     public sealed class Camera : Behaviour
@@ -462,7 +450,7 @@ namespace UnityEngine
             {
                 if (_main == null)
                 {
-                    var go = new GameObject("Main Camera") { tag = "MainCamera" };
+                    var go = new GameObject("Main Camera");
                     go._dontDestroyOnLoad = true;
                     go.transform.localPosition = new Vector3(Screen.width / 2f, Screen.height / 2f, -10f); // the scene's camera looks at the screen's middle, as the modal camera does
                     _main = go.AddComponent<Camera>();
@@ -471,35 +459,15 @@ namespace UnityEngine
             }
         }
 
-        public bool orthographic { get; set; } = true;
-        public float orthographicSize { get; set; } = Screen.height / 2f;
-        public Color backgroundColor { get; set; } = Color.black;
         [SerializeField] private int _cullingMask = -1;
         public int cullingMask { get { return _cullingMask; } set { _cullingMask = value; } }
-        public float depth { get; set; }
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.SolidColor;
-        public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
-        public float aspect => (float)Screen.width / Screen.height;
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
 
         public Vector3 ScreenToWorldPoint(Vector3 p)
         {
             Vector3 c = transform.position;
             return new Vector3(p.x - Screen.width / 2f + c.x, p.y - Screen.height / 2f + c.y, c.z + p.z);
         }
-
-        public Vector3 WorldToScreenPoint(Vector3 w)
-        {
-            Vector3 c = transform.position;
-            return new Vector3(w.x - c.x + Screen.width / 2f, w.y - c.y + Screen.height / 2f, w.z - c.z);
-        }
-
-        public void Render() { }
     }
-
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
 
     public enum SystemLanguage
     {
@@ -523,18 +491,9 @@ namespace UnityEngine
             }
         }
 
-        public static string dataPath => AppContext.BaseDirectory;
-        public static string temporaryCachePath => Path.GetTempPath();
-        public static RuntimePlatform platform => RuntimePlatform.Android;
-        public static bool isEditor => false;
         public static bool isPlaying => true;
-        public static bool isMobilePlatform => true;
         public static SystemLanguage systemLanguage => SystemLanguage.English;
-        public static string version => "1.0";
         public static string unityVersion => "5.3.5f1";
-        public static string productName => "Captain Revolution";
-        public static int targetFrameRate { get; set; } = 30;
-        public static bool runInBackground { get; set; }
 
         public static void Quit() => Engine.Quit();
         public static void OpenURL(string url) => Console.WriteLine("OpenURL: " + url);
@@ -542,26 +501,18 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild => true;
-
         private static void Write(string prefix, object message)
         {
             if (Engine.LogToConsole) Console.WriteLine(prefix + (message ?? "Null"));
         }
 
         public static void Log(object message) => Write("[Log] ", message);
-        public static void Log(object message, Object context) => Write("[Log] ", message);
         public static void LogWarning(object message) => Write("[Warning] ", message);
-        public static void LogWarning(object message, Object context) => Write("[Warning] ", message);
         public static void LogError(object message) => Write("[Error] ", message);
-        public static void LogError(object message, Object context) => Write("[Error] ", message);
         public static void LogFormat(string format, params object[] args) => Write("[Log] ", string.Format(format, args));
         public static void LogWarningFormat(string format, params object[] args) => Write("[Warning] ", string.Format(format, args));
         public static void LogErrorFormat(string format, params object[] args) => Write("[Error] ", string.Format(format, args));
         public static void LogException(Exception exception) => Write("[Error] ", exception);
-        public static void LogException(Exception exception, Object context) => Write("[Error] ", exception);
-        public static void Assert(bool condition) { if (!condition) Write("[Error] ", "Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) Write("[Error] ", "Assertion failed: " + message); }
     }
 
     public enum KeyCode
@@ -577,36 +528,21 @@ namespace UnityEngine
     {
         internal static readonly HashSet<KeyCode> _pending = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> _down = new HashSet<KeyCode>();
-        private static readonly HashSet<KeyCode> _up = new HashSet<KeyCode>();
-        private static readonly HashSet<KeyCode> _released = new HashSet<KeyCode>();
 
         public static bool multiTouchEnabled { get; set; } = true;
-        public static int touchCount => 0;
-        public static Vector3 mousePosition => Vector3.zero;
-        public static bool anyKeyDown => _down.Count > 0;
-        public static bool anyKey => _down.Count > 0;
 
         public static bool GetKeyDown(KeyCode key) => _down.Contains(key);
-        public static bool GetKey(KeyCode key) => _down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => _up.Contains(key);
-        public static bool GetMouseButton(int button) => false;
-        public static bool GetMouseButtonDown(int button) => false;
-        public static bool GetMouseButtonUp(int button) => false;
 
-        internal static void Reset() { _pending.Clear(); _down.Clear(); _up.Clear(); _released.Clear(); }
+        internal static void Reset() { _pending.Clear(); _down.Clear(); }
 
         internal static void BeginFrame()
         {
-            _up.Clear();
-            _up.UnionWith(_released);
-            _released.Clear();
             _down.UnionWith(_pending);
             _pending.Clear();
         }
 
         internal static void EndFrame()
         {
-            _released.UnionWith(_down);
             _down.Clear();
         }
     }
@@ -614,13 +550,7 @@ namespace UnityEngine
     public struct LayerMask
     {
         private static readonly string[] _builtIn = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI" };
-        public int value;
-
-        public static implicit operator int(LayerMask mask) => mask.value;
-        public static implicit operator LayerMask(int value) => new LayerMask { value = value };
 
         public static int NameToLayer(string layerName) => Array.IndexOf(_builtIn, layerName);
-        public static string LayerToName(int layer) => layer >= 0 && layer < _builtIn.Length ? _builtIn[layer] ?? "" : "";
-        public static int GetMask(params string[] layerNames) => layerNames.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (m, l) => m | 1 << l);
     }
 }

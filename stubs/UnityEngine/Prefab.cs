@@ -1,7 +1,7 @@
 // Stand-in for Unity's prefab serializer and Object.Instantiate (UnityEngine): builds prefabs from JSON and clones object trees.
 //
 // A prefab is <Resources>/<path>.prefab, a JSON object tree:
-//   { "name": "Map", "active": true, "layer": 0, "tag": "Untagged",
+//   { "name": "Map", "active": true, "layer": 0,
 //     "position": [x, y, z], "rotation": [x, y, z] (euler degrees), "scale": [x, y, z],   (all local; all optional)
 //     "components": [ { "type": "MapController",          (simple or full type name, from any loaded assembly)
 //                       "enabled": true,                  (optional, behaviours)
@@ -60,7 +60,6 @@ namespace UnityEngine
             if (parent != null) { go._transform._parent = parent; parent._children.Add(go._transform); }
             if (e.TryGetProperty("active", out JsonElement a)) go._activeSelf = a.GetBoolean();
             if (e.TryGetProperty("layer", out JsonElement l)) go.layer = l.GetInt32();
-            if (e.TryGetProperty("tag", out JsonElement t)) go.tag = t.GetString();
             Transform tr = go._transform;
             if (e.TryGetProperty("position", out JsonElement p)) tr.localPosition = (Vector3)Convert(p, typeof(Vector3), null);
             if (e.TryGetProperty("rotation", out JsonElement r)) tr.localRotation = Quaternion.Euler((Vector3)Convert(r, typeof(Vector3), null));
@@ -177,7 +176,7 @@ namespace UnityEngine
 
         // ---- Instantiate --------------------------------------------------------------------------
 
-        internal static Object Instantiate(Object original, Transform parent = null, bool worldPositionStays = true)
+        internal static Object Instantiate(Object original)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject source = original as GameObject ?? (original as Component)?._gameObject;
@@ -189,11 +188,6 @@ namespace UnityEngine
             Transform st = source._transform;
             clone._transform.localPosition = st.position;
             clone._transform.localRotation = st.rotation;
-            if (parent != null)
-            {
-                clone._transform.SetParent(parent, worldPositionStays);
-                if (!worldPositionStays) { clone._transform.localPosition = st.localPosition; clone._transform.localRotation = st.localRotation; }
-            }
             foreach ((Component from, Component to) in pairs) CopySerialized(from, to, map);
             foreach (Transform t in clone._transform.Subtree().Select(g => g._transform)) Engine.Register(t._gameObject);
             Engine.HierarchyActiveChanged(clone, false);
@@ -202,7 +196,7 @@ namespace UnityEngine
 
         private static GameObject CloneTree(GameObject source, Transform parent, Dictionary<Object, Object> map, List<(Component, Component)> pairs)
         {
-            var go = new GameObject(source.name, false) { layer = source.layer, tag = source.tag };
+            var go = new GameObject(source.name, false) { layer = source.layer };
             go._activeSelf = source._activeSelf;
             Transform st = source._transform, t = go._transform;
             t.localPosition = st.localPosition;

@@ -11,7 +11,6 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         private readonly byte[] _bytes;
-        public TextAsset() : this(Array.Empty<byte>()) { }
         internal TextAsset(byte[] bytes) { _bytes = bytes; }
         public byte[] bytes => _bytes;
         public string text => Encoding.UTF8.GetString(_bytes);
@@ -22,9 +21,6 @@ namespace UnityEngine
     {
         internal bool _isDone;
         public bool isDone => _isDone;
-        public float progress => _isDone ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
     }
 
     public class ResourceRequest : AsyncOperation
@@ -50,7 +46,6 @@ namespace UnityEngine
             return asset;
         }
 
-        public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
         public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
 
         public static ResourceRequest LoadAsync(string path, Type type)
@@ -59,9 +54,6 @@ namespace UnityEngine
             Engine.AtStartOfNextFrame(() => Engine.FinishAtEndOfFrame(request));
             return request;
         }
-
-        public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation { _isDone = true };
-        public static void UnloadAsset(Object assetToUnload) { }
 
         internal static void ClearCache() => _cache.Clear();
 
@@ -111,20 +103,13 @@ namespace UnityEngine
     // A web request cannot be made here: it is over at once, with the error "offline".
     public class WWW : IDisposable
     {
-        public WWW(string url) { this.url = url; }
-        public WWW(string url, byte[] postData) : this(url) { }
+        public WWW(string url) { }
         public WWW(string url, WWWForm form) : this(url) { }
-        public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url) { }
 
-        public string url { get; }
-        public bool isDone => true;
-        public float progress => 1f;
         public string error => "offline";
         public string text => "";
-        public byte[] bytes => Array.Empty<byte>();
         public Dictionary<string, string> responseHeaders { get; } = new Dictionary<string, string>();
         public Texture2D texture => new Texture2D(1, 1);
-        public static string EscapeURL(string s) => Uri.EscapeDataString(s ?? "");
         public void Dispose() { }
     }
 
@@ -132,9 +117,6 @@ namespace UnityEngine
     {
         private readonly Dictionary<string, string> _fields = new Dictionary<string, string>();
         public void AddField(string fieldName, string value) => _fields[fieldName] = value;
-        public void AddField(string fieldName, int i) => _fields[fieldName] = i.ToString();
-        public byte[] data => Encoding.UTF8.GetBytes(string.Join("&", _fields));
-        public Dictionary<string, string> headers { get; } = new Dictionary<string, string>();
     }
 }
 
@@ -146,8 +128,6 @@ namespace UnityEngine.SceneManagement
     {
         internal string _name;
         public string name => _name;
-        public bool isLoaded => _name != null;
-        public bool IsValid() => _name != null;
         public override string ToString() => _name;
     }
 
@@ -155,12 +135,7 @@ namespace UnityEngine.SceneManagement
     {
         private static readonly List<string> _loaded = new List<string>();
 
-        public static int sceneCount => _loaded.Count;
-        public static Scene GetActiveScene() => new Scene { _name = _loaded.Count > 0 ? _loaded[0] : "" };
         public static Scene GetSceneAt(int index) => new Scene { _name = _loaded[index] };
-
-        public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
-        public static void LoadScene(string sceneName, LoadSceneMode mode) => LoadSceneAsync(sceneName, mode);
 
         public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
 

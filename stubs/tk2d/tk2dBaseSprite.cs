@@ -34,12 +34,6 @@ public abstract class tk2dBaseSprite : MonoBehaviour
         set { _collection = value; }
     }
 
-    public int spriteId
-    {
-        get { return _spriteId; }
-        set { _spriteId = value; }
-    }
-
     /// <summary>The definition of the current sprite, or null without a collection.</summary>
     public tk2dSpriteDefinition CurrentSprite
     {
@@ -76,11 +70,6 @@ public abstract class tk2dBaseSprite : MonoBehaviour
     {
         get { return EnsureRenderer().sortingOrder; }
         set { EnsureRenderer().sortingOrder = value; }
-    }
-
-    public void SetSprite(int newSpriteId)
-    {
-        _spriteId = newSpriteId;
     }
 
     /// <summary>Shows the named sprite of the current collection; false when the sprite has no collection.</summary>

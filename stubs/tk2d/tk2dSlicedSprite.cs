@@ -1,15 +1,10 @@
-// Stand-in for 2D Toolkit's tk2dSlicedSprite: a nine-sliced sprite stretched to its dimensions (in units) around its anchor, with its borders kept as fractions of the sprite.
+// Stand-in for 2D Toolkit's tk2dSlicedSprite: a nine-sliced sprite stretched to its dimensions (in units) around its anchor.
 using UnityEngine;
 
 public class tk2dSlicedSprite : tk2dBaseSprite
 {
     private Vector2 _dimensions = new Vector2(50f, 50f);
     private Anchor _anchor = Anchor.LowerLeft;
-
-    public float borderLeft = 0.2f;
-    public float borderRight = 0.2f;
-    public float borderTop = 0.2f;
-    public float borderBottom = 0.2f;
 
     public Vector2 dimensions
     {
@@ -23,15 +18,8 @@ public class tk2dSlicedSprite : tk2dBaseSprite
         set { _anchor = value; }
     }
 
-    /// <summary>When true only the border is drawn, not the centre.</summary>
-    public bool BorderOnly { get; set; }
-
     public void SetBorder(float left, float bottom, float right, float top)
     {
-        borderLeft = left;
-        borderBottom = bottom;
-        borderRight = right;
-        borderTop = top;
     }
 
     public override Bounds GetBounds()

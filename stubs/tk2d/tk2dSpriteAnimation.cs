@@ -20,11 +20,6 @@ public class tk2dSpriteAnimation : Object
 {
     private readonly List<tk2dSpriteAnimationClip> _clips = new List<tk2dSpriteAnimationClip>();
 
-    public tk2dSpriteAnimationClip[] clips
-    {
-        get { return _clips.ToArray(); }
-    }
-
     public tk2dSpriteAnimationClip GetClipByName(string clipName)
     {
         foreach (tk2dSpriteAnimationClip clip in _clips)

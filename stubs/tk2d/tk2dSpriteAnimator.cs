@@ -9,11 +9,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 
     public tk2dSpriteAnimation Library { get; set; }
 
-    public bool Playing
-    {
-        get { return _playing; }
-    }
-
     public void Play(string name)
     {
         if (Library == null)
@@ -22,11 +17,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
         _time = 0f;
         _playing = true;
         ShowFrame(0);
-    }
-
-    public void Stop()
-    {
-        _playing = false;
     }
 
     private void Update()

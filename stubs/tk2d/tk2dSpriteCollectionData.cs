@@ -7,7 +7,6 @@ public class tk2dSpriteDefinition
     /// <summary>Size in units of a sprite whose art is unknown.</summary>
     public const float BlankSize = 64f;
 
-    public string name;
     public Material material;
     public Vector3[] positions;
     public Vector2[] uvs;
@@ -15,11 +14,10 @@ public class tk2dSpriteDefinition
     /// <summary>Local bounds of the sprite mesh: [0] centre, [1] size.</summary>
     public Vector3[] boundsData;
 
-    internal static tk2dSpriteDefinition Blank(string name)
+    internal static tk2dSpriteDefinition Blank()
     {
         float h = BlankSize * 0.5f;
         var def = new tk2dSpriteDefinition();
-        def.name = name;
         def.positions = new[] { new Vector3(-h, -h, 0f), new Vector3(h, -h, 0f), new Vector3(-h, h, 0f), new Vector3(h, h, 0f) };
         def.uvs = new[] { new Vector2(0f, 0f), new Vector2(1f, 0f), new Vector2(0f, 1f), new Vector2(1f, 1f) };
         def.indices = new[] { 0, 3, 1, 2, 3, 0 };
@@ -41,16 +39,6 @@ public class tk2dSpriteCollectionData : Object
         set { _assetName = value; }
     }
 
-    public tk2dSpriteDefinition[] spriteDefinitions
-    {
-        get { return _definitions.ToArray(); }
-    }
-
-    public int Count
-    {
-        get { return _definitions.Count; }
-    }
-
     /// <summary>Id of the named sprite; a name the collection does not know yet is added as a blank sprite.</summary>
     public int GetSpriteIdByName(string spriteName)
     {
@@ -60,7 +48,7 @@ public class tk2dSpriteCollectionData : Object
         if (_ids.TryGetValue(spriteName, out id))
             return id;
         id = _definitions.Count;
-        _definitions.Add(tk2dSpriteDefinition.Blank(spriteName));
+        _definitions.Add(tk2dSpriteDefinition.Blank());
         _ids.Add(spriteName, id);
         return id;
     }

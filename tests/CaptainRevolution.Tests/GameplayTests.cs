@@ -69,7 +69,7 @@ namespace CaptainRevolution.Tests
         {
             NewGame();
 
-            Assert.Equal("Gameplay", SceneManager.GetActiveScene().name);
+            Assert.Contains("[Gameplay]", GamePlayer.Screen("SceneRoot").Split('\n')[0]);
             Assert.Equal("2,000,000", Shown("TopPanel/Money/Text"));
             Assert.Equal("100", Shown("TopPanel/Coins/Text"));
             Assert.Equal("1", Shown("TopPanel/Turns/Text"));
@@ -238,7 +238,7 @@ namespace CaptainRevolution.Tests
             Assert.Equal("Your rule is over", Shown("Result/Title"));
             Do("tap HomeButton", "wait 4");
 
-            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+            Assert.Contains("[MainMenuController]", GamePlayer.Screen("SceneRoot").Split('\n')[0]);
             Assert.Null(GameSession.Current);
             Assert.Equal("Campaign", Shown("SceneRoot/MenuPage/Campaign/Label"));
             Assert.Equal("", Errors());

@@ -33,7 +33,6 @@ namespace CaptainRevolution.Tests
             Assert.Contains("\"Campaign\"", GamePlayer.Screen("Campaign"));
             Assert.Contains("\"Scenarios\"", GamePlayer.Screen("Scenarios"));
             Assert.Contains("[MapController", GamePlayer.Screen("SceneRoot/Map"));
-            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
             Assert.Equal("", Errors());
         }
 
@@ -65,7 +64,6 @@ namespace CaptainRevolution.Tests
 
             Do("tap Campaign", "wait 2");
 
-            Assert.Equal("Gameplay", SceneManager.GetActiveScene().name);
             Assert.Contains("[Gameplay]", GamePlayer.Screen("SceneRoot").Split('\n')[0]);
             Assert.NotNull(GameSession.Current);
             Assert.Equal("", Errors());
@@ -84,10 +82,10 @@ namespace CaptainRevolution.Tests
             Assert.Contains("\"You have a game in progress.\"", dialog);
             Assert.Contains("\"Continue\"", dialog);
             Assert.Contains("\"New game\"", dialog);
-            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+            Assert.Contains("[MainMenuController]", GamePlayer.Screen("SceneRoot").Split('\n')[0]);
 
             Do("tap StartGameDialog/Button1", "wait 2");
-            Assert.Equal("Gameplay", SceneManager.GetActiveScene().name);
+            Assert.Contains("[Gameplay]", GamePlayer.Screen("SceneRoot").Split('\n')[0]);
             Assert.Equal("", Errors());
         }
 

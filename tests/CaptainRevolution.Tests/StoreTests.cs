@@ -256,7 +256,7 @@ namespace CaptainRevolution.Tests
             else
                 IapHelper.UnpaidResultCode = nativeCode;
             var offer = InAppTokensOffer.Create("Coins Bundle 3", Product(3), uxIapProductType.Consumable, null,
-                new Vector2(600, 150), "tokensBundle3", 700, 200, Color.red);
+                new Vector2(600, 150), "tokensBundle3", 700, 200, new Color(1f, 0f, 0f));
             WaitFor(() => offer.HasProductInfo);
             int coins = Alpha.Player.RealPlayer.StarCoins;
             var results = new List<GameOfferResultCode>();
@@ -290,7 +290,7 @@ namespace CaptainRevolution.Tests
             string productId = sale ? Product(3) + ".sale" : Product(3);
 
             var offer = InAppTokensOffer.Create("Coins Bundle 3", productId, uxIapProductType.Consumable, regular,
-                new Vector2(600, 150), "tokensBundle3", 700, 200, Color.red, flags);
+                new Vector2(600, 150), "tokensBundle3", 700, 200, new Color(1f, 0f, 0f), flags);
             Do("wait 0.5");
 
             string shown = GamePlayer.Screen("TokensOffer");

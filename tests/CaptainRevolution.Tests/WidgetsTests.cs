@@ -41,7 +41,7 @@ namespace CaptainRevolution.Tests
             Assert.Same(KButton.States.Normal, normal.State);
             Assert.Same(KButton.States.Disabled, disabled.State);
             // the label a person reads on the button
-            Assert.Equal("Play", normal.GetComponentInChildren<TextLabelEx>().Text);
+            Assert.Equal("Play", normal.gameObject.GetComponentInChildren<TextLabelEx>().Text);
         }
 
         [Fact]
