@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using CaptainRevolution.Player;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace CaptainRevolution.Tests

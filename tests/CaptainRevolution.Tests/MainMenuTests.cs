@@ -4,7 +4,6 @@ using System.Linq;
 using CaptainRevolution.Player;
 using SmartLocalization;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace CaptainRevolution.Tests
