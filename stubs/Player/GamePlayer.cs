@@ -158,7 +158,10 @@ namespace CaptainRevolution.Player
 		{
 			var names = new List<string>();
 			for (var t = go.transform; t != null; t = t.parent)
-				names.Insert(0, Same(t).Count > 1 ? t.name + "[" + (Same(t).IndexOf(t) + 1) + "]" : t.name);
+			{
+				var same = Same(t);
+				names.Insert(0, same.Count > 1 ? t.name + "[" + (same.IndexOf(t) + 1) + "]" : t.name);
+			}
 			return string.Join("/", names);
 		}
 

@@ -138,14 +138,12 @@ namespace CaptainRevolution.Tests
         {
             LanguageManager manager = LanguageManager.Instance;
             manager.ChangeLanguage("en");
-            string[] english = File.ReadAllLines(Path.Combine(Engine.ResourcesPath, "Localization", "Language.en.txt"))
-                .Where(l => l.Contains('=') && !l.StartsWith("#")).Select(l => l.Substring(0, l.IndexOf('='))).ToArray();
+            string[] english = Keys("en");
             var texts = english.ToDictionary(key => key, key => manager.GetTextValue(key));
 
             manager.ChangeLanguage(language);
             Assert.Equal(language, manager.CurrentlyLoadedCulture.languageCode);
-            string[] keys = File.ReadAllLines(Path.Combine(Engine.ResourcesPath, "Localization", "Language." + language + ".txt"))
-                .Where(l => l.Contains('=') && !l.StartsWith("#")).Select(l => l.Substring(0, l.IndexOf('=')))
+            string[] keys = Keys(language)
                 .Where(key => !(language == "ru" && key.EndsWith("Few") && texts.ContainsKey(key.Substring(0, key.Length - 3) + "Many"))).ToArray();
             Assert.Equal(english.OrderBy(k => k, StringComparer.Ordinal), keys.OrderBy(k => k, StringComparer.Ordinal));
             foreach (string key in english)
@@ -157,6 +155,13 @@ namespace CaptainRevolution.Tests
             if (language == "ru")
                 Assert.NotNull(manager.GetTextValue("Building.TurnFew"));
             manager.ChangeLanguage("en");
+        }
+
+        // The keys of a language's strings file, in its order.
+        private static string[] Keys(string language)
+        {
+            return File.ReadAllLines(Path.Combine(Engine.ResourcesPath, "Localization", "Language." + language + ".txt"))
+                .Where(l => l.Contains('=') && !l.StartsWith("#")).Select(l => l.Substring(0, l.IndexOf('='))).ToArray();
         }
 
         private static string Placeholders(string text)
