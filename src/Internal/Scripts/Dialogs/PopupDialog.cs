@@ -48,12 +48,7 @@ public class PopupDialog : BaseAnimationDialog
         Layer = LAYER;
         _size = SIZE;
 
-        _back = new GameObject("Back").AddComponent<KSlicedSprite>();
-        _back.transform.parent = transform;
-        _back.gameObject.layer = LAYER;
-        _back.Load("Atlases/Dialogs/Dialogs", "RedBack");
-        _back.SetBorder(0.5f, 0.5f, 0.5f, 0.5f);
-        _back.Size = _size;
+        _back = MessageDialog.CreateBack(transform, _size);
         _back.Color = background;
 
         _caption = MessageDialog.CreateText(_back.transform, "Caption", "Fonts/Rodchenko", 40, _size.x - PADDING * 2, caption == null ? string.Empty : caption.ToUpper());

@@ -45,6 +45,19 @@ public class MessageDialog : BaseAnimationDialog {
     }
 
     /// <summary>
+    /// Красная подложка окна размера size на слое диалогов, уже загруженная
+    /// </summary>
+    internal static KSlicedSprite CreateBack(Transform parent, Vector2 size) {
+        KSlicedSprite back = new GameObject("Back").AddComponent<KSlicedSprite>();
+        back.transform.parent = parent;
+        back.gameObject.layer = LAYER;
+        back.Load("Atlases/Dialogs/Dialogs", "RedBack");
+        back.SetBorder(0.5f, 0.5f, 0.5f, 0.5f);
+        back.Size = size;
+        return back;
+    }
+
+    /// <summary>
     /// Белая надпись окна на слое диалогов, уже загруженная
     /// </summary>
     internal static KText CreateText(Transform parent, string name, string fontPath, int fontSize, float maxWidth, string text) {
@@ -65,12 +78,7 @@ public class MessageDialog : BaseAnimationDialog {
         Layer = LAYER;
         _size = SIZE;
 
-        _back = new GameObject("Back").AddComponent<KSlicedSprite>();
-        _back.transform.parent = transform;
-        _back.gameObject.layer = LAYER;
-        _back.Load("Atlases/Dialogs/Dialogs", "RedBack");
-        _back.SetBorder(0.5f, 0.5f, 0.5f, 0.5f);
-        _back.Size = _size;
+        _back = CreateBack(transform, _size);
 
         _caption = CreateText(transform, "Caption", "Fonts/Rodchenko", 40, _size.x - PADDING * 2, caption == null ? string.Empty : caption.ToUpper());
         _caption.transform.localPosition = new Vector3(0, _size.y * 0.5f - PADDING - 25f, -4f);
