@@ -1,5 +1,6 @@
-// Stand-in for the Unity player: starts the engine stand-in, adds the game's AppDelegate, loads the first scene from
-// its scene table (Unity's scenes are not here), steps frames and carries out the typed commands of a person playing.
+// Stand-in for the Unity player: starts the engine stand-in, loads the first scene (the game's AppDelegate and an empty
+// SceneRoot; the game goes on from there to the scenes of its scene table, as Unity's scenes are not here), steps frames
+// and carries out the typed commands of a person playing.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -12,7 +13,9 @@ namespace CaptainRevolution.Player
 {
 	public class GamePlayer
 	{
-		public const string FirstScene = "MainMenu";
+		// Unity's first scene, not written: the AppDelegate object and an empty SceneRoot, the blank placeholder that the
+		// game's first scene switch (GameSession.Load) leaves for MainMenu or Gameplay.
+		public const string FirstScene = "Start";
 
 		// Unity's scenes: scene name -> the type of the component on its root object.
 		public static readonly Dictionary<string, string> SceneTable = new Dictionary<string, string>
@@ -51,9 +54,11 @@ namespace CaptainRevolution.Player
 			var appDelegate = FindType("AppDelegate");
 			if (appDelegate == null)
 				return "The game has no class AppDelegate: the player can't start it.";
-			if (!SceneTable.TryGetValue(FirstScene, out var rootType) || FindType(rootType) == null)
-				return "The game has no class " + rootType + ": scene " + FirstScene + " can't load.";
-			new GameObject("AppDelegate").AddComponent(appDelegate);
+			Engine.Scenes[FirstScene] = () =>
+			{
+				new GameObject("SceneRoot");
+				new GameObject("AppDelegate").AddComponent(appDelegate);
+			};
 			UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(FirstScene);
 			Engine.Step();
 			Engine.Step();

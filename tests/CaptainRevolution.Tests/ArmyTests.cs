@@ -127,7 +127,7 @@ namespace CaptainRevolution.Tests
         }
 
         [Fact]
-        public void APartyPickedBeforeABattleStaysAfterSaveAndContinue()
+        public void APartyPickedBeforeABattleStaysAfterQuittingAndRestarting()
         {
             PrepareAnInvasion();
             Vector3 hand = Find("SceneRoot/Army/PlayerHand").transform.position;
@@ -143,9 +143,7 @@ namespace CaptainRevolution.Tests
             Assert.DoesNotContain("Patrol (", GamePlayer.Screen("SceneRoot/Army/PlayerHand"));
             Assert.Equal("XXXXX", Text("RepLeft"));
 
-            Do("tap MenuButton", "wait 1", "tap ExitGameDialog/Button1", "wait 2");
             Run();
-            Do("tap Campaign", "wait 1", "tap StartGameDialog/Button1", "wait 4");
 
             string party = GamePlayer.Screen("SceneRoot/Army/PlayerHand/CardsWheel");
             Assert.Contains("Dog (", party);

@@ -166,7 +166,7 @@ namespace CaptainRevolution.Tests
             Assert.StartsWith("[Log] Share: \"Over Budget\" with a ", LastLog("Share: "));
 
             Run();
-            Do("tap AchievementsButton", "wait 1");
+            Do("tap MenuButton", "wait 1", "tap ExitGameDialog/Button1", "wait 2", "tap AchievementsButton", "wait 1");
             Assert.Contains("\"\u2713\"", GamePlayer.Screen("Overbudget/Progress"));
             Assert.True(Alpha.Player.RealPlayer.Achievements.FindAchievement("Overbudget").IsGained);
             Assert.Equal("", Errors());
@@ -223,7 +223,7 @@ namespace CaptainRevolution.Tests
             Assert.Equal(3, Alpha.Player.RealPlayer.AvatarSkinColor);
 
             // Opened again, the dialog's ring sits on the kept colour
-            Do("tap Campaign", "wait 1", "tap StartGameDialog/Button1", "wait 4", "tap AvatarButton", "wait 2");
+            Do("tap AvatarButton", "wait 2");
             Assert.Equal(Find<Transform>("AvatarDialog/Back/Color3").position, Find<Transform>("AvatarDialog/Back/SkinSelector").position);
         }
 

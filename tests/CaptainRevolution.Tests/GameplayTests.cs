@@ -183,7 +183,7 @@ namespace CaptainRevolution.Tests
         }
 
         [Fact]
-        public void QuittingMidGameAndCampaignContinuesTheSameTurnMoneyAndReputation()
+        public void QuittingMidGameAndRestartingOpensTheSameTurnMoneyAndReputation()
         {
             NewGame();
             Do("tap Region00", "wait 3", "tap Police", "wait 4", "tap YesButton", "wait 4", "tap CentralButton", "wait 4");
@@ -193,7 +193,6 @@ namespace CaptainRevolution.Tests
             int[] reputations = Reputations();
 
             Run();
-            Do("tap Campaign", "wait 1", "tap StartGameDialog/Button1", "wait 4");
 
             Assert.Equal(GameSession.States.Question, GameSession.Current.State);
             Assert.Equal(question, Shown("SceneRoot/Question"));
@@ -233,7 +232,6 @@ namespace CaptainRevolution.Tests
             Gameplay.Instance.EndTurn();
             Do("wait 2", "tap RevolutionDialog/Button1", "wait 4");
             Run();
-            Do("tap Campaign", "wait 1", "tap StartGameDialog/Button1", "wait 4");
             Assert.Equal("Your rule is over", Shown("Result/Title"));
             Do("tap HomeButton", "wait 4");
 

@@ -69,10 +69,10 @@ namespace CaptainRevolution.Tests
         }
 
         [Fact]
-        public void CampaignWithSavedGameAsksFirstThenContinues()
+        public void LeavingToTheMenuRestartsOnTheMenuAndCampaignAsksFirstThenContinues()
         {
             Run();
-            Do("tap Campaign", "wait 2");
+            Do("tap Campaign", "wait 2", "tap MenuButton", "wait 1", "tap ExitGameDialog/Button1", "wait 2");
             Run();
             Assert.NotNull(GameSession.Current);
 

@@ -38,12 +38,14 @@ namespace CaptainRevolution.Tests
         }
 
         // A new run of the game on the same data folder; a fresh process would have none of the last run's statics.
+        // It waits until the start has switched from the first scene to the menu or the game.
         protected virtual void Run()
         {
             _player?.End();
             FreshProcess.Clear();
             _player = new GamePlayer();
             Assert.Null(_player.Start());
+            Do("wait 2");
         }
 
         // Carries out the commands; returns what the last one printed.

@@ -3,14 +3,13 @@ using Alpha;
 using UnityEngine;
 
 /// <summary>
-/// Приложение: объект, который игрок (Unity) добавляет при старте и держит между сценами.
-/// Загружает игрока и сохраненную игру, сохраняет их при выходе и сворачивании,
+/// Приложение: объект первой сцены, который живет между сценами.
+/// Загружает игрока и сохраненную игру (GameSession.Load переходит из первой сцены в меню или в игру),
+/// сохраняет их при выходе и сворачивании,
 /// считает время в игре (Player.InGameTicks).
 /// </summary>
 public class AppDelegate : AppDelegateBase
 {
-    private const string SESSION_FILE = "session";
-
     private static AppDelegate _instance;
     private static long _sessionTicks = DateTime.UtcNow.Ticks;
 
@@ -93,7 +92,7 @@ public class AppDelegate : AppDelegateBase
         uxLib.Analytics.uxGameAnalytics.Instance.StartSdk();
         AdHelper.StartAdNetworks();
 
-        LoadSession();
+        GameSession.Load();
         _sessionTicks = DateTime.UtcNow.Ticks;
     }
 
@@ -136,29 +135,5 @@ public class AppDelegate : AppDelegateBase
 
         GameSession.Save();
         Player.RealPlayer.SaveToFile();
-    }
-
-    /// <summary>
-    /// Загружает сохраненную игру (если есть) в GameSession.Current; поврежденный файл - из старой копии,
-    /// а если и она повреждена, игра сбрасывается. Сцены загружает игрок, не мы.
-    /// </summary>
-    private static void LoadSession()
-    {
-        if (!Storage.FileExists(SESSION_FILE))
-            return;
-
-        // The session's parts read GameSession.Current while it loads (e.g. Faction reads its Version)
-        GameSession session = GameSession.Current = new GameSession();
-        if (!Storage.Load(session, SESSION_FILE, false))
-        {
-            Debug.LogWarning("Session save file is corrupted! Trying to load from backup...");
-            session = GameSession.Current = new GameSession();
-            if (!Storage.Load(session, SESSION_FILE, true))
-            {
-                Help.ResetGame(false);
-                return;
-            }
-        }
-        GameSession.Current = session;
     }
 }
