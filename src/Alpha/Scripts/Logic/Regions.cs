@@ -306,6 +306,7 @@ public class Region : ISerializable
         Jail = new Jail();
         Bank = new Bank();
         AgitpropTower = new AgitpropTower();
+		_buildings = null;
 
 		Regions.Instance.RecalculateAvailability();
 	}
