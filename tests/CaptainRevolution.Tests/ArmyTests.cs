@@ -201,6 +201,7 @@ namespace CaptainRevolution.Tests
 
             Do("tap modalCamera/" + card + "/Back/CloseButton", "wait 3");
             Assert.Equal("nothing on screen is called modalCamera", GamePlayer.Screen("modalCamera"));
+            Assert.Equal("nothing on screen is called CardsSplashController", GamePlayer.Screen("CardsSplashController"));
             Assert.Contains("[CardPicker]", GamePlayer.Screen("SceneRoot/Army/CardsPicker"));
             Assert.Equal("", Errors());
         }

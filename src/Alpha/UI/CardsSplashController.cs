@@ -137,9 +137,10 @@ public class CardsSplashController : MonoBehaviour, IGameState
             var card = CreateRandomCard();
 
             if (card != null)
+            {
                 _cards.Add(card);
-
-            _isOpened.Add(CardStatus.Closed);
+                _isOpened.Add(CardStatus.Closed);
+            }
         }
 
         Load();
@@ -431,6 +432,8 @@ public class CardsSplashController : MonoBehaviour, IGameState
                     new ActionDelay(0.5f),
                     new ActionOpacityTo(0, 0.5f),
                     new ActionDestroy(gameObject)));
+            else
+                Destroy(gameObject, 1f);
 
             if (_button != null)
                 Animations.HorizontalFlipOut(_button);
