@@ -213,7 +213,8 @@ public class CarrouselMenu : KGUI
         SetPositions();
         Sort();
         UpdateChilds();
-        UpdateCollider();
+        if (_rCollider != null && _lCollider != null)
+            UpdateCollider();
     }
 
     /// <summary>
@@ -397,7 +398,7 @@ public class CarrouselMenu : KGUI
         {
             if (_childs[i] == element)
             {
-                position = transform.position.x + _positions[i];
+                position = (Orientation == ScrollOrientation.Horizontal ? transform.position.x : transform.position.y) + _positions[i];
                 return true;
             }
         }
@@ -415,7 +416,7 @@ public class CarrouselMenu : KGUI
     {
         if (idx >= 0 && idx < _positions.Count)
         {
-            position = transform.position.x + _positions[idx];
+            position = (Orientation == ScrollOrientation.Horizontal ? transform.position.x : transform.position.y) + _positions[idx];
             return true;
         }
 

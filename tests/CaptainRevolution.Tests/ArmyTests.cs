@@ -118,6 +118,11 @@ namespace CaptainRevolution.Tests
             Assert.Contains("Dog (", picker);
             Assert.Contains("\"1. Drag cards into your party.\"", GamePlayer.Screen("SceneRoot/Army/Rest"));
 
+            // A card looked at goes back to its place in the column
+            Vector3 dog = Find("Cards/Dog").transform.position;
+            Do("tap Cards/Dog", "wait 1", "back", "wait 3");
+            Assert.Equal(dog, Find("Cards/Dog").transform.position);
+
             Do("tap Factions/Right", "wait 2");
             string cards = GamePlayer.Screen("SceneRoot/Army/CardsPicker/Cards");
             Assert.Contains("Miner (", cards);

@@ -195,9 +195,14 @@ public abstract class CardFlippableDialog : Dialog
 			_cardView.transform.position = _cachedPosition;
 			_cardView.transform.localScale = new Vector3(0f, 2f, 0f);
 
-            float destX;
-            if (_menu != null && _menu.GetPositionOf(_cardView, out destX))
-                _cardPosition.x = destX;
+            float dest;
+            if (_menu != null && _menu.GetPositionOf(_cardView, out dest))
+            {
+                if (_menu.Orientation == CarrouselMenu.ScrollOrientation.Horizontal)
+                    _cardPosition.x = dest;
+                else
+                    _cardPosition.y = dest;
+            }
 			
 			RunAction(new ActionEaseExponentialIn(new ActionPositionTo(_cardPosition, OpenTime)));
 			
@@ -248,9 +253,14 @@ public abstract class CardFlippableDialog : Dialog
 			_cardView.transform.position = _cachedPosition;
 			_cardView.transform.localScale = new Vector3(0f, 2f, 0f);
 
-            float destX;
-            if (_menu != null && _menu.GetPositionOf(_cardView, out destX))
-                _cardPosition.x = destX;
+            float dest;
+            if (_menu != null && _menu.GetPositionOf(_cardView, out dest))
+            {
+                if (_menu.Orientation == CarrouselMenu.ScrollOrientation.Horizontal)
+                    _cardPosition.x = dest;
+                else
+                    _cardPosition.y = dest;
+            }
 
 
 			RunAction(
