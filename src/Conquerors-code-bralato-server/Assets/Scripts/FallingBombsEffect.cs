@@ -30,8 +30,8 @@ public class FallingBombsEffect : ParticleEffect
 
 	protected override Particle Emit()
 	{
-		// The emitter stands at the left end of the line, above the screen
-		var position = new Vector3(Random.Range(-EmissionWidth, 0f), 0f, 0f);
+		// The emitter stands at the middle of the line, above the screen
+		var position = new Vector3(Random.Range(-EmissionWidth * 0.5f, EmissionWidth * 0.5f), 0f, 0f);
 		float height = Help.TargetScreenSize.y + BombSize.y * 2f;
 		return new Particle
 		{
