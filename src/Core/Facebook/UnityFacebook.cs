@@ -111,11 +111,13 @@ public class UnityFacebook : MonoBehaviour
 			// Hosts errors
 			if(result.error.Contains("Host not found")) {
 				callBack(ErrorResult.FatalError);
+				yield break;
 			}
 			
 			// Facebook errors
 			else if(result.responseHeaders != null) {
-				string error = result.responseHeaders["WWW-AUTHENTICATE"];
+				string error = null;
+				result.responseHeaders.TryGetValue("WWW-AUTHENTICATE", out error);
 				// Invalid AccessToken
 				if(error != null && error != string.Empty) {
 					if(error.Contains("invalid_token")) {
@@ -143,6 +145,7 @@ public class UnityFacebook : MonoBehaviour
 					}
 				}
 			}
+			callBack(ErrorResult.FatalError);
 		}
 		else {
 			callBack(ErrorResult.NoError);	
@@ -292,15 +295,18 @@ public class UnityFacebook : MonoBehaviour
 			appId = FbAppId;
 		
 		GetScores((FBUserData[] users) => {
-			if(users == null)
+			if(users == null) {
+				callBack(0);
 				return;
+			}
 			
 			for (int i = 0; i < users.Length; i++) {
 				if(users[i].Id == userId) {
 					callBack(users[i].Score);
-					break;
+					return;
 				}
 			}
+			callBack(0);
 		}, appId);		  
 	}
 		
