@@ -243,6 +243,8 @@ public class GameSession : ISerializable
         {
             Debug.LogException(ex);
             Debug.LogWarning("Session save file is corrupted! Trying to load from backup...");
+            GameSession.Current.RemovedQuestions.Clear();
+            GameSession.Current.StateValues.Clear();
             try
             {
                 Storage.Load(GameSession.Current, "session", true);
