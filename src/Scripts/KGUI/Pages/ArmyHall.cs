@@ -1205,6 +1205,7 @@ public class ArmyHall : KGUI, IBackCatcher, IGameState
 		{
 			_cards.SetCardsDrag(OnCardPickDrag, false);
 			_cards.SetCardsDrop(OnCardPickDrop, false);
+			_cards.SetCardsDragFailed(OnCardDragFailed, false);
 		}
 	}
 
@@ -1812,7 +1813,7 @@ public class ArmyHall : KGUI, IBackCatcher, IGameState
                 _forcedInvasion = (bool)session.StateValues["ForcedInvasion"].Value;
                 if (!_isBattle)
                 {
-                    LoadBattle(_region, _forcedInvasion);
+                    LoadBattle(_region, _forcedInvasion, _enemyRegion);
                     _cards.Factions.SetSelection((int)session.StateValues["Faction"].Value);
                     _cards.CardsMenu.SetSelection((int)session.StateValues["Card"].Value);
                     if (!(bool)session.StateValues["IsRest"].Value)
