@@ -280,7 +280,7 @@ public abstract class CardFlippableDialog : Dialog
 							new ActionPositionTo(_cardPosition, 0.2f),
 							new ActionCallFunc((cb) =>
 							{
-								_cardView.transform.Translate(0f, 0f, 1);
+								_cardView.transform.Translate(0f, 0f, 10);
 							})));
 						
 						GameObject.Destroy(gameObject);
