@@ -266,7 +266,11 @@ public static class Animations
 
     public static void MagneticBlowUp(IActionTarget target, Vector3 collapsePoint, Action callBack = null)
     {
-        target.RunAction(new ActionSequence(new ActionEaseExponentialOut(new ActionUnion(new ActionRotateBy(new Vector3(0, 0, Help.Random.Next(-45, 45)), 2.0f), new ActionPositionTo(Vector3.Lerp(target.Position, collapsePoint, 0.3f), 2.0f))), new ActionEaseExponentialOut(new ActionUnion(new ActionRotateBy(new Vector3(0, 0, Help.Random.Next(-90, 90)), 1.0f), new ActionPositionRandom(collapsePoint, 300.0f, 100.0f, 1.0f)))));
+        target.RunAction(new ActionSequence(new ActionEaseExponentialOut(new ActionUnion(new ActionRotateBy(new Vector3(0, 0, Help.Random.Next(-45, 45)), 2.0f), new ActionPositionTo(Vector3.Lerp(target.Position, collapsePoint, 0.3f), 2.0f))), new ActionEaseExponentialOut(new ActionUnion(new ActionRotateBy(new Vector3(0, 0, Help.Random.Next(-90, 90)), 1.0f), new ActionPositionRandom(collapsePoint, 300.0f, 100.0f, 1.0f))), new ActionCallFunc(arg =>
+                {
+                    if (callBack != null)
+                        callBack();
+                })));
     }
     #endregion
 
@@ -277,12 +281,16 @@ public static class Animations
         Vector3 pos = new Vector3(0.0f, startOffset, 0.0f);
         target.Color = new Color(target.Color.r, target.Color.g, target.Color.b, 0.0f);
         target.Position -= pos;
-        target.RunAction(new ActionSequence(new ActionDelay(delay), new ActionEaseExponentialIn(new ActionUnion(new ActionColorTo(new Color(target.Color.r, target.Color.g, target.Color.b, 1.0f), 0.5f), new ActionPositionBy(pos, 0.5f)))));
+        target.RunAction(new ActionSequence(new ActionDelay(delay), new ActionEaseExponentialIn(new ActionUnion(new ActionColorTo(new Color(target.Color.r, target.Color.g, target.Color.b, 1.0f), 0.5f), new ActionPositionBy(pos, 0.5f))), new ActionCallFunc(arg =>
+                {
+                    if (callBack != null)
+                        callBack();
+                })));
     }
 
     public static void FastHide(IActionTarget target, float startOffset, float delay, Action callBack = null)
     {
-        target.RunAction(new ActionSequence(new ActionEaseExponentialIn(new ActionUnion(new ActionColorTo(new Color(target.Color.r, target.Color.g, target.Color.b, 0.0f), 0.5f), new ActionPositionBy(new Vector3(0.0f, -startOffset, 0.0f), 0.5f))), new ActionCallFunc(arg =>
+        target.RunAction(new ActionSequence(new ActionDelay(delay), new ActionEaseExponentialIn(new ActionUnion(new ActionColorTo(new Color(target.Color.r, target.Color.g, target.Color.b, 0.0f), 0.5f), new ActionPositionBy(new Vector3(0.0f, -startOffset, 0.0f), 0.5f))), new ActionCallFunc(arg =>
                 {
                     if (callBack != null)
                         callBack();
