@@ -246,7 +246,7 @@ public class MapContent : MonoBehaviour
 
 	// Accessors
 
-	public Vector2 ContentSize { get { return _contentSize; } set { _contentSize = value; _collider.size = _contentSize; _dirty = true; } }
+	public Vector2 ContentSize { get { return _contentSize; } set { _contentSize = value; _collider.size = _contentSize; _collider.offset = _contentSize / 2; _dirty = true; } }
 	public Vector2 Scale { get { return _scale; } set { _scale = value; _scaleTo = value; _dirty = true; } }
 	public Vector2 Position { get { return _position; } set { _position = value; _snapTo = value; _dirty = true; } }
 	public Vector2 AnchorPoint
