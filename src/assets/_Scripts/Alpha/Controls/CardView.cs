@@ -300,7 +300,7 @@ public class CardView : KGUI {
 	}
 
 	public bool TryAddAbilityIcon (Ability ability, bool animate = true) {
-		if (ability != Ability.None && ability != Ability.DoubleTurn && ability != Ability.Shot && ability != Ability.Haste && ability != Ability.Stealth && ability != Ability.Shield)
+		if (ability != Ability.None && ability != Ability.DoubleTurn && ability != Ability.Shot && ability != Ability.Haste && ability != Ability.Stealth && ability != Ability.Shield && ability != Ability.Taunt)
 			return false;
 		
 		for (int i = 0; i < _abilities.Count; i++)
