@@ -331,7 +331,8 @@ public class Card : IUnit, ISerializable
                     {
                         if ((res & HitResult.EnemyDead) == HitResult.EnemyDead)
                             target.Destroy(Army);
-                        callback(false);
+                        if (callback != null)
+                            callback(false);
                     });
             }
             else
@@ -352,7 +353,8 @@ public class Card : IUnit, ISerializable
                         bool isDead = (res & HitResult.UnitDead) == HitResult.UnitDead;
                         if (isDead)
                             Destroy(target.Army);
-                        callback(isDead);
+                        if (callback != null)
+                            callback(isDead);
                     }
                    );
             }
@@ -588,9 +590,9 @@ public class Card : IUnit, ISerializable
         HP = reader.ReadInt32();
         ATK = reader.ReadInt32();
         int abilityCount = reader.ReadInt32();
+        Abilities = new List<Ability>();
         if(abilityCount > 0)
         {
-            Abilities = new List<Ability>();
             for (int i = 0; i < abilityCount; i++)
             {
                 Abilities.Add((Ability)reader.ReadInt32());
@@ -614,13 +616,15 @@ public class Card : IUnit, ISerializable
 
     public Card Clone()
     {
-        return new Card(Data) {
-            Level = Level, MaxHP = MaxHP, HP = HP, ATK = RealATK,
+        Card res = new Card(Data) {
+            Level = Level, MaxHP = MaxHP, ATK = RealATK,
             Abilities = Abilities == null ? null : new List<Ability>(Abilities),
             PostSummoninSickness = PostSummoninSickness, Freezed = Freezed,
             AttackedThisTurn = AttackedThisTurn, UsedSecondTurn = UsedSecondTurn,
             AbleToAttack = AbleToAttack
         };
+        res.SetHP(HP, true);
+        return res;
     }
     public void SaveState(GameSession session, string prefix)
     {
