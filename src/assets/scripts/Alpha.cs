@@ -744,6 +744,7 @@ namespace Alpha {
 
 				public void SaveCardLevel(CardData card, int val) {
 						DataRoot.SetInt32(string.Format("Cards.{0}.Lvl", (int)card.Type), val);
+						dirty = true;
 				}
 
 				public int LoadCardLevel(CardData card) {
@@ -752,6 +753,7 @@ namespace Alpha {
 
 				public void SaveCardCollected(CardData card, int val) {
 						DataRoot.SetInt32(string.Format("Cards.{0}.Count", (int)card.Type), val);
+						dirty = true;
 				}
 
 				public int LoadCardCollected(CardData card) {
@@ -760,6 +762,7 @@ namespace Alpha {
 
 				public void SetCardPlayed(CardData card) {
 						DataRoot.SetBoolean(string.Format("Cards.{0}.Played", (int)card.Type), true);
+						dirty = true;
 				}
 
 				public bool IsCardPlayed(CardData card) {
