@@ -45,7 +45,15 @@ public class CardsCollection
         c.Army = Army;
         if(_type == Type.Party)
         {
-            Cards.Add(c);
+            int slot = Cards.IndexOf(null);
+            if(slot < 0)
+            {
+                Cards.Add(c);
+            }
+            else
+            {
+                Cards[slot] = c;
+            }
             if(Army == null || Army.PartyView == null)
             {
                 return;
@@ -225,6 +233,10 @@ public class CardsCollection
         bool stealth;
         for (int i = 0; i < Cards.Count; i++)
         {
+            if(Cards[i] == null)
+            {
+                continue;
+            }
             stealth = false;
             for (int j = 0; j < Cards[i].Abilities.Count; j++)
             {
@@ -452,7 +464,7 @@ public class CardsCollection
                 Cards.Add(loaded);
                 if(Army == null || Army.HandView == null)
                 {
-                    return;
+                    continue;
                 }
                 CardView view = loaded.CreateView(forceUnlock: true);
                 if(!Army.IsPlayer)
@@ -466,7 +478,7 @@ public class CardsCollection
                 Cards[i] = loaded;
                 if(Army == null || Army.PartyView == null)
                 {
-                    return;
+                    continue;
                 }
                 CardView view = loaded.CreateView(true, restoreEffects: true, forceUnlock: true);
                 Army.PartyView.AddCard(i, view);
