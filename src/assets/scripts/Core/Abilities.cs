@@ -380,7 +380,7 @@ public static class Abilities
                         enemy.HandView.Sort();
                     if (card.Army.HandView != null)
                         card.Army.HandView.Sort();
-                    if (abilityData != null)
+                    if (pair != null)
                     {
                         time = Mathf.Max(time, 0.6f);
                         data.Add(Ability.ControlHH2, pair);
