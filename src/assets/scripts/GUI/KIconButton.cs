@@ -56,7 +56,9 @@ public class KIconButton : KSimpleButton {
 
 	    set {
 		    base.Color = value;
-		    Icon.Color = value;
+		    if(Icon != null) {
+			    Icon.Color = value;
+		    }
 	    }
     }
 }
