@@ -75,14 +75,14 @@ public class RadialRaysMesh : KGUI {
 
             int t = i * 9;
             triangles[t] = v;
-            triangles[t + 1] = v + 1;
-            triangles[t + 2] = v + 2;
+            triangles[t + 1] = v + 2;
+            triangles[t + 2] = v + 1;
             triangles[t + 3] = v + 1;
-            triangles[t + 4] = v + 3;
-            triangles[t + 5] = v + 4;
+            triangles[t + 4] = v + 4;
+            triangles[t + 5] = v + 3;
             triangles[t + 6] = v + 1;
-            triangles[t + 7] = v + 4;
-            triangles[t + 8] = v + 2;
+            triangles[t + 7] = v + 2;
+            triangles[t + 8] = v + 4;
         }
 
         _mesh.Clear();
