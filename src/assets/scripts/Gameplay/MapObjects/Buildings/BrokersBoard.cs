@@ -355,7 +355,8 @@ public class BrokersBoard : KGUI, IBackCatcher, IGameState
         {
             return;
         }
-        _moneyForSave = _income;
+        int collected = _income;
+        _moneyForSave += collected;
         _income = 0;
         Player.RealPlayer.BrokerLastUse = DateTime.Now;
         Player.RealPlayer.BrokerIncome = 0;
@@ -363,8 +364,8 @@ public class BrokersBoard : KGUI, IBackCatcher, IGameState
         SetCollectPositions();
         Action act = () =>
             {
-                GameSession.Current.Money += _moneyForSave;
-                _moneyForSave = 0;
+                GameSession.Current.Money += collected;
+                _moneyForSave -= collected;
             };
         MoneyPuff.Show(MoneyPuff.Types.Money, 3, _moneyPile[_moneyPile.Count - 1].transform.position,
             Gameplay.Instance.MoneyPositon, 0, act);
