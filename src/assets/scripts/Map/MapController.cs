@@ -412,7 +412,7 @@ public class MapController : MapObject
             }
         }
 
-        for (int i = 0; i < _missiles.Count; i++)
+        for (int i = _missiles.Count - 1; i >= 0; i--)
         {
             RemoveMissile(_missiles[i]);
         }
