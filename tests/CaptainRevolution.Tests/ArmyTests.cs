@@ -10,7 +10,7 @@ using Xunit;
 
 namespace CaptainRevolution.Tests
 {
-    // The army hall, cards and card battles (issue 9): each job driven through the player as a person would, then the
+    // The army hall, cards and card battles: each job driven through the player as a person would, then the
     // rules the battles rest on (damage, shields, healing, abilities, the AI's choice and the end of a battle).
     [Collection("Engine")]
     public class ArmyTests : PlayerTests

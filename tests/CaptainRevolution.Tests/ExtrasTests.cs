@@ -9,7 +9,7 @@ using Xunit;
 
 namespace CaptainRevolution.Tests
 {
-    // Issue 11: quests, achievements and leaderboards, tutorials, the avatar, sharing, notifications and statistics,
+    // Quests, achievements and leaderboards, tutorials, the avatar, sharing, notifications and statistics,
     // driven through the player as a person would; then the quest and achievement rules through the game's classes.
     [Collection("Engine")]
     public class ExtrasTests : PlayerTests

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace CaptainRevolution.Tests
 {
-    // The game itself (issue 7): the map, turns, questions, audience, reports, save and continue, the end. Driven through
+    // The game itself: the map, turns, questions, audience, reports, save and continue, the end. Driven through
     // the player as a person would; the rules under them through the game's own classes. A returning player: tutorials done.
     [Collection("Engine")]
     public class GameplayTests : PlayerTests

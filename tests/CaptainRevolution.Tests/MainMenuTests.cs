@@ -8,7 +8,7 @@ using Xunit;
 
 namespace CaptainRevolution.Tests
 {
-    // The main menu (issue 6), driven through the player as a person would: typed commands, then what the screen shows.
+    // The main menu, driven through the player as a person would: typed commands, then what the screen shows.
     [Collection("Engine")]
     public class MainMenuTests : PlayerTests
     {

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace CaptainRevolution.Tests
 {
-    // Regions, buildings, war and the brokers' board (issue 8), driven through the player as a person would:
+    // Regions, buildings, war and the brokers' board, driven through the player as a person would:
     // typed commands, then what the screen shows. The player is a returning one: the tutorials are done.
     [Collection("Engine")]
     public class RegionsTests : PlayerTests

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace CaptainRevolution.Tests
 {
-    // The black market, purchases, restoring them, rewarded videos and analytics (issue 10), driven through the player;
+    // The black market, purchases, restoring them, rewarded videos and analytics, driven through the player;
     // then the rules they rest on: the store's result codes and the offers' flags.
     [Collection("Engine")]
     public class StoreTests : PlayerTests
