@@ -57,7 +57,7 @@ public class ArmyHero : IUnit
 			this._active = value;
 			if (this._view != null)
 			{
-				this._view.Stroke.RunAction(new ActionOpacityTo((float)(value ? 1 : 0), 0.3f));
+				this._view.Stroke.RunAction(new ActionOpacityTo(value ? 1 : 0, 0.3f));
 			}
 		}
 	}

@@ -16,8 +16,8 @@ public class Bank : Building
 
 	public override BuildingParam GetInfo(out int count, out string info)
 	{
-		count = (int)(5f * (float)base.Level);
-		info = string.Format("{0}% → {1}%", 5f * (float)base.Level, 5f * (float)(base.Level + 1));
+		count = (int)(5f * base.Level);
+		info = string.Format("{0}% → {1}%", 5f * base.Level, 5f * (base.Level + 1));
 		return BuildingParam.Money;
 	}
 
@@ -27,6 +27,6 @@ public class Bank : Building
 		{
 			return value;
 		}
-		return Mathf.RoundToInt((float)value * (1f + 0.05f * (float)base.Level));
+		return Mathf.RoundToInt(value * (1f + 0.05f * base.Level));
 	}
 }

@@ -34,7 +34,7 @@ public class Building : ISerializable
 	{
 		get
 		{
-			return (int)(Mathf.Pow(2f, (float)(this.Level - 1)) * 500000f);
+			return (int)(Mathf.Pow(2f, this.Level - 1) * 500000f);
 		}
 	}
 
@@ -42,7 +42,7 @@ public class Building : ISerializable
 	{
 		get
 		{
-			return (int)(Mathf.Pow(2f, (float)(this.Level - 1)) * 50f);
+			return (int)(Mathf.Pow(2f, this.Level - 1) * 50f);
 		}
 	}
 

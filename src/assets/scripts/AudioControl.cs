@@ -46,7 +46,7 @@ public class AudioControl : KGUI
 		
 		if( SoundManager.Instance.MuteSfx )
 		{
-			_sfxButton.State = (KButton.States)SettingsButton.SettingsButtonStates.Checked;
+			_sfxButton.State = SettingsButton.SettingsButtonStates.Checked;
 		}
 		
 		//Music
@@ -69,7 +69,7 @@ public class AudioControl : KGUI
 		
 		if( SoundManager.Instance.MuteMusic )
 		{
-			_musicButton.State = (KButton.States)SettingsButton.SettingsButtonStates.Checked;
+			_musicButton.State = SettingsButton.SettingsButtonStates.Checked;
 		}
 		
 		_size = _sfxButton.Size;

@@ -23,7 +23,7 @@ public class DBGInfo : MonoBehaviour
         if (_framesCount < 10)
             return;
 
-        _text.text = string.Format("T: {0:0.000}\nFPS: {1:0.0}", _dt / _framesCount, (float)_framesCount / _dt);
+        _text.text = string.Format("T: {0:0.000}\nFPS: {1:0.0}", _dt / _framesCount, _framesCount / _dt);
         _dt = 0;
         _framesCount = 0;
     }

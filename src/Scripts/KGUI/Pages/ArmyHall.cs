@@ -765,7 +765,7 @@ public class ArmyHall : KGUI, IBackCatcher, IGameState
 		        {
 		            var attacker = activePlayer.Party[selectedAction.Source];
 		            var target = selectedAction.Target == -1 
-                        ? (IUnit) enemy.Hero
+                        ? enemy.Hero
 		                : (IUnit) enemy.Party[selectedAction.Target];
 		            DoAIHit(attacker, target);
 		        }

@@ -64,9 +64,9 @@ public class CardsBundleOffer : GameOffer
     _txt.Load();
     _txt.transform.parent = _back.transform;
     // at 110 - next symbol
-    _counter.transform.localPosition = new Vector3( ( (float)_txt.Size.x ) * -0.5f + 110, 41, -4 );
+    _counter.transform.localPosition = new Vector3( _txt.Size.x * -0.5f + 110, 41, -4 );
     // at 130 - margin
-    _txt.transform.localPosition = new Vector3( ( (float)_counter.Size.x ) * 0.5f + 130, 35, -4 );
+    _txt.transform.localPosition = new Vector3( _counter.Size.x * 0.5f + 130, 35, -4 );
 
     _button = new GameObject( "Button" ).AddComponent<DialogButton>();
     _button.Load( string.Empty, DialogButton.Resource.Stars, GameConst.GetCardsBundleCost( number ), null );

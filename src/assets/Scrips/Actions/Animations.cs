@@ -53,7 +53,7 @@ public static class Animations
     public static void BlowRight(IActionTarget target, float delay, float zOffset, Action callBack = null)
     {
         float dutarion = (1.0f + UnityEngine.Random.Range(0.0f, 0.5f));
-        target.RunAction(new ActionSequence(new ActionDelay(delay), new ActionUnion(new ActionRotateBy(new Vector3(0, 0, (float)UnityEngine.Random.Range(20, 60)), dutarion), new ActionPositionTo(new Vector3(Help.TargetScreenMax.x + 100, target.Position.y + (float)UnityEngine.Random.Range(-40, 40), zOffset), dutarion)), new ActionCallFunc(arg =>
+        target.RunAction(new ActionSequence(new ActionDelay(delay), new ActionUnion(new ActionRotateBy(new Vector3(0, 0, UnityEngine.Random.Range(20, 60)), dutarion), new ActionPositionTo(new Vector3(Help.TargetScreenMax.x + 100, target.Position.y + (float)UnityEngine.Random.Range(-40, 40), zOffset), dutarion)), new ActionCallFunc(arg =>
                 {
                     if (callBack != null)
                         callBack();
@@ -162,7 +162,7 @@ public static class Animations
         });
     }
 
-    public static void VerticalFlipIn(IActionTarget target, float? delay = (float?)null, Action callBack = null, float scale = 1.0f)
+    public static void VerticalFlipIn(IActionTarget target, float? delay = null, Action callBack = null, float scale = 1.0f)
     {
         target.Scale = new Vector3(0.0f, scale, scale);
         target.RunAction(new ActionSequence(new ActionDelay(delay != null ? (float)delay : UnityEngine.Random.Range(0.0f, 0.3f)), new ActionEaseExponentialOut(new ActionScaleTo(new Vector3(scale, scale, scale), 0.3f, Axes.All)), new ActionCallFunc(arg =>
@@ -172,7 +172,7 @@ public static class Animations
                 })));
     }
 
-    public static void VerticalFlipOut(IActionTarget target, float? delay = (float?)null, string sound = null, Action callBack = null)
+    public static void VerticalFlipOut(IActionTarget target, float? delay = null, string sound = null, Action callBack = null)
     {
         float scale = target.Scale.y;
         target.RunAction(new ActionSequence(new ActionDelay(delay != null ? (float)delay : UnityEngine.Random.Range(0.0f, 0.5f)), new ActionCallFunc(arg =>

@@ -37,7 +37,7 @@ public class MapClouds : MapObject
 	#region Private members
 	private float GetRandomDelay()
 	{
-		return 10f + ((float) Help.Random.Next(0, 1001)) / 100f;
+		return 10f + Help.Random.Next(0, 1001) / 100f;
 	}
 
 	private float GetRandomDistance(int min = 800)

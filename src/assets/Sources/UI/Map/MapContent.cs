@@ -67,7 +67,7 @@ public class MapContent : MonoBehaviour
 		if (transform.parent != null)
 		{
 			// Configure the gameobject for content
-			GameObject content = (transform.parent as Transform).gameObject;
+			GameObject content = transform.parent.gameObject;
 			content.transform.localPosition = new Vector3(Help.TargetScreenZero.x, Help.TargetScreenZero.y, content.transform.localPosition.z);
 
 

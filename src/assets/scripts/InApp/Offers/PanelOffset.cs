@@ -9,7 +9,7 @@ public class PanelOffset : KGUI
 	{
 		get
 		{
-			return new Vector2(0.0f, (float)Height);
+			return new Vector2(0.0f, Height);
 		}
 		set
 		{
