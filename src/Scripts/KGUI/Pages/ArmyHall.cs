@@ -960,8 +960,8 @@ public class ArmyHall : KGUI, IBackCatcher, IGameState
 		{
 			_activeCard = card;
 			_activeCard.transform.position = card.transform.position;
-			_activeCard.transform.Translate(0f, 0f, -15f);
-			_activeCard.RunAction(new ActionEaseExponentialOut(new ActionUnion(new ActionRotateTo(Vector3.zero, 0.2f), new ActionScaleTo(1.2f, 0.2f))));
+			_activeCard.transform.Translate(0f, 0f, -DRAG_Z_OFFSET);
+			_activeCard.RunAction(new ActionEaseExponentialOut(new ActionUnion(new ActionRotateTo(Vector3.zero, 0.2f), new ActionScaleTo(CARD_DRAG_SCALE, 0.2f))));
 		}
 		
 		_activeCard.transform.localPosition += delta;
@@ -978,8 +978,8 @@ public class ArmyHall : KGUI, IBackCatcher, IGameState
 		{
 			_activeCard = card.Card.Clone().CreateView(false, true);
 			_activeCard.transform.position = card.transform.position;
-			_activeCard.transform.Translate(0f, 0f, -15f);
-			_activeCard.RunAction(new ActionEaseExponentialOut(new ActionScaleTo(1.2f, 0.2f)));
+			_activeCard.transform.Translate(0f, 0f, -DRAG_Z_OFFSET);
+			_activeCard.RunAction(new ActionEaseExponentialOut(new ActionScaleTo(CARD_DRAG_SCALE, 0.2f)));
 		}
 		
 		_activeCard.transform.Translate(delta);
