@@ -31,7 +31,7 @@ public class UnlockCardControl : DialogPage
         base.Load();
 
         _back = new GameObject("Background").AddComponent<KSprite>();
-        _back.Layer = 8;
+        _back.Layer = Dialog.LAYER;
         _back.Load("Atlases/PromotionDialogs/PromotionDialogs", "back");
         _back.transform.parent = transform;
         _back.transform.localPosition = Vector3.zero;
@@ -39,7 +39,7 @@ public class UnlockCardControl : DialogPage
 
         _close = new GameObject("CloseButton").AddComponent<KSpriteButton>();
         _close.transform.parent = _back.transform;
-        _close.Layer = 8;
+        _close.Layer = Dialog.LAYER;
         _close.NormalColor = Color.black;
         _close.PressedColor = Color.white;
         _close.CollectionPath = "Atlases/Gameplay/Gameplay";
@@ -52,7 +52,7 @@ public class UnlockCardControl : DialogPage
         };
 
         _rays = RadialRaysMesh.Create();
-        _rays.gameObject.layer = 8;
+        _rays.gameObject.layer = Dialog.LAYER;
         _rays.transform.parent = _back.transform;
         _rays.transform.localPosition = new Vector3(0, 90, -0.1f);
         _rays.RayLenght = _size.x * 0.5f;
@@ -62,13 +62,13 @@ public class UnlockCardControl : DialogPage
         _rays.RunAction(new ActionRepeatForever(new ActionRotateBy(new Vector3(0f, 0f, -90f), 2.5f)));
         
         _card = new GameObject("card").AddComponent<CardView>();
-        _card.Layer = 8;
+        _card.Layer = Dialog.LAYER;
         _card.Load(faction, true);
         _card.transform.parent = _back.transform;
         _card.transform.localPosition = Help.Translate(_rays.transform.localPosition, 0f, 0f, -0.1f);
 
         KText text = new GameObject("captionText").AddComponent<KText>();
-        text.gameObject.layer = 8;
+        text.gameObject.layer = Dialog.LAYER;
         text.transform.parent = _back.transform;
         text.transform.localPosition = new Vector3(0f, -122f, -0.2f);
         text.FontPath = "Fonts/Rodchenko";
@@ -77,7 +77,7 @@ public class UnlockCardControl : DialogPage
         text.Text = LangLibrary.GetText("UnlockCardDialog.Text");
 
         _button = new GameObject("Stars").AddComponent<DialogButton>();
-        _button.Layer = 8;
+        _button.Layer = Dialog.LAYER;
         _button.transform.parent = _back.transform;
         _button.transform.localPosition = new Vector3(0f, -255f, -0.2f);        
         _button.Load(LangLibrary.GetText("UnlockCardDialog.Unlock"), DialogButton.Resource.Stars, 100);
@@ -100,7 +100,7 @@ public class UnlockCardControl : DialogPage
          _back.transform.localPosition = new Vector3(0, 100);
 
         _moreCards = new GameObject("moreCards").AddComponent<KSlicedButtonEx>();
-        _moreCards.Layer = 8;
+        _moreCards.Layer = Dialog.LAYER;
         _moreCards.transform.parent = transform;
         _moreCards.transform.localPosition = new Vector3(0f, -_back.Size.y * 0.5f, -0.05f);
         _moreCards.CollectionPath = "Atlases/Dialogs/Dialogs";
@@ -116,7 +116,7 @@ public class UnlockCardControl : DialogPage
         };
 
         KText text = new GameObject("text").AddComponent<KText>();
-        text.gameObject.layer = 8;
+        text.gameObject.layer = Dialog.LAYER;
         text.transform.parent = _moreCards.transform;
         text.transform.localPosition = new Vector3(140f, 22f, -0.2f);
         text.FontPath = "Fonts/Rodchenko";
@@ -125,7 +125,7 @@ public class UnlockCardControl : DialogPage
         text.Text = LangLibrary.GetText("UnlockCardDialog.Unlock").ToUpper();
 
         text = new GameObject("text").AddComponent<KText>();
-        text.gameObject.layer = 8;
+        text.gameObject.layer = Dialog.LAYER;
         text.transform.parent = _moreCards.transform;
         text.transform.localPosition = new Vector3(140f, -15f, -0.2f);
         text.FontPath = "Fonts/Rodchenko";
@@ -149,7 +149,7 @@ public class UnlockCardControl : DialogPage
 
             _cards[n] = new GameObject("card").AddComponent<KSprite>();
             _cards[n].Load("Atlases/Cards/Cards", "Back");
-            _cards[n].Layer = 8;
+            _cards[n].Layer = Dialog.LAYER;
             _cards[n].transform.parent = _moreCards.transform;
             _cards[n].transform.localScale = new Vector3(0f, 0.6f, 0.6f);
             _cards[n].transform.localPosition = shift + new Vector3(Mathf.Cos(a) * r, Mathf.Sin(a) * r, -0.01f * n);
@@ -164,12 +164,12 @@ public class UnlockCardControl : DialogPage
     {
         _mark = new GameObject("mark").AddComponent<KSprite>();
         _mark.Load("Atlases/PromotionDialogs/PromotionDialogs", "line");
-        _mark.Layer = 8;
+        _mark.Layer = Dialog.LAYER;
         _mark.transform.parent = _moreCards.transform;
         _mark.transform.localPosition = new Vector3(4f, -85f, -1f);
 
         KText text = new GameObject("text").AddComponent<KText>();
-        text.gameObject.layer = 8;
+        text.gameObject.layer = Dialog.LAYER;
         text.transform.parent = _mark.transform;
         text.transform.localPosition = new Vector3(0f, -3f, -0.1f);
         text.transform.localRotation = Quaternion.Euler(0f, 0f, 5f);

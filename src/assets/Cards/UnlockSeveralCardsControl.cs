@@ -16,7 +16,7 @@ public class UnlockSeveralCardsControl: DialogPage
         base.Load();
 
         KSprite back = new GameObject("Background").AddComponent<KSprite>();
-        back.Layer = 8;
+        back.Layer = Dialog.LAYER;
         back.Load("Atlases/PromotionDialogs/PromotionDialogs", "back");
         back.transform.parent = transform;
         back.transform.localPosition = Vector3.zero;
@@ -25,7 +25,7 @@ public class UnlockSeveralCardsControl: DialogPage
 
         KSpriteButton close = new GameObject("CloseButton").AddComponent<KSpriteButton>();
         close.transform.parent = transform;
-        close.Layer = 8;
+        close.Layer = Dialog.LAYER;
         close.NormalColor = Color.black;
         close.PressedColor = Color.white;
         close.CollectionPath = "Atlases/Gameplay/Gameplay";
@@ -38,14 +38,14 @@ public class UnlockSeveralCardsControl: DialogPage
         };
 
         KSprite caption = new GameObject("caption").AddComponent<KSprite>();
-        caption.Layer = 8;
+        caption.Layer = Dialog.LAYER;
         caption.transform.parent = transform;
         caption.Load("Atlases/PromotionDialogs/PromotionDialogs", "capture");
         caption.Color = Color.yellow;
         caption.transform.localPosition = new Vector3(0f, 0f, -0.4f);        
 
         Alpha.TextLabelEx captionText = new GameObject("captionText").AddComponent<Alpha.TextLabelEx>();
-        captionText.gameObject.layer = 8;
+        captionText.gameObject.layer = Dialog.LAYER;
         captionText.transform.parent = caption.transform;
         captionText.transform.localPosition = new Vector3(0f, 6f, -4f);
         captionText.Skew = new Vector2(0f, 0.12f);
@@ -55,25 +55,25 @@ public class UnlockSeveralCardsControl: DialogPage
         captionText.Text = LangLibrary.GetText("Offer.UnlockMoreCards.Caption").ToUpper();
 
         KSprite art = new GameObject("art").AddComponent<KSprite>();
-        art.gameObject.layer = 8;
+        art.gameObject.layer = Dialog.LAYER;
         art.Load("Atlases/PromotionDialogs/PromotionDialogs", "moreCardsPicture");
         art.transform.parent = transform;
         art.transform.localPosition = new Vector3(0f, 0f, -0.3f);
 
         art = new GameObject("bell").AddComponent<KSprite>();
-        art.gameObject.layer = 8;
+        art.gameObject.layer = Dialog.LAYER;
         art.Load("Atlases/PromotionDialogs/PromotionDialogs", "bell");
         art.transform.parent = transform;
         art.transform.localPosition = new Vector3(-188f, -48f, -0.5f);        
 
         art = new GameObject("cards").AddComponent<KSprite>();
-        art.gameObject.layer = 8;
+        art.gameObject.layer = Dialog.LAYER;
         art.Load("Atlases/PromotionDialogs/PromotionDialogs", "flyingCards");
         art.transform.parent = transform;
         art.transform.localPosition = new Vector3(0f, 160f, -0.6f);
 
         Alpha.TextLabelEx text = new GameObject("text").AddComponent<Alpha.TextLabelEx>();
-        text.gameObject.layer = 8;
+        text.gameObject.layer = Dialog.LAYER;
         text.transform.parent = transform;
         text.transform.localPosition = new Vector3(0, -100f, -4f);
         text.Skew = new Vector2(0f, 0.12f);
@@ -83,7 +83,7 @@ public class UnlockSeveralCardsControl: DialogPage
         text.Text = string.Format(LangLibrary.GetNumeral(10, "Offer.UnlockMoreCards.Label"), 10);
 
         _timerText = new GameObject("timer").AddComponent<KText>();
-        _timerText.gameObject.layer = 8;
+        _timerText.gameObject.layer = Dialog.LAYER;
         _timerText.FontPath = "Fonts/Rodchenko";
         _timerText.FontSize = 22;
         _timerText.Color = Color.white;
@@ -98,13 +98,13 @@ public class UnlockSeveralCardsControl: DialogPage
         {
             isSale = true;
             art = new GameObject("mark").AddComponent<KSprite>();
-            art.gameObject.layer = 8;
+            art.gameObject.layer = Dialog.LAYER;
             art.Load("Atlases/PromotionDialogs/PromotionDialogs", "mark");
             art.transform.parent = transform;
             art.transform.localPosition = new Vector3(-172f, -155f, -0.1f);
 
             KText markText = new GameObject("markText").AddComponent<KText>();
-            markText.gameObject.layer = 8;
+            markText.gameObject.layer = Dialog.LAYER;
             markText.FontPath = "Fonts/Rodchenko";
             markText.FontSize = 26;
             markText.Color = Color.black;
@@ -135,7 +135,7 @@ public class UnlockSeveralCardsControl: DialogPage
                 );
         }
         _iap.ClickSfx = Resources.Load<AudioClip>("Audio/SFX/10_cards_confirm_button");
-        _iap.Layer = 8;
+        _iap.Layer = Dialog.LAYER;
         _iap.transform.parent = transform;
         _iap.transform.localPosition = new Vector3(0, -220f, -0.1f);
         _iap.OfferResult += (GameOffer offer, GameOfferResultCode result) => {

@@ -26,7 +26,7 @@ public class WaitingDialog : BaseAnimationDialog
         Size = new Vector2(Help.ScreenSize.x * 0.95f, 500f);
 
         _back = new GameObject("Back").AddComponent<KSlicedSprite>();
-        _back.Layer = 8;
+        _back.Layer = Dialog.LAYER;
         _back.transform.parent = transform;
         _back.transform.localPosition = Vector3.zero;
         _back.Load("Atlases/Gameplay/Gameplay", "DialogBack");
@@ -35,7 +35,7 @@ public class WaitingDialog : BaseAnimationDialog
         _back.Size = Size;
 
         _text = new GameObject("Test").AddComponent<KText>();
-        _text.gameObject.layer = 8;
+        _text.gameObject.layer = Dialog.LAYER;
         _text.FontPath = "Fonts/MyriadPro";
         _text.FontSize = 30;
         _text.MaxWidth = Size.x * 0.9f;
@@ -63,7 +63,7 @@ public class WaitingDialog : BaseAnimationDialog
         _button.NormalColor = Palette.LightGreen;
         _button.TextColor = Palette.AlmostBlack;
         _button.Load();
-        _button.Layer = 8;
+        _button.Layer = Dialog.LAYER;
         _button.Size = new Vector2(250, 80);
         _button.gameObject.SetActive(false);
         _button.OnPressed += (sender, args) =>

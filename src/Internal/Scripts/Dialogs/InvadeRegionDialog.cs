@@ -16,7 +16,7 @@ public class InvadeRegionDialog : PopupDialog
         ArmyHeroView view = new GameObject("Rival").AddComponent<ArmyHeroView>();
         view.transform.parent = dialog.Back.transform;
         view.transform.localPosition = new Vector3(0, 260, -1.5f);
-        view.Layer = 8;
+        view.Layer = Dialog.LAYER;
         view.SortingOrder = 1;
         view.Load(hero, region);
         view.HpText.transform.Translate(0, 0, -4);

@@ -98,7 +98,7 @@ public class MapRegionInfo : Dialog {
 
 		_title = new GameObject("Title").AddComponent<KText>();
 		_title.transform.parent = parent;
-		_title.Layer = 8;
+		_title.Layer = Dialog.LAYER;
 		_title.transform.localPosition = new Vector3(halfSize.x - offsetX, halfSize.y - 40, -4);
 		_title.FontPath = "Fonts/Rodchenko";
 		_title.HorizontalAlignment = TextLabel.HorizontalAlignment.Right;
@@ -236,7 +236,7 @@ public class MapRegionInfo : Dialog {
 			_lArrow.Color = Palette.WhiteTransparent;
 		}
 
-		RuntimeTools.SetLayer(gameObject, 8, true);
+		RuntimeTools.SetLayer(gameObject, Dialog.LAYER, true);
 		transform.localPosition = Help.ScreenCenter;
 		_pinEndPosition = _pin.transform.position;
 	}
@@ -327,7 +327,7 @@ public class MapRegionInfo : Dialog {
 		_reportTable.Create(Region, false, values);
 		_reportTable.ActiveUpdates = -1;
 
-		RuntimeTools.SetLayer(_reportTable.gameObject, 8, true);
+		RuntimeTools.SetLayer(_reportTable.gameObject, Dialog.LAYER, true);
 	}
 
 	#region Dialog

@@ -77,10 +77,10 @@ public class BlackMarketDialog : BaseAnimationDialog
 
         openSfx = SoundManager.Instance.GetClip("Audio/SFX/click_shop");
 
-        gameObject.layer = 8;
+        gameObject.layer = Dialog.LAYER;
 
         _capony = new GameObject("Capony").AddComponent<KSprite>();
-        _capony.gameObject.layer = 8;
+        _capony.gameObject.layer = Dialog.LAYER;
         _capony.Load("Atlases/Gameplay/Gameplay", "Capony");
         _capony.transform.parent = this.transform;
         _size.x = _capony.Size.x;
@@ -96,13 +96,13 @@ public class BlackMarketDialog : BaseAnimationDialog
 
         _back = new GameObject("Back").AddComponent<KSlicedSprite>();
         _back.transform.parent = this.transform;
-        _back.gameObject.layer = 8;
+        _back.gameObject.layer = Dialog.LAYER;
         _back.Load("Atlases/Gameplay/Gameplay", "DialogBack");
         _back.SetBorder(0.5f, 0.5f, 0.5f, 0.5f);
         _back.Color = Palette.Red;
 
         _closeButton = new GameObject("CloseButton").AddComponent<KSpriteButton>();
-        _closeButton.gameObject.layer = 8;
+        _closeButton.gameObject.layer = Dialog.LAYER;
         _closeButton.CollectionPath = "Atlases/Gameplay/Gameplay";
         _closeButton.NormalSpritePath = "CloseButton";
         _closeButton.NormalColor = Color.white;
@@ -295,7 +295,7 @@ class BlackMarketGoodsPage : StackPanel, IBlackMarketPage
 
     public override void Load()
     {
-        Layer = 8;
+        Layer = Dialog.LAYER;
         ZOffset = -0.1f;
         Offset = 0;
 
@@ -578,7 +578,7 @@ class BlackMarketWaitingPage : KGUI, IBlackMarketPage
         base.Load();
 
         _text = new GameObject("Test").AddComponent<KText>();
-        _text.gameObject.layer = 8;
+        _text.gameObject.layer = Dialog.LAYER;
         _text.FontPath = "Fonts/MyriadPro";
         _text.FontSize = 30;
         _text.MaxWidth = Size.x * .9f;

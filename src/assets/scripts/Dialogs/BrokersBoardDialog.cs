@@ -31,12 +31,12 @@ public class BrokersBoardDialog : BaseAnimationDialog
 
     void Load(BrokersBoard.Level current, BrokersBoard.Level next)
     {
-        gameObject.layer = 8;
+        gameObject.layer = Dialog.LAYER;
 
         _back = new GameObject("Back").AddComponent<KSlicedSprite>();
         _back.transform.parent = transform;
         _back.transform.localPosition = new Vector3(0, 0, 0);
-        _back.gameObject.layer = 8;
+        _back.gameObject.layer = Dialog.LAYER;
         _back.Load("Atlases/Gameplay/Gameplay", "DialogBack");
         _back.SetBorder(0.5f, 0.5f, 0.5f, 0.5f);
         _back.Size = new Vector2(560, 560);
@@ -44,7 +44,7 @@ public class BrokersBoardDialog : BaseAnimationDialog
         _title = new GameObject("Title").AddComponent<KText>();
         _title.transform.parent = _back.transform;
         _title.transform.position = new Vector3(0, 172, -1);
-        _title.Layer = 8;
+        _title.Layer = Dialog.LAYER;
         _title.FontPath = "Fonts/Rodchenko";
         _title.FontSize = 26;
         _title.Color = Palette.AlmostBlack;
@@ -63,14 +63,14 @@ public class BrokersBoardDialog : BaseAnimationDialog
         _innerBack = new GameObject("InnerBack").AddComponent<KSlicedSprite>();
         _innerBack.transform.parent = _back.transform;
         _innerBack.transform.localPosition = new Vector3(0, 18, -0.01f);
-        _innerBack.gameObject.layer = 8;
+        _innerBack.gameObject.layer = Dialog.LAYER;
         _innerBack.Load("Atlases/Gameplay/Gameplay", "BrokerUpgradeBack");
         _innerBack.SetBorder(0.5f, 0.5f, 0.5f, 0.5f);
         _innerBack.Size = new Vector2(475, 140);
 
         _circle = new GameObject("LevelBack").AddComponent<KSprite>();
         _circle.transform.parent = _innerBack.transform;
-        _circle.Layer = 8;
+        _circle.Layer = Dialog.LAYER;
         _circle.transform.localPosition = new Vector3(0, 70, -0.01f);
         _circle.transform.localScale = new Vector3(0.7f, 0.7f, 0.7f);
         _circle.Color = Palette.Red;
@@ -79,7 +79,7 @@ public class BrokersBoardDialog : BaseAnimationDialog
         _currentLvl = new GameObject("Text").AddComponent<KText>();
         _currentLvl.transform.parent = _circle.transform;
         _currentLvl.transform.localPosition = new Vector3(0, -3, -1);
-        _currentLvl.Layer = 8;
+        _currentLvl.Layer = Dialog.LAYER;
         _currentLvl.FontPath = "Fonts/Rodchenko";
         _currentLvl.FontSize = 30;
         _currentLvl.Color = Color.white;
@@ -88,7 +88,7 @@ public class BrokersBoardDialog : BaseAnimationDialog
 
         _stats = new GameObject("Stats").AddComponent<KText>();
         _stats.transform.parent = _innerBack.transform;
-        _stats.Layer = 8;
+        _stats.Layer = Dialog.LAYER;
         _stats.transform.localPosition = new Vector3(-217, -10, -2);
         _stats.FontPath = "Fonts/MyriadPro";
         _stats.FontSize = 27;
@@ -99,7 +99,7 @@ public class BrokersBoardDialog : BaseAnimationDialog
 
         _nextStats = new GameObject("NewStats").AddComponent<KText>();
         _nextStats.transform.parent = _innerBack.transform;
-        _nextStats.Layer = 8;
+        _nextStats.Layer = Dialog.LAYER;
         _nextStats.transform.localPosition = new Vector3(90, -10, -2);
         _nextStats.FontPath = "Fonts/MyriadPro";
         _nextStats.FontSize = 27;
@@ -124,7 +124,7 @@ public class BrokersBoardDialog : BaseAnimationDialog
 
         _upgradeButton = new GameObject("Yes").AddComponent<DialogButton>();
         _upgradeButton.transform.parent = _back.transform;
-        _upgradeButton.Layer = 8;
+        _upgradeButton.Layer = Dialog.LAYER;
         _upgradeButton.transform.localPosition = new Vector3(0, -142f, -0.01f);
         _upgradeButton.OnPressed += delegate
         {
@@ -135,7 +135,7 @@ public class BrokersBoardDialog : BaseAnimationDialog
         _closeButton = new GameObject("CloseButton").AddComponent<KSpriteButton>();
         _closeButton.transform.parent = _back.transform;
         _closeButton.transform.localPosition = new Vector3(226, 222, -0.01f);
-        _closeButton.gameObject.layer = 8;
+        _closeButton.gameObject.layer = Dialog.LAYER;
         _closeButton.CollectionPath = "Atlases/Gameplay/Gameplay";
         _closeButton.NormalSpritePath = "CloseButton";
         _closeButton.NormalColor = Palette.Gray;

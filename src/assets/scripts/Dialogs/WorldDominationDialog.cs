@@ -37,13 +37,13 @@ public class WorldDominationDialog : BaseAnimationDialog {
 	}
 	
 	public override void Load() {
-		gameObject.layer = 8;
+		gameObject.layer = Dialog.LAYER;
 		
 		float width = Help.ScreenSize.x * 0.9f;
 		
 		_back = new GameObject("Back").AddComponent<KSlicedSprite>();
 		_back.transform.parent = transform;
-		_back.gameObject.layer = 8;
+		_back.gameObject.layer = Dialog.LAYER;
 		_back.Color = Palette.Rate;
 		_back.Load("Atlases/Dialogs/Dialogs", "RedBack");
 		_back.SetBorder(0.5f, 0.5f, 0.5f, 0.5f);
@@ -51,7 +51,7 @@ public class WorldDominationDialog : BaseAnimationDialog {
 		_panel = new GameObject("Panel").AddComponent<StackPanel>();
 		_panel.transform.parent = _back.transform;
 		_panel.transform.localPosition = new Vector3(0, 0, -0.1f);
-		_panel.Layer = 8;
+		_panel.Layer = Dialog.LAYER;
 		_panel.Margin = TOP_BOTTON_MARGIN;
 		_panel.Offset = 40;
 		_panel.ZOffset = -0.02f;
@@ -120,7 +120,7 @@ public class WorldDominationDialog : BaseAnimationDialog {
 		//close button
 		_close = new GameObject("CloseButton").AddComponent<KSpriteButton>();
 		_close.transform.parent = _back.transform;
-		_close.gameObject.layer = 8;
+		_close.gameObject.layer = Dialog.LAYER;
 		_close.CollectionPath = "Atlases/Gameplay/Gameplay";
 		
 		_close.NormalSpritePath = "CloseButton";

@@ -53,12 +53,12 @@ public class AvatarDialog : BaseAnimationDialog
         for (int i = 0; i < AvatarParts.Top.Length; i++)
         {
             _topElements[i] = new GameObject(AvatarParts.Top[i]).AddComponent<KSprite>();
-            _topElements[i].Layer = 8;
+            _topElements[i].Layer = Dialog.LAYER;
             _topElements[i].Load("Atlases/Gameplay/Gameplay", AvatarParts.Top[i]);
         }
 
         _back = new GameObject("Back").AddComponent<KSlicedSprite>();
-        _back.Layer = 8;
+        _back.Layer = Dialog.LAYER;
         _back.transform.parent = transform;
         _back.transform.localPosition = new Vector3(0, 0, -0.1f);
         _back.Load("Atlases/Gameplay/Gameplay", "DialogBack");
@@ -66,7 +66,7 @@ public class AvatarDialog : BaseAnimationDialog
         _back.Size = new Vector2(Help.ScreenSize.x * 0.95f, 900);
 
         _title = new GameObject("Title").AddComponent<KText>();
-        _title.Layer = 8;
+        _title.Layer = Dialog.LAYER;
         _title.transform.parent = _back.transform;
         _title.transform.localPosition = new Vector3(0, _back.Size.y * 0.5f - 60, -4);
         _title.FontPath = "Fonts/Rodchenko";
@@ -77,7 +77,7 @@ public class AvatarDialog : BaseAnimationDialog
 
         _items = new GameObject("Menu").AddComponent<CarrouselMenu>();
         _items.transform.parent = _back.transform;
-        _items.Layer = 8;
+        _items.Layer = Dialog.LAYER;
         _items.transform.localPosition = new Vector3(0, 220, -1);
         _items.ColliderSize = new Vector2(Help.TargetScreenSize.x, 200);
         _items.DistanceStep = 180;
@@ -105,7 +105,7 @@ public class AvatarDialog : BaseAnimationDialog
         _items.SetSelection(_top);
 
         var mask = (GameObject)GameObject.Instantiate((GameObject)Resources.Load("Prefabs/Mask"));
-        mask.layer = 8;
+        mask.layer = Dialog.LAYER;
         mask.transform.parent = _items.transform.parent;
         mask.transform.localScale = new Vector3(1000, 300, 0.8f);
         mask.transform.localPosition = _items.transform.localPosition + new Vector3(_back.Size.x + mask.transform.localScale.x, 0, 0) * 0.5f - new Vector3(16, 0, 0);
@@ -117,26 +117,26 @@ public class AvatarDialog : BaseAnimationDialog
         _rightArrow = new GameObject("RightArrow").AddComponent<KSprite>();
         _rightArrow.transform.parent = _items.transform;
         _rightArrow.transform.localPosition = new Vector3(260, 0, 0.9f);
-        _rightArrow.Layer = 8;
+        _rightArrow.Layer = Dialog.LAYER;
         _rightArrow.Load("Atlases/Dialogs/Dialogs", "Arrow");
 
         _leftArrow = new GameObject("LeftArrow").AddComponent<KSprite>();
         _leftArrow.transform.parent = _items.transform;
         _leftArrow.transform.localPosition = new Vector3(-260, 0, 0.9f);
-        _leftArrow.Layer = 8;
+        _leftArrow.Layer = Dialog.LAYER;
         _leftArrow.Load("Atlases/Dialogs/Dialogs", "Arrow");
         _leftArrow.Sprite.FlipX = true;
 
         _faceBack = new GameObject("FaceBack").AddComponent<KSprite>();
         _faceBack.transform.parent = _items.transform;
         _faceBack.transform.localPosition = new Vector3(0, 0, 0.1f);
-        _faceBack.Layer = 8;
+        _faceBack.Layer = Dialog.LAYER;
         _faceBack.Load("Atlases/Dialogs/Dialogs", "AvatarBack");
 
         _face = new GameObject("Face").AddComponent<KSprite>();
         _face.transform.parent = _faceBack.transform;
         _face.transform.localPosition = new Vector3(0, 0, -0.1f);
-        _face.Layer = 8;
+        _face.Layer = Dialog.LAYER;
         _face.Load("Atlases/Gameplay/Gameplay", "Face");
         _face.Color = Palette.SkinColors[0];
 
@@ -144,7 +144,7 @@ public class AvatarDialog : BaseAnimationDialog
         for (int i = 0; i < AvatarParts.Center.Length; i++)
         {
             _centerElements[i] = new GameObject(AvatarParts.Center[i]).AddComponent<KSprite>();
-            _centerElements[i].Layer = 8;
+            _centerElements[i].Layer = Dialog.LAYER;
             _centerElements[i].Load("Atlases/Gameplay/Gameplay", AvatarParts.Center[i]);
             _centerElements[i].transform.parent = _face.transform;
             _centerElements[i].transform.localPosition = new Vector3(0, 0, -0.3f);
@@ -156,7 +156,7 @@ public class AvatarDialog : BaseAnimationDialog
         for (int i = 0; i < AvatarParts.Bottom.Length; i++)
         {
             _bottomElements[i] = new GameObject(AvatarParts.Bottom[i]).AddComponent<KSprite>();
-            _bottomElements[i].Layer = 8;
+            _bottomElements[i].Layer = Dialog.LAYER;
             _bottomElements[i].Load("Atlases/Gameplay/Gameplay", AvatarParts.Bottom[i]);
             _bottomElements[i].transform.parent = _face.transform;
             _bottomElements[i].transform.localPosition = new Vector3(0, 0, -0.1f);
@@ -166,7 +166,7 @@ public class AvatarDialog : BaseAnimationDialog
 
         _topButton = new GameObject("TopButton").AddComponent<KSpriteButton>();
         _topButton.transform.parent = _back.transform;
-        _topButton.Layer = 8;
+        _topButton.Layer = Dialog.LAYER;
         _topButton.CollectionPath = "Atlases/Dialogs/Dialogs";
         _topButton.NormalSpritePath = "PartBack";
         _topButton.NormalColor = Palette.LightYellow;
@@ -175,7 +175,7 @@ public class AvatarDialog : BaseAnimationDialog
         var icon = new GameObject("Icon").AddComponent<KSprite>();
         icon.transform.parent = _topButton.transform;
         icon.transform.localPosition = new Vector3(0, 10, -0.1f);
-        icon.Layer = 8;
+        icon.Layer = Dialog.LAYER;
         icon.Load("Atlases/Dialogs/Dialogs", "TopIcon");
 
         _topButton.OnPressed += (sender, e) =>
@@ -185,7 +185,7 @@ public class AvatarDialog : BaseAnimationDialog
 
         _centerButton = new GameObject("CenterButton").AddComponent<KSpriteButton>();
         _centerButton.transform.parent = _back.transform;
-        _centerButton.Layer = 8;
+        _centerButton.Layer = Dialog.LAYER;
         _centerButton.CollectionPath = "Atlases/Dialogs/Dialogs";
         _centerButton.NormalSpritePath = "PartBack";
         _centerButton.Load();
@@ -193,7 +193,7 @@ public class AvatarDialog : BaseAnimationDialog
         icon = new GameObject("Icon").AddComponent<KSprite>();
         icon.transform.parent = _centerButton.transform;
         icon.transform.localPosition = new Vector3(0, 10, -0.1f);
-        icon.Layer = 8;
+        icon.Layer = Dialog.LAYER;
         icon.Load("Atlases/Dialogs/Dialogs", "CenterIcon");
 
         _centerButton.OnPressed += (sender, e) =>
@@ -203,7 +203,7 @@ public class AvatarDialog : BaseAnimationDialog
 
         _bottomButton = new GameObject("BottomButton").AddComponent<KSpriteButton>();
         _bottomButton.transform.parent = _back.transform;
-        _bottomButton.Layer = 8;
+        _bottomButton.Layer = Dialog.LAYER;
         _bottomButton.CollectionPath = "Atlases/Dialogs/Dialogs";
         _bottomButton.NormalSpritePath = "PartBack";
         _bottomButton.Load();
@@ -211,7 +211,7 @@ public class AvatarDialog : BaseAnimationDialog
         icon = new GameObject("Icon").AddComponent<KSprite>();
         icon.transform.parent = _bottomButton.transform;
         icon.transform.localPosition = new Vector3(0, 10, -0.1f);
-        icon.Layer = 8;
+        icon.Layer = Dialog.LAYER;
         icon.Load("Atlases/Dialogs/Dialogs", "BottomIcon");
 
         _bottomButton.OnPressed += (sender, e) =>
@@ -230,7 +230,7 @@ public class AvatarDialog : BaseAnimationDialog
             _skinColorButtons[i] = new GameObject("Color" + i).AddComponent<KSpriteButton>();
             _skinColorButtons[i].transform.parent = _back.transform;
             _skinColorButtons[i].transform.localPosition = new Vector3((_skinColorButtons.Length - 1) * skinOffset * -0.5f + i * skinOffset, -130, -0.1f);
-            _skinColorButtons[i].Layer = 8;
+            _skinColorButtons[i].Layer = Dialog.LAYER;
             _skinColorButtons[i].CollectionPath = "Atlases/Dialogs/Dialogs";
             _skinColorButtons[i].NormalSpritePath = "SkinColor";
             _skinColorButtons[i].NormalColor = Palette.SkinColors[i];
@@ -246,21 +246,21 @@ public class AvatarDialog : BaseAnimationDialog
         _skinSelector = new GameObject("SkinSelector").AddComponent<KSprite>();
         _skinSelector.transform.parent = _back.transform;
         _skinSelector.transform.localPosition = _skinColorButtons[0].transform.localPosition;
-        _skinSelector.Layer = 8;
+        _skinSelector.Layer = Dialog.LAYER;
         _skinSelector.Load("Atlases/Dialogs/Dialogs", "SkinSelector");
         _skinSelector.Color = Palette.SkinColors[0];
 
         _randomAvatarButton = new GameObject("RandomAvatarButton").AddComponent<DialogButton>();
         _randomAvatarButton.transform.parent = _back.transform;
         _randomAvatarButton.transform.localPosition = new Vector3(0, -250, -0.1f);
-        _randomAvatarButton.Layer = 8;
+        _randomAvatarButton.Layer = Dialog.LAYER;
         _randomAvatarButton.Load(LangLibrary.GetText("Avatar.Random"), DialogButton.Resource.None, -1, Palette.ButtonsBlue);
         _randomAvatarButton.OnPressed += SetRandom;
 
         _saveButton = new GameObject("SaveButton").AddComponent<DialogButton>();
         _saveButton.transform.parent = _back.transform;
         _saveButton.transform.localPosition = new Vector3(0, -350, -0.1f);
-        _saveButton.Layer = 8;
+        _saveButton.Layer = Dialog.LAYER;
         _saveButton.Load(LangLibrary.GetText("Avatar.Save"), DialogButton.Resource.None, -1, Palette.MoneyGreen);
 
         _saveButton.OnPressed += (sender, e) =>
@@ -275,7 +275,7 @@ public class AvatarDialog : BaseAnimationDialog
 
         _closeButton = new GameObject("CloseButton").AddComponent<KSpriteButton>();
         _closeButton.transform.parent = _back.transform;
-        _closeButton.Layer = 8;
+        _closeButton.Layer = Dialog.LAYER;
         _closeButton.CollectionPath = "Atlases/Gameplay/Gameplay";
         _closeButton.NormalSpritePath = "CloseButton";
         _closeButton.NormalColor = Palette.Gray;

@@ -13,7 +13,7 @@ internal class BlackMarketAlertPage : KGUI, IBlackMarketPage
         base.Load();
 
         this._text = new GameObject("Test").AddComponent<KText>();
-        this._text.gameObject.layer = 8;
+        this._text.gameObject.layer = Dialog.LAYER;
         this._text.FontPath = "Fonts/MyriadPro";
         this._text.FontSize = 30;
         this._text.Color = Color.white;
@@ -34,7 +34,7 @@ internal class BlackMarketAlertPage : KGUI, IBlackMarketPage
         this.Button.Size = new Vector2(300f, 80f);
         this.Button.transform.parent = base.transform;
         this.Button.transform.localScale = new Vector3(1f, 1f, 1f);
-        this.Button.Layer = 8;
+        this.Button.Layer = Dialog.LAYER;
         this.Button.OnPressed += delegate (object sender, EventArgs args)
         {
             BlackMarketDialog.Instance.SwitchTo(BlackMarketPages.Goods, null);

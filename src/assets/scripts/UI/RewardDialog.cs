@@ -41,7 +41,7 @@ public class RewardDialog : BaseAnimationDialog
         RectMesh rect = new GameObject("rect").AddComponent<RectMesh>();
         
         KText text = new GameObject("text").AddComponent<KText>();
-        text.gameObject.layer = 8;
+        text.gameObject.layer = Dialog.LAYER;
         text.transform.parent = rect.transform;
         text.transform.localPosition = new Vector3(0, 0, -0.1f);
         text.FontPath = "Fonts/Rodchenko";
@@ -52,7 +52,7 @@ public class RewardDialog : BaseAnimationDialog
         
         rect.Build(text.Size + new Vector2(50, 40), Palette.MoneyGreen);
         
-        rect.gameObject.layer = 8;
+        rect.gameObject.layer = Dialog.LAYER;
         rect.transform.parent = _sprite.transform;
         rect.transform.localPosition = new Vector3(100, 40, 0.1f);
         rect.transform.localRotation = Quaternion.Euler(0, 0, -30);
@@ -60,19 +60,19 @@ public class RewardDialog : BaseAnimationDialog
     
     public void Load(DialogHandler onClose = null) {
         base.Load();
-        Layer = 8;
+        Layer = Dialog.LAYER;
         _size = new Vector2(520, 620);
             
         _back = new GameObject("Back").AddComponent<KSlicedSprite>();
         _back.transform.parent = transform;
-        _back.gameObject.layer = 8;
+        _back.gameObject.layer = Dialog.LAYER;
         _back.Load("Atlases/Dialogs/Dialogs", "RedBack");
         _back.SetBorder(0.5f, 0.5f, 0.5f, 0.5f);
         _back.Size = new Vector2(_size.x, _size.y);
             
         _button = new GameObject("button").AddComponent<DialogButton>();
         _button.transform.parent = transform;
-        _button.gameObject.layer = 8;
+        _button.gameObject.layer = Dialog.LAYER;
         _button.Load(LangLibrary.GetText("RewardDialog.TakeReward"), DialogButton.Resource.None,
                      -1, Palette.ButtonsBlue);
         _button.OnPressed += (sender, e) => {
@@ -84,10 +84,10 @@ public class RewardDialog : BaseAnimationDialog
         _sprite = new GameObject("icon").AddComponent<KSprite>();
         _sprite.transform.parent = transform;
         _sprite.transform.localPosition = new Vector3(0, _size.y * 0.5f - 100, -0.2f);
-        _sprite.gameObject.layer = 8;
+        _sprite.gameObject.layer = Dialog.LAYER;
         
         _caption = new GameObject("caption").AddComponent<KText>();
-        _caption.gameObject.layer = 8;
+        _caption.gameObject.layer = Dialog.LAYER;
         _caption.transform.parent = transform;
         _caption.transform.localPosition = new Vector3(0, 0, -4f);
         _caption.FontPath = "Fonts/Rodchenko";
@@ -95,7 +95,7 @@ public class RewardDialog : BaseAnimationDialog
         _caption.Color = Color.white;
         
         _text = new GameObject("text").AddComponent<KText>();
-        _text.gameObject.layer = 8;
+        _text.gameObject.layer = Dialog.LAYER;
         _text.transform.parent = transform;
         _text.transform.localPosition = new Vector3(0, -95, -2f);
         _text.FontPath = "Fonts/MyriadPro";
@@ -116,7 +116,7 @@ public class RewardDialog : BaseAnimationDialog
                     "Particles/Confetti")) as GameObject;
                 _confetti.transform.position = _sprite.transform.position + 
                     new Vector3(0, 0, 3);
-                Alpha.RuntimeTools.SetLayer(_confetti, 8, true);
+                Alpha.RuntimeTools.SetLayer(_confetti, Dialog.LAYER, true);
             }),
             new ActionDelay(0.5f),
             new ActionCallFunc((fu) => {

@@ -23,7 +23,7 @@ public class UnlockCardDialog : CardFlippableDialog
     DialogPage CreateUnlockCard()
     {
         var control = new GameObject("UnlockCard").AddComponent<UnlockCardControl>();
-        control.Layer = 8;
+        control.Layer = Dialog.LAYER;
         control.transform.parent = transform;
         control.transform.localPosition = Vector3.zero;
         control.Load(Faction);
@@ -57,7 +57,7 @@ public class UnlockCardDialog : CardFlippableDialog
     DialogPage CreateUnlockSeveralCards()
     {
         var control = new GameObject("UnlockSeveralCards").AddComponent<UnlockSeveralCardsControl>();
-        control.Layer = 8;
+        control.Layer = Dialog.LAYER;
         control.transform.parent = transform;
         control.transform.localPosition = Vector3.zero;
         control.Load();

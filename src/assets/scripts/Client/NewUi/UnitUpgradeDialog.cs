@@ -64,24 +64,24 @@ public class UnitUpgradeDialog : CardFlippableDialog
         _card = cardView.Card.Data;
         var level = cardView.Level;
         _back = new GameObject("Back").AddComponent<KSlicedSprite>();
-        _back.gameObject.layer = 8;
+        _back.gameObject.layer = Dialog.LAYER;
         _back.transform.parent = transform;
         _back.Load("Atlases/Gameplay/Gameplay", "DialogBack");
         _back.SetBorder(0.5f, 0.5f, 0.5f, 0.5f);
 
         _art = new GameObject("Art").AddComponent<KSprite>();
-        _art.gameObject.layer = 8;
+        _art.gameObject.layer = Dialog.LAYER;
         _art.transform.parent = _back.transform;
         _art.Load("Atlases/CardsBig/CardsBig", _card.Type.ToString());
 
         _costBack = new GameObject("Cost").AddComponent<KSlicedSprite>();
-        _costBack.gameObject.layer = 8;
+        _costBack.gameObject.layer = Dialog.LAYER;
         _costBack.transform.parent = _back.transform;
         _costBack.Color = Palette.MoneyGreen;
         _costBack.Load("Atlases/Cards/Cards", "Rect");
         _costBack.Size = PARAMS_SIZE;
         _cost = new GameObject("Text").AddComponent<KText>();
-        _cost.gameObject.layer = 8;
+        _cost.gameObject.layer = Dialog.LAYER;
         _cost.transform.parent = _costBack.transform;
         _cost.transform.localPosition = new Vector3(0, -3, -4);
         _cost.FontPath = "Fonts/Rodchenko";
@@ -91,13 +91,13 @@ public class UnitUpgradeDialog : CardFlippableDialog
         _cost.Load();
 
         _contentBack = new GameObject("ContentBack").AddComponent<KSlicedSprite>();
-        _contentBack.gameObject.layer = 8;
+        _contentBack.gameObject.layer = Dialog.LAYER;
         _contentBack.transform.parent = _back.transform;
         _contentBack.Load("Atlases/Gameplay/Gameplay", "DialogHint");
         _contentBack.SetBorder(0.5f, 0.5f, 0.5f, 0.5f);
 
         _content = new GameObject("Content").AddComponent<StackPanel>();
-        _content.gameObject.layer = 8;
+        _content.gameObject.layer = Dialog.LAYER;
         _content.transform.parent = _contentBack.transform;
         _content.transform.localPosition = new Vector3(0f, DialogButton.SIZE.y * -0.5f, -2);
         _content.Offset = 35;
@@ -160,20 +160,20 @@ public class UnitUpgradeDialog : CardFlippableDialog
                     KSprite icon = new GameObject(ability.ToString()).AddComponent<KSprite>();
                     icon.transform.parent = _abilities[i].transform;
                     icon.transform.localPosition = new Vector3(-Help.ScreenCenter.x+72, 0f, 1);
-                    icon.Layer = 8;
+                    icon.Layer = Dialog.LAYER;
                     icon.Load("Atlases/Cards/Cards", ability + "Big");
                 }
             }
         }
 
         _atkBack = new GameObject("ATK").AddComponent<KSlicedSprite>();
-        _atkBack.gameObject.layer = 8;
+        _atkBack.gameObject.layer = Dialog.LAYER;
         _atkBack.transform.parent = _back.transform;
         _atkBack.Color = Palette.PlagueGreen;
         _atkBack.Load("Atlases/Cards/Cards", "Rect");
         _atkBack.Size = PARAMS_SIZE;
         _atk = new GameObject("Text").AddComponent<KText>();
-        _atk.gameObject.layer = 8;
+        _atk.gameObject.layer = Dialog.LAYER;
         _atk.transform.parent = _atkBack.transform;
         _atk.transform.localPosition = new Vector3(0, -3, -4);
         _atk.FontPath = "Fonts/Rodchenko";
@@ -182,7 +182,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
         _atk.Text = _card.ATK[level - 1].ToString();
         _atk.Load();
         _atkIcon = new GameObject("Icon").AddComponent<KSprite>();
-        _atkIcon.gameObject.layer = 8;
+        _atkIcon.gameObject.layer = Dialog.LAYER;
         _atkIcon.transform.parent = _atkBack.transform;
         _atkIcon.transform.localPosition = new Vector3(0, 0, -0.1f);
         _atkIcon.Load("Atlases/Cards/Cards", "CardBigATK");
@@ -190,13 +190,13 @@ public class UnitUpgradeDialog : CardFlippableDialog
         _atkIcon.transform.Translate(_atk.Size.x*-0.5f - 2, 0, 0);
 
         _hpBack = new GameObject("HP").AddComponent<KSlicedSprite>();
-        _hpBack.gameObject.layer = 8;
+        _hpBack.gameObject.layer = Dialog.LAYER;
         _hpBack.transform.parent = _back.transform;
         _hpBack.Color = Palette.Red;
         _hpBack.Load("Atlases/Cards/Cards", "Rect");
         _hpBack.Size = PARAMS_SIZE;
         _hp = new GameObject("Text").AddComponent<KText>();
-        _hp.gameObject.layer = 8;
+        _hp.gameObject.layer = Dialog.LAYER;
         _hp.transform.parent = _hpBack.transform;
         _hp.transform.localPosition = new Vector3(0, -3, -4);
         _hp.FontPath = "Fonts/Rodchenko";
@@ -205,7 +205,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
         _hp.Text = _card.HP[level - 1].ToString();
         _hp.Load();
         _hpIcon = new GameObject("Icon").AddComponent<KSprite>();
-        _hpIcon.gameObject.layer = 8;
+        _hpIcon.gameObject.layer = Dialog.LAYER;
         _hpIcon.transform.parent = _hpBack.transform;
         _hpIcon.transform.localPosition = new Vector3(0, 0, -0.1f);
         _hpIcon.Load("Atlases/Cards/Cards", "CardBigHP");
@@ -213,11 +213,11 @@ public class UnitUpgradeDialog : CardFlippableDialog
         _hpIcon.transform.Translate(_hp.Size.x * -0.5f - 2, 0, 0);
 
         _rankBack = new GameObject("Rank").AddComponent<KSprite>();
-        _rankBack.gameObject.layer = 8;
+        _rankBack.gameObject.layer = Dialog.LAYER;
         _rankBack.transform.parent = _back.transform;
         _rankBack.Load("Atlases/Cards/Cards", "RankBack");
         _rank = new GameObject("Rank").AddComponent<KSprite>();
-        _rank.gameObject.layer = 8;
+        _rank.gameObject.layer = Dialog.LAYER;
         _rank.transform.parent = _rankBack.transform;
         _rank.Load("Atlases/Cards/Cards", "BigLevel" + level);
         _rank.transform.localPosition = new Vector3(0, 0, -0.1f);
@@ -233,7 +233,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
             _content.AddChild(_progress, -1);
             _content.AddChild(_progress, -1);
             _nextRank = new GameObject("NextRank").AddComponent<KSprite>();
-            _nextRank.gameObject.layer = 8;
+            _nextRank.gameObject.layer = Dialog.LAYER;
             _nextRank.transform.parent = _progress.transform;
             _nextRank.Load("Atlases/Cards/Cards", "BigLevel" + (level + 1));
             _nextRank.transform.localPosition = new Vector3((_progress.Size.x + _nextRank.Size.x) * 0.5f - 18f, 0, -0.15f);
@@ -256,7 +256,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
                 KSprite token = new GameObject("icon" + i).AddComponent<KSprite>();
                 token.transform.parent = _progress.transform;
                 token.transform.localPosition = new Vector3(-_progress.Size.x * 0.5f - 10 - 15 * i, 0, -0.1f * (i + 2));
-                token.Layer = 8;
+                token.Layer = Dialog.LAYER;
                 token.Load("Atlases/Gameplay/Gameplay", "CardIcon");
                 _tokens.Add(token);
             }
@@ -281,7 +281,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
         for (int i = 0; i < 8; i++)
         {
             _rays[i] = new GameObject(i + "").AddComponent<KSprite>();
-            _rays[i].gameObject.layer = 8;
+            _rays[i].gameObject.layer = Dialog.LAYER;
             _rays[i].transform.parent = _raysRoot.transform;
             _rays[i].transform.Rotate(0, 0, 45*i);
             switch (_card.Faction)
@@ -326,7 +326,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
 
         _closeButton = new GameObject("CloseButton").AddComponent<KSpriteButton>();
         _closeButton.transform.parent = _back.transform;
-        _closeButton.gameObject.layer = 8;
+        _closeButton.gameObject.layer = Dialog.LAYER;
         _closeButton.CollectionPath = "Atlases/Gameplay/Gameplay";
         _closeButton.NormalSpritePath = "CloseButton";
         _closeButton.NormalColor = Palette.Gray;
@@ -380,7 +380,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
             _card.Unlock();
             
             KSlicedSprite back = new GameObject("NewCard").AddComponent<KSlicedSprite>();
-            back.Layer = 8;
+            back.Layer = Dialog.LAYER;
             back.transform.parent = transform;
             back.transform.localPosition = new Vector3(0f, _back.Size.y*0.5f + 20, -2f);
             back.Color = Palette.Red;
@@ -389,7 +389,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
 
 
             KText text = new GameObject("Text").AddComponent<KText>();
-            text.Layer = 8;
+            text.Layer = Dialog.LAYER;
             text.transform.parent = back.transform;
             text.transform.localPosition = new Vector3(0, -3, -0.1f);
             text.FontPath = "Fonts/Rodchenko";
@@ -425,7 +425,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
             token.transform.parent = _progress.transform;
             token.transform.localPosition = new Vector3(-_progress.Size.x*0.5f - 10 - 15*_card.Collected, 0, -0.3f - 0.1f*_card.Collected);
             token.transform.localScale=new Vector3(1.3f, 1.3f, 1.3f);
-            token.Layer = 8;
+            token.Layer = Dialog.LAYER;
             token.Color = Palette.WhiteTransparent;
             token.Load("Atlases/Gameplay/Gameplay", "CardIcon");
             _tokens.Add(token);
@@ -521,7 +521,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
                                                                                                        Animations.HorizontalFlipOut(_progress, delay, () =>
                                                                                                                                                           {
                                                                                                                                                               LoadMaxLvlLabel();
-                                                                                                                                                              _maxLevel.gameObject.layer = 8;
+                                                                                                                                                              _maxLevel.gameObject.layer = Dialog.LAYER;
                                                                                                                                                               _maxLevel.transform.parent = _content.transform;
                                                                                                                                                               _maxLevel.transform.localPosition = _progress.transform.localPosition;
                                                                                                                                                               Destroy(_progress.gameObject);
@@ -587,7 +587,7 @@ public class UnitUpgradeDialog : CardFlippableDialog
                                                                 Vector3 position = _upgradeButton.transform.localPosition;
                                                                 Destroy(_upgradeButton.gameObject);
                                                                 LoadOkButton();
-                                                                _upgradeButton.Layer = 8;
+                                                                _upgradeButton.Layer = Dialog.LAYER;
                                                                 _upgradeButton.transform.parent = _content.transform;
                                                                 _upgradeButton.transform.localPosition = position;
                                                                 Animations.HorizontalFlipIn(_upgradeButton, 0f, null, 1f);

@@ -39,12 +39,12 @@ public class AchievementDialog : BaseAnimationDialog
 
     private void Load(Achievement achievement)
     {
-        gameObject.layer = 8;
+        gameObject.layer = Dialog.LAYER;
         float dialogWidth = Help.ScreenSize.x * 0.9f;
 
         _back = new GameObject("Back").AddComponent<KSlicedSprite>();
         _back.transform.parent = transform;
-        _back.gameObject.layer = 8;
+        _back.gameObject.layer = Dialog.LAYER;
         _back.Color = Palette.Rate;
         _back.Load("Atlases/Gameplay/Gameplay", "DialogBack");
         _back.SetBorder(0.5f, 0.5f, 0.5f, 0.5f);
@@ -52,7 +52,7 @@ public class AchievementDialog : BaseAnimationDialog
         _panel = new GameObject("Panel").AddComponent<StackPanel>();
         _panel.transform.parent = _back.transform;
         _panel.transform.localPosition = new Vector3(0, 0, -0.1f);
-        _panel.Layer = 8;
+        _panel.Layer = Dialog.LAYER;
         _panel.Margin = TOP_BOTTON_MARGIN;
         _panel.Offset = 40;
         _panel.ZOffset = -0.02f;
@@ -126,7 +126,7 @@ public class AchievementDialog : BaseAnimationDialog
 
         _close = new GameObject("CloseButton").AddComponent<KSpriteButton>();
         _close.transform.parent = _back.transform;
-        _close.gameObject.layer = 8;
+        _close.gameObject.layer = Dialog.LAYER;
         _close.CollectionPath = "Atlases/Gameplay/Gameplay";
         _close.NormalSpritePath = "CloseButton";
         _close.Load();
@@ -144,7 +144,7 @@ public class AchievementDialog : BaseAnimationDialog
             {
                 _confetti = Instantiate(Resources.Load<GameObject>("Particles/Confetti")) as GameObject;
                 _confetti.transform.position = _icon.transform.position + new Vector3(0, 0, 3f);
-                RuntimeTools.SetLayer(_confetti, 8, true);
+                RuntimeTools.SetLayer(_confetti, Dialog.LAYER, true);
             }),
             new ActionDelay(0.5f),
             new ActionCallFunc((fu) =>
