@@ -39,20 +39,20 @@ public class AgitpropTower : Building
 			return;
 		}
 		this._progress++;
-		int num = 4 - base.Level;
-		if (num < 1)
+		int turnsNeeded = 4 - base.Level;
+		if (turnsNeeded < 1)
 		{
-			num = 1;
+			turnsNeeded = 1;
 		}
-		if (this._progress >= num)
+		if (this._progress >= turnsNeeded)
 		{
 			this._progress = 0;
-			int num2 = base.Level - 2;
-			if (num2 < 1)
+			int raised = base.Level - 2;
+			if (raised < 1)
 			{
-				num2 = 1;
+				raised = 1;
 			}
-			for (int i = 0; i < num2; i++)
+			for (int i = 0; i < raised; i++)
 			{
 				region.Factions[Help.Random.Next(6)].Reputation++;
 			}

@@ -38,21 +38,21 @@ public class Army
 	{
 		get
 		{
-			int num;
+			int weight;
 			if (this.Hero.HP == 0 || (this.Hand.IsEmpty && this.Party.IsEmpty))
 			{
-				num = -2147483648;
+				weight = int.MinValue;
 			}
 			else
 			{
-				num = this.Hero.HP / 4;
-				num += this.Party.Count * 4;
-				num += this.Hand.Count * 2;
+				weight = this.Hero.HP / 4;
+				weight += this.Party.Count * 4;
+				weight += this.Hand.Count * 2;
 				for (int i = 0; i < this.Party.Count; i++)
 				{
 					if (this.Party[i] != null)
 					{
-						bool flag = false;
+						bool supports = false;
 						if (this.Party[i].Abilities != null)
 						{
 							for (int j = 0; j < this.Party[i].Abilities.Count; j++)
@@ -60,25 +60,25 @@ public class Army
 								switch (this.Party[i].Abilities[j])
 								{
 									case Ability.Stealth:
-										num += 2;
+										weight += 2;
 										break;
 									case Ability.Shield:
-										num += this.Party[i].ATK;
+										weight += this.Party[i].ATK;
 										break;
 									case Ability.DoubleTurn:
-										num += this.Party[i].ATK;
+										weight += this.Party[i].ATK;
 										break;
 									case Ability.Taunt:
-										num += this.Party[i].HP;
+										weight += this.Party[i].HP;
 										break;
 									case Ability.Shot:
-										num += this.Party[i].ATK + this.Party[i].HP;
+										weight += this.Party[i].ATK + this.Party[i].HP;
 										break;
 									case Ability.Heal:
-										num += this.Party[i].HP / 2;
+										weight += this.Party[i].HP / 2;
 										break;
 									case Ability.Boom:
-										num += 6;
+										weight += 6;
 										break;
 									case Ability.AttackUpAura:
 									case Ability.ShieldsUpAura:
@@ -90,68 +90,68 @@ public class Army
 									case Ability.HasteAura:
 									case Ability.DoubleTurnAura:
 									case Ability.ReleaseLikes:
-										flag = true;
+										supports = true;
 										break;
 								}
 							}
 						}
-						int num2 = this.Party[i].HP + ((!this.Party[i].AbleToAttack) ? 0 : this.Party[i].ATK);
-						if (flag)
+						int unitWeight = this.Party[i].HP + ((!this.Party[i].AbleToAttack) ? 0 : this.Party[i].ATK);
+						if (supports)
 						{
-							num2 /= 2;
+							unitWeight /= 2;
 						}
-						num += num2 * 2;
+						weight += unitWeight * 2;
 					}
 				}
 			}
-			return num;
+			return weight;
 		}
 	}
 
 	public bool[] GetTargetsMask()
 	{
-		bool[] array = new bool[this.Party.Count + 1];
-		bool flag = false;
+		bool[] mask = new bool[this.Party.Count + 1];
+		bool taunting = false;
 		for (int i = 0; i < this.Party.Count; i++)
 		{
 			if (this.Party[i] != null)
 			{
-				bool flag2 = false;
-				bool flag3 = false;
+				bool stealth = false;
+				bool taunt = false;
 				for (int j = 0; j < this.Party[i].Abilities.Count; j++)
 				{
 					if (this.Party[i].Abilities[j] == Ability.Stealth)
 					{
-						flag2 = true;
+						stealth = true;
 					}
 					if (this.Party[i].Abilities[j] == Ability.Taunt)
 					{
-						flag3 = true;
+						taunt = true;
 					}
 				}
-				if (flag3 && !flag2)
+				if (taunt && !stealth)
 				{
-					if (!flag)
+					if (!taunting)
 					{
-						flag = true;
+						taunting = true;
 						for (int k = 0; k < i; k++)
 						{
-							array[k] = false;
+							mask[k] = false;
 						}
 					}
-					array[i] = true;
+					mask[i] = true;
 				}
-				else if (!flag2 && !flag)
+				else if (!stealth && !taunting)
 				{
-					array[i] = true;
+					mask[i] = true;
 				}
 			}
 		}
-		if (!flag && !Alpha.Player.RealPlayer.HomeInvasionTutorialEnabled)
+		if (!taunting && !Alpha.Player.RealPlayer.HomeInvasionTutorialEnabled)
 		{
-			array[array.Length - 1] = true;
+			mask[mask.Length - 1] = true;
 		}
-		return array;
+		return mask;
 	}
 
 	public IUnit GetRandomTarget(Func<IUnit, bool> filter = null)

@@ -44,8 +44,7 @@ public class Jail : Building
 			return BuildingParam.Jail;
 		}
 		count = 2 + base.Level;
-		int num = 2 + base.Level;
-		info = string.Format("{0} → {1} {2}", num, num + 1, LangLibrary.GetNumeral(num + 1, "Building.Turn"));
+		info = string.Format("{0} → {1} {2}", count, count + 1, LangLibrary.GetNumeral(count + 1, "Building.Turn"));
 		return BuildingParam.Time;
 	}
 
@@ -93,10 +92,10 @@ public class Jail : Building
 		while (this._jailedFactions.Count > base.Level)
 		{
 			int index = Help.Random.Next(this._jailedFactions.Count);
-			int num = this._jailedFactions[index];
+			int faction = this._jailedFactions[index];
 			this._jailedFactions.RemoveAt(index);
-			region.Factions[num].Jailed = 0;
-			region.Factions[num].Reputation = 7;
+			region.Factions[faction].Jailed = 0;
+			region.Factions[faction].Reputation = 7;
 		}
 	}
 
@@ -113,8 +112,8 @@ public class Jail : Building
 	public override void Deserialize(BinaryReader reader)
 	{
 		base.Deserialize(reader);
-		int num = reader.ReadInt32();
-		for (int i = 0; i < num; i++)
+		int count = reader.ReadInt32();
+		for (int i = 0; i < count; i++)
 		{
 			this._jailedFactions.Add(reader.ReadInt32());
 		}

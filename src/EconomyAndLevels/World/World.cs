@@ -102,14 +102,14 @@ public class World : ISerializable
   public int GetOwnedRegionsCount()
   {
     Region[] rs = Regions;
-    int num = 0;
+    int count = 0;
 
     for ( int i = 0; i < rs.Length; ++i ) {
       if ( rs[i].State == Region.States.Owned )
-        num++;
+        count++;
     }
 
-    return num;
+    return count;
   }
 
   public bool CheckWorldInvaded()
