@@ -66,10 +66,10 @@ public class SerializableValue : ISerializable
                 }
             case SerializableValue.Types.Vector3:
                 {
-                    Vector3 vector2 = (Vector3)this.Value;
-                    writer.Write(vector2.x);
-                    writer.Write(vector2.y);
-                    writer.Write(vector2.z);
+                    Vector3 vector = (Vector3)this.Value;
+                    writer.Write(vector.x);
+                    writer.Write(vector.y);
+                    writer.Write(vector.z);
                     return;
                 }
             case SerializableValue.Types.Quaternion:
