@@ -397,10 +397,7 @@ public class CarrouselMenu : KGUI
         for (int i = 0; i < _childs.Count; i++)
         {
             if (_childs[i] == element)
-            {
-                position = (Orientation == ScrollOrientation.Horizontal ? transform.position.x : transform.position.y) + _positions[i];
-                return true;
-            }
+                return GetPositionOf(i, out position);
         }
 
         position = 0;

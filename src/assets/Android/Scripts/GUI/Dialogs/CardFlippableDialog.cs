@@ -195,14 +195,7 @@ public abstract class CardFlippableDialog : Dialog
 			_cardView.transform.position = _cachedPosition;
 			_cardView.transform.localScale = new Vector3(0f, 2f, 0f);
 
-            float dest;
-            if (_menu != null && _menu.GetPositionOf(_cardView, out dest))
-            {
-                if (_menu.Orientation == CarrouselMenu.ScrollOrientation.Horizontal)
-                    _cardPosition.x = dest;
-                else
-                    _cardPosition.y = dest;
-            }
+            FollowMenu();
 			
 			RunAction(new ActionEaseExponentialIn(new ActionPositionTo(_cardPosition, OpenTime)));
 			
@@ -253,14 +246,7 @@ public abstract class CardFlippableDialog : Dialog
 			_cardView.transform.position = _cachedPosition;
 			_cardView.transform.localScale = new Vector3(0f, 2f, 0f);
 
-            float dest;
-            if (_menu != null && _menu.GetPositionOf(_cardView, out dest))
-            {
-                if (_menu.Orientation == CarrouselMenu.ScrollOrientation.Horizontal)
-                    _cardPosition.x = dest;
-                else
-                    _cardPosition.y = dest;
-            }
+            FollowMenu();
 
 
 			RunAction(
@@ -310,5 +296,20 @@ public abstract class CardFlippableDialog : Dialog
         }
 
         base.OnClosing(result);
+    }
+
+    /// <summary>
+    /// The card goes back to where it stands in the menu now, along the menu's scroll axis
+    /// </summary>
+    private void FollowMenu()
+    {
+        float dest;
+        if (_menu == null || !_menu.GetPositionOf(_cardView, out dest))
+            return;
+
+        if (_menu.Orientation == CarrouselMenu.ScrollOrientation.Horizontal)
+            _cardPosition.x = dest;
+        else
+            _cardPosition.y = dest;
     }
 }
