@@ -68,5 +68,20 @@ namespace CaptainRevolution.Tests
             text.Text = "Short";
             Assert.Equal(one, text.Size);
         }
+
+        [Fact]
+        public void TalkCloudWithTheDefaultAnchorHoldsItsContentInside()
+        {
+            Engine.Reset();
+            var cloud = ReputationTutorial.Create(new GameObject("Hud"), new Vector3(100, 600, 0));
+            Engine.Step();
+
+            // the cloud hangs down and right from its place; the text panel sits within its borders
+            Bounds area = cloud.Sprite.GetBounds();
+            Vector3 panel = cloud.Content.transform.localPosition;
+            Vector3 half = cloud.Content.Size * 0.5f;
+            Assert.True(panel.x - half.x > area.min.x && panel.x + half.x < area.max.x, panel + " in " + area);
+            Assert.True(panel.y - half.y > area.min.y && panel.y + half.y < area.max.y, panel + " in " + area);
+        }
     }
 }

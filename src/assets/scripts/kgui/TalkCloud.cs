@@ -78,6 +78,11 @@ public class TalkCloud : UnityObject
             case tk2dBaseSprite.Anchor.LowerLeft:
                 Content.transform.localPosition = new Vector3(contentSize.x * 0.5f + right, contentSize.y * 0.5f + top, -1.1f);
                 break;
+
+            default:
+                Vector3 middle = Sprite.GetBounds().center;
+                Content.transform.localPosition = new Vector3(middle.x + (left - right) * 0.5f, middle.y + (top - bottom) * 0.5f, -1.1f);
+                break;
         }
 
         Content.SortingOrder = ORDER;
