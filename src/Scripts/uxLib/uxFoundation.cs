@@ -25,7 +25,11 @@ namespace uxLib
             get
             {
                 if (!InstanceExists)
+#if UNITY_ANDROID && !UNITY_EDITOR
                     MakeInstance<uxFoundation_Android>("uxFoundation");
+#else
+                    MakeInstance<uxFoundation_NA>("uxFoundation");
+#endif
                 return InternalInstance;
             }
         }

@@ -91,7 +91,11 @@ namespace uxLib
 			{
 				if (_instance == null)
 				{
+#if UNITY_ANDROID && !UNITY_EDITOR
 					_instance = new LocalNotifications_Android();
+#else
+					_instance = new LocalNotifications_NA();
+#endif
 				}
 				return _instance;
 			}

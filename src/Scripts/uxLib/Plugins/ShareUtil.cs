@@ -26,7 +26,11 @@ namespace uxLib.Social
 			get {
 				if (_instance == null)
                 {
+#if UNITY_ANDROID && !UNITY_EDITOR
 					_instance = new ShareUtil_Android();
+#else
+					_instance = new ShareUtil_NA();
+#endif
                 }
 				return _instance;
 			}

@@ -26,7 +26,11 @@ namespace uxLib.Ads
 				{
 					_instance = FindObjectOfType<uxAppLovin>();
 					if (_instance == null)
+#if UNITY_ANDROID && !UNITY_EDITOR
 						_instance = new GameObject("uxAppLovin").AddComponent<uxAppLovin_Android>();
+#else
+						_instance = new GameObject("uxAppLovin").AddComponent<uxAppLovin_NA>();
+#endif
 				}
 				return _instance;
 			}

@@ -26,7 +26,11 @@ namespace uxLib.Ads
 				{
 					_instance = FindObjectOfType<uxChartboost>();
 					if (_instance == null)
+#if UNITY_ANDROID && !UNITY_EDITOR
 						_instance = new GameObject("uxChartboost").AddComponent<uxChartboost_Android>();
+#else
+						_instance = new GameObject("uxChartboost").AddComponent<uxChartboost_NA>();
+#endif
 				}
 				return _instance;
 			}

@@ -26,7 +26,11 @@ namespace uxLib.Ads
 				{
 					_instance = FindObjectOfType<uxUnityAds>();
 					if (_instance == null)
+#if UNITY_ANDROID && !UNITY_EDITOR
 						_instance = new GameObject("uxUnityAds").AddComponent<uxUnityAds_Android>();
+#else
+						_instance = new GameObject("uxUnityAds").AddComponent<uxUnityAds_NA>();
+#endif
 				}
 				return _instance;
 			}

@@ -26,7 +26,11 @@ namespace uxLib.Ads
 				{
 					_instance = FindObjectOfType<uxVungle>();
 					if (_instance == null)
+#if UNITY_ANDROID && !UNITY_EDITOR
 						_instance = new GameObject("uxVungle").AddComponent<uxVungle_Android>();
+#else
+						_instance = new GameObject("uxVungle").AddComponent<uxVungle_NA>();
+#endif
 				}
 				return _instance;
 			}
