@@ -81,7 +81,7 @@ public class TalkCloud : UnityObject
 
             default:
                 Vector3 middle = Sprite.GetBounds().center;
-                Content.transform.localPosition = new Vector3(middle.x + (left - right) * 0.5f, middle.y + (top - bottom) * 0.5f, -1.1f);
+                Content.transform.localPosition = new Vector3(middle.x, middle.y + (top - bottom) * 0.5f, -1.1f);
                 break;
         }
 
